@@ -12,6 +12,7 @@ using Evteno;
 using Amazon.Runtime;
 using System.Threading;
 using System.Linq;
+using Tag = Amazon.EC2.Model.Tag;
 
 namespace Evteno {
     /// <summary>
@@ -116,7 +117,7 @@ namespace Evteno {
                 try {
                     // The result is keyed by state name. A second instance in the same state
                     // throws inside this try, and the method then returns null.
-                    result.Add(responseStatus.InstanceStatuses[0].InstanceState.Name, responseStatus.InstanceStatuses[0].InstanceState.Code);
+                    result.Add(responseStatus.InstanceStatuses[0].InstanceState.Name, responseStatus.InstanceStatuses[0].InstanceState.Code ?? 0);
                 }
                 catch (Exception) {
                     errorMessage = "GetInstanceStatus : Validate instance status. Could not get valid value for instance: " + instance + ".";
@@ -576,7 +577,7 @@ namespace Evteno {
                 request.ImageId = amiId;
                 ec2Client.DeregisterImage(request);
                 if (debug) {
-                    Program.logger.WriteLineGreen(" Awaiting image deregistration.", noLine: false);
+                    Program.logger.WriteLineGreen(" Awaiting image deregistration.", false);
                 }
                 var counter = 0;
                 var maxWaitInSeconds = 300; // Ami delete timeout
@@ -1004,7 +1005,7 @@ namespace Evteno {
                     return result;
                 }
                 Pause(1);
-                Program.logger.WriteLineGreen("SUCCESS", noLine: false);
+                Program.logger.WriteLineGreen("SUCCESS", false);
                 // Update instance info. Needed for volume deletion as well as teh information
                 // has been changed after volume creation.
                 instanceDescription = GetInstanceDescription(listInstance, ref errorMessage);
@@ -1030,7 +1031,7 @@ namespace Evteno {
                 if (!result) {
                     return result;
                 }
-                Program.logger.WriteLineGreen("SUCCESS", noLine: false);
+                Program.logger.WriteLineGreen("SUCCESS", false);
 
                 Program.logger.WriteInfo("Detach existing volume: " + oldVolumeId + ".");
                 // Detach Volume
@@ -1038,7 +1039,7 @@ namespace Evteno {
                 if (!result) {
                     return result;
                 }
-                Program.logger.WriteLineGreen("SUCCESS", noLine: false);
+                Program.logger.WriteLineGreen("SUCCESS", false);
 
                 Program.logger.WriteInfo("Attach new created volume: " + volumeId + " to device.");
                 // Attach volume
@@ -1046,7 +1047,7 @@ namespace Evteno {
                 if (!result) {
                     return result;
                 }
-                Program.logger.WriteLineGreen("SUCCESS", noLine: false);
+                Program.logger.WriteLineGreen("SUCCESS", false);
 
                 Program.logger.WriteInfo("Delete old volume: " + oldVolumeId + ".");
                 // Clean up and delete old volume
@@ -1054,7 +1055,7 @@ namespace Evteno {
                 if (!result) {
                     return result;
                 }
-                Program.logger.WriteLineGreen("SUCCESS", noLine: false);
+                Program.logger.WriteLineGreen("SUCCESS", false);
                 result = true;
             }
             catch (Exception e) {
@@ -1136,7 +1137,7 @@ namespace Evteno {
                         }
                     }
                     if (debug) {
-                        Program.logger.WriteLineGreen("SUCCESS", noLine: false);
+                        Program.logger.WriteLineGreen("SUCCESS", false);
                     }
                     if (deleteVolume && !string.IsNullOrEmpty(volumeId)) {
                         if (debug) {
@@ -1148,14 +1149,14 @@ namespace Evteno {
                         result = DeleteVolume(volumeId, false, false, dryRun, ref errorMessage);
                         if (!result) {
                             if (debug) {
-                                Program.logger.WriteLineRed("FAILED!", noLine: false);
+                                Program.logger.WriteLineRed("FAILED!", false);
                                 Program.logger.WriteLineWarning(errorMessage);
                                 result = true;
                             }
                         }
                         else {
                             if (debug) {
-                                Program.logger.WriteLineGreen("SUCCESS", noLine: false);
+                                Program.logger.WriteLineGreen("SUCCESS", false);
                             }
                         }
                     }
@@ -1165,7 +1166,7 @@ namespace Evteno {
                 result = true;
             } catch (Exception e) {
                 if (debug) {
-                    Program.logger.WriteLineRed("FAILED", noLine: false);
+                    Program.logger.WriteLineRed("FAILED", false);
                     Program.logger.WriteLineWarning(e.Message);
                 }
                 errorMessage = e.Message;
@@ -1220,7 +1221,7 @@ namespace Evteno {
                     }
                 }
                 if (debug) {
-                    Program.logger.WriteLineGreen("SUCCESS", noLine: false);
+                    Program.logger.WriteLineGreen("SUCCESS", false);
                 }
                 // A volume created empty has no source snapshot. snapshotId is then empty and this
                 // step is skipped.
@@ -1233,14 +1234,14 @@ namespace Evteno {
                     // DeleteSnapshots cannot call each other in a loop.
                     DeleteSnapshots(snapshotList, false, false, dryRun, ref errorMessage);
                     if (debug) {
-                        Program.logger.WriteLineGreen("SUCCESS", noLine: false);
+                        Program.logger.WriteLineGreen("SUCCESS", false);
                     }
                 }
                 result = true;
             }
             catch (Exception e) {
                 if (debug) {
-                    Program.logger.WriteLineRed("FAILED", noLine: false);
+                    Program.logger.WriteLineRed("FAILED", false);
                     Program.logger.WriteLineWarning(e.Message);
                 }
                 errorMessage = e.Message;

@@ -598,7 +598,7 @@ namespace Evteno
             string str1 = string.Empty;
             string str2 = string.Empty;
             string url = jenkinsPath + "/view/" + viewPath + "/api/xml";
-            if (!RemoteTools.IsUrlExist(url, "2", "", networkCredential.UserName, networkCredential.Password, (StreamWriter)null, false))
+            if (!RemoteTools.IsUrlExist(url, "2", "", networkCredential.UserName, networkCredential.Password, null, false))
             {
                 return null;
             }

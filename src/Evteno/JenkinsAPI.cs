@@ -4,7 +4,7 @@ using System.Text;
 using System.Net;
 using System.IO;
 using System.Xml;
-using Evteno.Tools;
+using Tools;
 using System.Threading;
 
 

@@ -6,8 +6,6 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 
 using Tools;
-using Tools.AWSTools;
-using Tools.ServicesTools;
 
 namespace Evteno
 {

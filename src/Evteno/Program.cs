@@ -15,7 +15,7 @@ namespace Evteno
     /// values set from the task file or command line are seen by every tool class without being
     /// passed around.
     /// </summary>
-    internal class Program
+    internal partial class Program
     {
         public static System.Net.NetworkCredential credential = new System.Net.NetworkCredential();
         public static string privateKey = string.Empty;
@@ -277,10 +277,7 @@ namespace Evteno
                         {
                             try
                             {
-                                // Remove(0, 2) drops only the first two characters of the
-                                // argument. Whatever text follows them becomes the name=value
-                                // string.
-                                property = arg.Remove(0, 2);
+                                property = arg.Replace("-prop-``", "").Trim();
                             }
                             catch(Exception)
                             {
@@ -288,11 +285,11 @@ namespace Evteno
                             }        
                         }
                         
-                        if (arg.Contains("-prop-`"))
+                        else if (arg.Contains("-prop-`"))
                         {
                             try
                             {
-                                property = arg.Remove(0, 2);
+                                property = arg.Replace("-prop-`", "").Trim();
                             }
                             catch (Exception)
                             {
@@ -350,8 +347,8 @@ namespace Evteno
             logger.WriteLine(string.Empty);
 
             // Every log path below is built by concatenating onto the folder, so it must end in a
-            // backslash. Without it, ".\\logs" plus "Evteno.log" would become ".\\logsEvteno.log".
-            if (logFolder.Last() != '\\')
+            // separator. Without it, ".\\logs" plus "Evteno.log" would become ".\\logsEvteno.log".
+            if (logFolder.Last() != '\\' && logFolder.Last() != '/')
             {
                 logFolder = logFolder + "\\";
             }
@@ -468,7 +465,7 @@ namespace Evteno
             if (!string.IsNullOrEmpty(remoteMachinesFile) && File.Exists(remoteMachinesFile))
             {
                 logger.WriteLineInfoBold("Running in RemoteMachinesFile Mode; Machines or Machine Groups defined in one file and tasks defined in another file.");
-                RemoteTools.RunMultiEvtenoMachines(remoteMachinesFile);
+                RemoteTools.RunMultiEvtenoMachines(remoteMachinesFile, credential.UserName, credential.Password, privateKey, osType);
             }
 
             bool isTasksOk = Tasks.RunTasks(tasks);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using Tools=Evteno.Tools;
+using Tools;
 
 namespace Evteno
 {

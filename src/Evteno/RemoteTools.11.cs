@@ -7,7 +7,7 @@ using System.Net.Sockets;
 using System.Net;
 using System.Text;
 using System.Threading;
-using RemoteTasks;
+using static Evteno.RemoteTasks;
 using Chilkat;
 using System.Linq;
 

@@ -5,6 +5,8 @@ using Tools;
 
 namespace Evteno
 {
+    using Resources = Tools.Resources;
+
     public partial class RemoteTools
     {
         /// <summary>

@@ -14,7 +14,7 @@ using MySql.Data.Types;
 using Oracle.ManagedDataAccess;
 using Oracle.ManagedDataAccess.Client;
 using Oracle.ManagedDataAccess.Types;
-using Evteno.Tools;
+using Tools;
 using System.Web;
 using ChilkatCrypt = Chilkat.Crypt2;
 using ChilkatSocket = Chilkat.Socket;
@@ -26,7 +26,6 @@ using ChilkatMail = Chilkat.MailMan;
 using ChilkatEmail = Chilkat.Email;
 using ChilkatMessageSet = Chilkat.MessageSet;
 using ChilkatStringBuilder = Chilkat.StringBuilder;
-using ChilkatFileAccess = Chilkat.FileAccess;
 using ChilkatXmlDocument = Chilkat.Xml;
 
 
@@ -195,7 +194,7 @@ namespace Evteno
                                 string mySource = url_ + "/createItem?name=" + jobName;
                                 Program.logger.WriteInfo("Job name is -> " + jobName + " and config.xml file path is -> " + jobFileName + ". This file will be use as a configuration for the job");
                                 boolString = ReadTextFile(jobFileName, Program.remoteMachine, Program.credential, false);
-                                jobInformation = Tools.Misc.SendContentRestCurl(mySource, userName, userPassword, "", "", boolString, "POST", proxyServer);
+                                jobInformation = Tools.Misc.SendContentRestCurl(mySource, userName, userPassword, "POST", "text/xml; charset=utf-8", boolString, "", proxyServer);
                                 if (string.IsNullOrEmpty(jobInformation))
                                 {
                                     Program.logger.WriteLineGreen("OK", false);
@@ -224,7 +223,7 @@ namespace Evteno
                                 string mySource = url_ + "/job/" + jobName + "/config.xml";
                                 Program.logger.WriteInfo("Job name is -> " + jobName + " and config.xml file path is -> " + jobFileName + ". This file will be use as a configuration for the job");
                                 boolString = ReadTextFile(jobFileName, Program.remoteMachine, Program.credential, false);
-                                jobInformation = Tools.Misc.SendContentRestCurl(mySource, userName, userPassword, "", "", boolString, "POST", proxyServer);
+                                jobInformation = Tools.Misc.SendContentRestCurl(mySource, userName, userPassword, "POST", "text/xml; charset=utf-8", boolString, "", proxyServer);
                                 if (string.IsNullOrEmpty(jobInformation))
                                 {
                                     Program.logger.WriteLineGreen("OK", false);

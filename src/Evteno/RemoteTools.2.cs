@@ -21,12 +21,12 @@ namespace Evteno {	public partial class RemoteTools {
 		/// <param name="debug">Enable debug output.</param>
 		/// <returns>Dictionary(string, DateTime)</returns>
 		public static Dictionary<string, DateTime> GetFilesAndDirectoriesList (string path, string fullName, string recursive, string searchPattern, string searchContains, string excludePattern, ref string errorMessage, string remoteMachine, System.Net.NetworkCredential credential, bool remote = true, bool debug = true) {
-			remoteMachine = SetStringProperty (remoteMachine, LowerCase: false, MachineNameValidation: false);
-			path = SetStringProperty (path, LowerCase: true, MachineNameValidation: false);
-			fullName = SetStringProperty (fullName, LowerCase: true, MachineNameValidation: false);
-			searchPattern = SetStringProperty (searchPattern, LowerCase: true, MachineNameValidation: false);
-			excludePattern = SetStringProperty (excludePattern, LowerCase: true, MachineNameValidation: false);
-			searchContains = SetStringProperty (searchContains, LowerCase: true, MachineNameValidation: false);
+			remoteMachine = SetStringProperty (remoteMachine, false, false);
+			path = SetStringProperty (path, true, false);
+			fullName = SetStringProperty (fullName, true, false);
+			searchPattern = SetStringProperty (searchPattern, true, false);
+			excludePattern = SetStringProperty (excludePattern, true, false);
+			searchContains = SetStringProperty (searchContains, true, false);
 			var containsSearch = false;
 			var getFullName = false;
 			var IsRecursive = false;
@@ -259,12 +259,12 @@ namespace Evteno {	public partial class RemoteTools {
 		/// <param name="debug">Enable debug output.</param>
 		/// <returns>Dictionary(string, DateTime)</returns>
 		public static Dictionary<string, DateTime> GetFilesList (string path, string fullName, string recursive, string searchPattern, string searchContains, string excludePattern, ref string errorMessage, string remoteMachine, System.Net.NetworkCredential credential, bool remote = true, bool debug = true) {
-			remoteMachine = SetStringProperty (remoteMachine, LowerCase: false, MachineNameValidation: false);
-			path = SetStringProperty (path, LowerCase: true, MachineNameValidation: false);
-			fullName = SetStringProperty (fullName, LowerCase: true, MachineNameValidation: false);
-			searchPattern = SetStringProperty (searchPattern, LowerCase: true, MachineNameValidation: false);
-			excludePattern = SetStringProperty (excludePattern, LowerCase: true, MachineNameValidation: false);
-			searchContains = SetStringProperty (searchContains, LowerCase: true, MachineNameValidation: false);
+			remoteMachine = SetStringProperty (remoteMachine, false, false);
+			path = SetStringProperty (path, true, false);
+			fullName = SetStringProperty (fullName, true, false);
+			searchPattern = SetStringProperty (searchPattern, true, false);
+			excludePattern = SetStringProperty (excludePattern, true, false);
+			searchContains = SetStringProperty (searchContains, true, false);
 			var containsSearch = false;
 			var getFullName = false;
 			var IsRecursive = false;

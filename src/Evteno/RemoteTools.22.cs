@@ -80,7 +80,7 @@ namespace Evteno
 
             }
 
-            returnValue = LinuxExec(updateSTring,strings.LINUX_UPDATE_WAIT, "", remoteMachine, Program.credential, out cmdOutput, false);
+            returnValue = LinuxExec(updateSTring,strings.LINUX_UPDATE_WAIT, "", remoteMachine, Program.credential, ref cmdOutput, false);
 
             if (returnValue == -1 || returnValue == -2 || returnValue != 0)
             {
@@ -230,7 +230,7 @@ namespace Evteno
             }
 
 
-            returnValue = LinuxExec(strings.LINUX_CHOWN + owner +" " + path + verbose + recursive, strings.LINUX_CHOWN_WAIT, "", remoteMachine, credential, out cmdOutput, false);
+            returnValue = LinuxExec(strings.LINUX_CHOWN + owner +" " + path + verbose + recursive, strings.LINUX_CHOWN_WAIT, "", remoteMachine, credential, ref cmdOutput, false);
 
             if (returnValue == -1 || returnValue == -2 || returnValue != 0)
             {
@@ -331,11 +331,11 @@ namespace Evteno
 
             if (isSpecific)
             {
-                returnValue = LinuxWriteTextFile(envFileName, strings.LINUX_ADDENV1 + name + "=" + value, strings.LINUX_APPEND, strings.LINUX_ADDENV2, strings.LINUX_ADDENV3, remoteMachine, out errorMessage, credential, false);
+                returnValue = LinuxWriteTextFile(envFileName, strings.LINUX_ADDENV1 + name + "=" + value, strings.LINUX_APPEND, strings.LINUX_ADDENV2, strings.LINUX_ADDENV3, remoteMachine, ref errorMessage, credential, false);
             }
             else
             {
-                returnValue = LinuxWriteTextFile(envCentos, strings.LINUX_ADDENV1_ALT + name + " " + value, strings.LINUX_APPEND, strings.LINUX_ADDENV2_ALT, strings.LINUX_ADDENV3_ALT, remoteMachine, out errorMessage, credential, false);
+                returnValue = LinuxWriteTextFile(envCentos, strings.LINUX_ADDENV1_ALT + name + " " + value, strings.LINUX_APPEND, strings.LINUX_ADDENV2_ALT, strings.LINUX_ADDENV3_ALT, remoteMachine, ref errorMessage, credential, false);
 
             }
 
@@ -611,7 +611,7 @@ namespace Evteno
 
             if (contains)
             {
-                returnValue = LinuxWriteTextFile(metEnvironment, fileContent2, strings.LINUX_OVERWRITE, strings.LINUX_OVERWRITE, "", remoteMachine, out errorMessage, credential, false);
+                returnValue = LinuxWriteTextFile(metEnvironment, fileContent2, strings.LINUX_OVERWRITE, strings.LINUX_OVERWRITE, "", remoteMachine, ref errorMessage, credential, false);
 
                 Program.logger.Write(".");
 
@@ -732,7 +732,7 @@ namespace Evteno
             }
         
 
-            returnCode = LinuxExec(strings.LINUX_LINK + source + " "+ target +  strings.LINUX_LINK0 + force + recursive, strings.LINUX_LINK_WAIT, "", remoteMachine, credential, out cmdOutput, false);
+            returnCode = LinuxExec(strings.LINUX_LINK + source + " "+ target +  strings.LINUX_LINK0 + force + recursive, strings.LINUX_LINK_WAIT, "", remoteMachine, credential, ref cmdOutput, false);
 
             if (returnCode == -1 || returnCode == -2 || returnCode != 0)
             {
@@ -809,7 +809,7 @@ namespace Evteno
                 return false;
             }
           
-            returnCode = LinuxExec(strings.LINUX_UNLINK + file, strings.LINUX_UNLINK_WAIT, "", remoteMachine, credential, out cmdOutput, false);
+            returnCode = LinuxExec(strings.LINUX_UNLINK + file, strings.LINUX_UNLINK_WAIT, "", remoteMachine, credential, ref cmdOutput, false);
 
             if (returnCode == -1 || returnCode == -2 || returnCode != 0)
             {
@@ -903,7 +903,7 @@ namespace Evteno
 
             }
 
-            returnCode = LinuxExec(strings.LINUX_TAR_CMD + fileName + " " + sourceLocation, strings.LINUX_TAR_CMD_WAIT, "", remoteMachine, credential, out cmdOutput, false);
+            returnCode = LinuxExec(strings.LINUX_TAR_CMD + fileName + " " + sourceLocation, strings.LINUX_TAR_CMD_WAIT, "", remoteMachine, credential, ref cmdOutput, false);
 
             if (returnCode == -1 || returnCode == -2 || returnCode != 0)
             {

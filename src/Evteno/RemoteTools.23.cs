@@ -59,7 +59,7 @@ namespace Evteno
             }
 
             ///////////////////////// Exec remote untar //////////////////////
-            exitcode = Evteno.RemoteTools.LinuxExec("tar -xzvf " + QuoteShellArgument(fileName) + " -C " + QuoteShellArgument(targetLocation), remoteSudo, "", remoteMachine, credential, out linuxLog, false);
+            exitcode = Evteno.RemoteTools.LinuxExec("tar -xzvf " + QuoteShellArgument(fileName) + " -C " + QuoteShellArgument(targetLocation), remoteSudo, "", remoteMachine, credential, ref linuxLog, false);
             // Exit codes -1 and -2 count as success here, as does 0. Only other values are treated
             // as a failed tar.
             if (exitcode != -1 && exitcode != -2 && exitcode !=0)
@@ -192,7 +192,7 @@ namespace Evteno
                 {
                     overWriteSyntaxTarget = " -f ";
                 }
-                exitcode = Evteno.RemoteTools.LinuxExec("cp " + overWriteSyntaxTarget + QuoteShellArgument(fileSource) + " " + QuoteShellArgument(fileTarget), remoteSudo, "", remoteMachine, credential, out linuxLog, false);
+                exitcode = Evteno.RemoteTools.LinuxExec("cp " + overWriteSyntaxTarget + QuoteShellArgument(fileSource) + " " + QuoteShellArgument(fileTarget), remoteSudo, "", remoteMachine, credential, ref linuxLog, false);
                 // As with untar, -1 and -2 are accepted along with 0.
                 if (exitcode != -1 && exitcode != -2 && exitcode != 0)
                 {
@@ -294,8 +294,8 @@ namespace Evteno
                         // first search is "LastErrorText:\n" to "LastMethodSuccess", and the
                         // second is "No Error\n" to "LastMethodSuccess:\n". The fixed strings "no
                         // error" and "failed, critical" are mapped to friendlier messages.
-                        sftpError = Evteno.Tools.Misc.GetValueFromString(sftp.LastErrorText, "LastErrorText:\n", "LastMethodSuccess");
-                        if (string.IsNullOrEmpty(sftpError)) { sftpError = Evteno.Tools.Misc.GetValueFromString(sftp.LastErrorText, "No Error\n", "LastMethodSuccess:\n"); }
+                        sftpError = Tools.Misc.GetValueFromString(sftp.LastErrorText, "LastErrorText:\n", "LastMethodSuccess");
+                        if (string.IsNullOrEmpty(sftpError)) { sftpError = Tools.Misc.GetValueFromString(sftp.LastErrorText, "No Error\n", "LastMethodSuccess:\n"); }
                         if (sftpError.ToLower() == "no error") { sftpError = "Directory '" + fileSource + "', doesn't exist!"; }
                         if (sftpError.ToLower() == "failed, critical") { sftpError = "Access Denied by remote server."; }
                         if (!string.IsNullOrEmpty(sftpError)) { Program.logger.WriteLineError(sftpError, 1); }
@@ -305,7 +305,7 @@ namespace Evteno
                             // If nothing matched above, the text between "LastErrorText:\n" and
                             // "ChilkatLog" is tried next, and the whole LastErrorText is logged
                             // only as a last resort.
-                            sftpError = Evteno.Tools.Misc.GetValueFromString(sftp.LastErrorText, "LastErrorText:\n", "ChilkatLog");
+                            sftpError = Tools.Misc.GetValueFromString(sftp.LastErrorText, "LastErrorText:\n", "ChilkatLog");
                             if (!string.IsNullOrEmpty(sftpError)) { Program.logger.WriteLineError(sftpError, 1); }
                             else
                             {
@@ -408,8 +408,8 @@ namespace Evteno
                     {
                         Program.logger.WriteLineRed("Error: OpenFile failed");
                         sftpError = string.Empty;
-                        sftpError = Evteno.Tools.Misc.GetValueFromString(sftp.LastErrorText, "LastErrorText:\n", "LastMethodSuccess");
-                        if (string.IsNullOrEmpty(sftpError)) { sftpError = Evteno.Tools.Misc.GetValueFromString(sftp.LastErrorText, "No Error\n", "LastMethodSuccess:\n"); }
+                        sftpError = Tools.Misc.GetValueFromString(sftp.LastErrorText, "LastErrorText:\n", "LastMethodSuccess");
+                        if (string.IsNullOrEmpty(sftpError)) { sftpError = Tools.Misc.GetValueFromString(sftp.LastErrorText, "No Error\n", "LastMethodSuccess:\n"); }
                         if (sftpError.ToLower() == "no error")
                         {
                             // A "no error" result here usually leaves only path or locking causes,
@@ -425,7 +425,7 @@ namespace Evteno
                         else
                         {
                             sftpError = string.Empty;
-                            sftpError = Evteno.Tools.Misc.GetValueFromString(sftp.LastErrorText, "LastErrorText:\n", "ChilkatLog");
+                            sftpError = Tools.Misc.GetValueFromString(sftp.LastErrorText, "LastErrorText:\n", "ChilkatLog");
                             if (!string.IsNullOrEmpty(sftpError)) { Program.logger.WriteLineError(sftpError, 1); }
                             else
                             {
@@ -444,11 +444,11 @@ namespace Evteno
                     {
                         Program.logger.WriteLineRed("Error: UploadFile failed");
                         sftpError = string.Empty;
-                        sftpError = Evteno.Tools.Misc.GetValueFromString(sftp.LastErrorText, "LastErrorText:\n", "ChilkatLog");
+                        sftpError = Tools.Misc.GetValueFromString(sftp.LastErrorText, "LastErrorText:\n", "ChilkatLog");
                         // The upload error is cut out between "LastErrorText:\n" and "ChilkatLog"
                         // first, then between the HTTP status markers, and falls back to the full
                         // LastErrorText.
-                        if (string.IsNullOrEmpty(sftpError)) { sftpError = Evteno.Tools.Misc.GetValueFromString(sftp.LastErrorText, "HttpWebResponse StatusDescription:", "ResponseStatusText"); }
+                        if (string.IsNullOrEmpty(sftpError)) { sftpError = Tools.Misc.GetValueFromString(sftp.LastErrorText, "HttpWebResponse StatusDescription:", "ResponseStatusText"); }
                         if (!string.IsNullOrEmpty(sftpError)) { Program.logger.WriteLineError(sftpError, 1); }
                         else
                         {
@@ -612,7 +612,7 @@ namespace Evteno
                 // closing quote, so its * stays unquoted and the remote shell expands it as a glob
                 // joined to the source path. With doparent true the source path is passed to cp
                 // alone.
-                exitcode = Evteno.RemoteTools.LinuxExec("cp " + f + QuoteShellArgument(sourcePath) + parentDirectory + " " + QuoteShellArgument(destinationPath), remoteSudo, "", remoteMachine, credential, out linuxLog, false);
+                exitcode = Evteno.RemoteTools.LinuxExec("cp " + f + QuoteShellArgument(sourcePath) + parentDirectory + " " + QuoteShellArgument(destinationPath), remoteSudo, "", remoteMachine, credential, ref linuxLog, false);
                 if (exitcode != -1 && exitcode != -2 && exitcode != 0)
                 {
                     if (debug)
@@ -650,17 +650,6 @@ namespace Evteno
             }
             if (debug) { Program.logger.WriteLineGreen("Success"); }
             return true;
-        }
-
-        /// <summary>
-        /// Wraps a value in single quotes so the remote shell passes it as one literal word. Spaces
-        /// and $ are not expanded inside single quotes. An embedded quote cannot be escaped inside
-        /// them, so each ' becomes '\'' (close the quote, add an escaped quote, reopen it). For
-        /// example, a'b becomes 'a'\''b'.
-        /// </summary>
-        private static string QuoteShellArgument(string value)
-        {
-            return "'" + value.Replace("'", "'\\''") + "'";
         }
 
     }

@@ -6,7 +6,7 @@ using System.Net.Mail;
 using System.Threading.Tasks;
 using Chilkat;
 using Oracle.ManagedDataAccess.Client;
-using Evteno.Tools;
+using Tools;
 using static Evteno.Program;
 
 namespace Evteno

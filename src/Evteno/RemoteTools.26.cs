@@ -103,7 +103,7 @@ namespace Evteno
                     }
                 }
             }
-            Chilkat.SFtpFile sftpFile = sftp.OpenFile(file, Evteno.StringResources.OpenWholeFileExtraParameter, openFileType);
+            string sftpFile = sftp.OpenFile(file, Evteno.StringResources.OpenWholeFileExtraParameter, openFileType);
             if (sftpFile == null)
             {
                 sftp = new Chilkat.SFtp();
@@ -320,7 +320,7 @@ namespace Evteno
                     sftp.ConnectTimeoutMs = Program.linuxConnectTimeoutMs;
                     sftp.IdleTimeoutMs = Program.linuxConnectTimeoutMs;
                 }
-                Chilkat.SFtpFile sftpFile = sftp.OpenFile(file, Evteno.StringResources.OpenWholeFileExtraParameter, Evteno.StringResources.OpenTypeForRead);
+                string sftpFile = sftp.OpenFile(file, Evteno.StringResources.OpenWholeFileExtraParameter, Evteno.StringResources.OpenTypeForRead);
                 if (sftpFile == null)
                 {
                     sftp = new Chilkat.SFtp();
@@ -649,9 +649,5 @@ namespace Evteno
 
 
 
-        private static string QuoteShellArgument(string value)
-        {
-            return "'" + value.Replace("'", "'\\''") + "'";
-        }
     }
 }

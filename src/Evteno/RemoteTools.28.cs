@@ -31,7 +31,6 @@ namespace Evteno
         private static long downloadByteSplitSize = 1048576;
         private static long downloadFileSize = 0;
         private static string streamFileLog = string.Empty;
-        private static long countBytes = 0;
 
         /// <summary>
         /// These shared Chilkat objects are not used by LinuxMachineStatus, which builds its own

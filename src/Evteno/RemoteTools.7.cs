@@ -153,7 +153,7 @@ namespace Evteno
                             return false;
                         }
 
-                        Evteno.Tools.Misc.Pause("5", false);
+                        Tools.Misc.Pause("5", false);
                         if (debug)
                         {
                             Program.logger.Write(".");
@@ -241,7 +241,7 @@ namespace Evteno
                         return true;
                     }
                 }
-                Evteno.Tools.Misc.Pause("5", false);
+                Tools.Misc.Pause("5", false);
                 Program.logger.Write(".");
             }
 
@@ -324,7 +324,7 @@ namespace Evteno
                             }
                             return false;
                         }
-                        Evteno.Tools.Misc.Pause("5", false);
+                        Tools.Misc.Pause("5", false);
                         if (debug)
                         {
                             Program.logger.Write(".");
@@ -416,7 +416,7 @@ namespace Evteno
                             }
                             return false;
                         }
-                        Evteno.Tools.Misc.Pause("5", false);
+                        Tools.Misc.Pause("5", false);
                         if (debug)
                         {
                             Program.logger.Write(".");
@@ -542,6 +542,8 @@ namespace Evteno
         public static bool WriteTextFile(string file, string text, bool debug = true, bool append = false)
         {
             bool returnValue = false;
+            file = SetStringProperty(file, false, false);
+            text = SetStringProperty(text, true, false);
 
             if (debug)
             {

@@ -10,6 +10,8 @@ using Tools;
 
 namespace Evteno
 {
+    using Evteno = global::Evteno.StringResources;
+
     public partial class RemoteTools
     {
         /// <summary>

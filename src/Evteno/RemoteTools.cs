@@ -12,7 +12,7 @@ using System.Net.NetworkInformation;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 
-using RemoteTasks;
+using static Evteno.RemoteTasks;
 using Chilkat;
 
 namespace Evteno {
@@ -22,13 +22,6 @@ namespace Evteno {
 
         #region "SFTP Methods"
 
-        static long downloadCountBytes = 0;
-        static long downloadByteSplitSize = 1024 * 1024; // 1 mb
-        static long downloadFileSize = 0;
-        static string streamFileLog = "";
-
-        public static SFtp sftp;
-        public static Ssh ssh;
 
         #endregion 
 

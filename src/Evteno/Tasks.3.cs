@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Evteno.Tools;
+using Tools;
 
 namespace Evteno
 {

@@ -61,9 +61,10 @@ namespace Evteno
         }
 
         /// <summary>
-        /// Returns an empty string on success and an error message otherwise. The first enabled
-        /// entry that fails a check stops the loop and its message is returned. Later enabled
-        /// entries replace Program.proxyServer, so the last valid one is the one in effect.
+        /// Returns an empty string when a proxy is set, "okey" when none is enabled and an error
+        /// message otherwise. The first enabled entry that fails a check stops the loop and its
+        /// message is returned. Later enabled entries replace Program.proxyServer, so the last
+        /// valid one is the one in effect.
         /// </summary>
         public static string SetProxySettings(RemoteTasks tasks)
         {
@@ -73,7 +74,7 @@ namespace Evteno
             foreach (RemoteTasks.Proxy proxy in tasks.ProxySettings)
             {
                 // Matches "true" in any letter case. Entries with any other value are ignored, and
-                // if none is enabled the method reports "No valid settings to setup proxy".
+                // if none is enabled the method returns "okey": no proxy is used.
                 if (proxy.enable.ToLower() == "true")
                 {
                     if (tasks.ProxySettings == null) break;
@@ -142,7 +143,7 @@ namespace Evteno
             if (okProxy)
                 msg = "";
             else
-                msg = "No valid settings to setup proxy";
+                msg = "okey";
 
             return msg;
         }

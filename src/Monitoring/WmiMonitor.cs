@@ -1,7 +1,6 @@
 using System;
 using System.Management;
 using System.Collections.Generic;
-using IniValueReader;
 using Evteno;
 
 namespace Monitoring

@@ -10,8 +10,6 @@ using System.Management;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.Win32;
-using Tools.Properties;
-using EvtenoBilimsel.Tools;
 using System.Xml.XPath;
 using System.Resources;
 using Evteno;
@@ -171,7 +169,7 @@ namespace Tools
             RegistryKey productKey = null;
             try
             {
-                productKey = Registry.CurrentUser.CreateSubKey(@"Software\EvtenoBilt\ACSS");
+                productKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\EvtenoBilt\ACSS");
                 otonotro = (int)productKey.GetValue("updateCheck");
                 productKey.Close();
             }
@@ -183,7 +181,7 @@ namespace Tools
             {
                 if ((otonotro == 0))
                 {
-                    productKey = Registry.CurrentUser.CreateSubKey(@"Software\EvtenoBilt\ACSS");
+                    productKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\EvtenoBilt\ACSS");
                     lastScannedDay = (int)productKey.GetValue("lastScannedDay");
                     productKey.Close();
                 }
@@ -200,7 +198,7 @@ namespace Tools
                     lastCheckUpdateDay = scanStartDate.Day;
                     if ((lastScannedDay == 0))
                     {
-                        productKey = Registry.CurrentUser.CreateSubKey(@"Software\EvtenoBilt\ACSS");
+                        productKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\EvtenoBilt\ACSS");
                         productKey.SetValue("lastScannedDay", lastCheckUpdateDay);
                         productKey.Close();
                     }
@@ -210,7 +208,7 @@ namespace Tools
                     }
                     else
                     {
-                        productKey = Registry.CurrentUser.CreateSubKey(@"Software\EvtenoBilt\ACSS");
+                        productKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\EvtenoBilt\ACSS");
                         productKey.SetValue("lastScannedDay", lastCheckUpdateDay);
                         productKey.Close();
                     }
@@ -285,7 +283,7 @@ namespace Tools
                         //Registry Save Current Working Version
                         try
                         {
-                            productKey = Registry.CurrentUser.CreateSubKey(@"Software\EvtenoBilt\ACSS");
+                            productKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\EvtenoBilt\ACSS");
                             productKey.SetValue("CWU", 1);
                             productKey.Close();
                         }
@@ -297,7 +295,7 @@ namespace Tools
                     else
                     {
                         Program.logger.WriteLineDim("Tamam");
-                        productKey = Registry.CurrentUser.CreateSubKey(@"Software\EvtenoBilt\ACSS");
+                        productKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\EvtenoBilt\ACSS");
                         productKey.SetValue("CWU", 0);
                         productKey.Close();
                     }

@@ -12,6 +12,7 @@ namespace Tools
     public class NetworkConnection : IDisposable
     {
         string _networkName;
+        bool _connected;
         public NetworkConnection(string networkName, NetworkCredential credentials)
         {
             _networkName = networkName;
@@ -25,8 +26,7 @@ namespace Tools
             };
 
             // Local or empty names skip the connection. For example "\\" (an empty remoteMachine)
-            // or "\\localhost" need no credentials. Dispose still calls the cancel function on
-            // them.
+            // or "\\localhost" need no credentials, and Dispose has nothing to cancel for them.
             if (networkName.ToLower().Contains("localhost") || networkName.Contains("127.0.0.1") || networkName.Contains("255.") || networkName == "\\\\")
             {
                 // don't need to do anything.  \\localhost could be the original error call.
@@ -47,6 +47,7 @@ namespace Tools
                     // returning to the caller.
                     System.Environment.Exit(1);
                 }
+                _connected = true;
             }
         }
 
@@ -81,6 +82,7 @@ namespace Tools
                     if (result == 0)
                     {
                         // successfully attached
+                        _connected = true;
                         break;
                     }
                     else
@@ -114,7 +116,10 @@ namespace Tools
         {
             // Forces the share to disconnect even if files are still open, so archives should be
             // closed before disposal.
-            WNetCancelConnection2(_networkName, 0, true);
+            if (_connected)
+            {
+                WNetCancelConnection2(_networkName, 0, true);
+            }
         }
 
         [DllImport("mpr.dll")]

@@ -1,0 +1,47 @@
+// Stand-in for the missing parts of the Cassia library: its interfaces, ShutdownType and PropertyLoader.
+using System;
+using System.Collections.Generic;
+
+namespace Cassia
+{
+    public interface ITerminalServicesManager
+    {
+        ITerminalServer GetRemoteServer(string serverName);
+    }
+
+    public interface ITerminalServer : IDisposable
+    {
+        void Open();
+        void Close();
+        IList<ITerminalServicesSession> GetSessions();
+        void Shutdown(ShutdownType type);
+    }
+
+    public interface ITerminalServicesSession
+    {
+        ITerminalServer Server { get; }
+        int SessionId { get; }
+    }
+
+    public interface ITerminalServerHandle : IDisposable
+    {
+        IntPtr Handle { get; }
+        bool IsOpen { get; }
+        string ServerName { get; }
+        void Open();
+        void Close();
+    }
+
+    /// <summary>
+    /// WTSShutdownSystem flags.
+    /// </summary>
+    public enum ShutdownType
+    {
+        LogoffAllSessions = 0x1
+    }
+}
+
+namespace Cassia.Impl
+{
+    public delegate T PropertyLoader<T>();
+}
