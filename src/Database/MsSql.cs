@@ -576,16 +576,10 @@ namespace Database
             try
             {
                 SqlCommand cmd = new SqlCommand(sqlQuery, sqlConn);
-                cmd.ExecuteNonQuery();
-                // ExecuteScalar returns null only when the query yields no row, so rows are read
-                // only when there is at least one. A NULL first value comes back as DBNull and
-                // still counts.
-                var d = cmd.ExecuteScalar();
-                if (d != null)
+                // The statement runs once, through the reader; one without rows adds nothing.
+                SqlDataReader rdr = cmd.ExecuteReader();
+                if (rdr.HasRows)
                 {
-                    var maxResult = d.ToString();
-                    SqlDataReader rdr = cmd.ExecuteReader();
-
                     // Columns are joined by '|' and rows by a newline: rows (1,"a") and (2,"b")
                     // give "1|a", a newline, then "2|b". The text is appended to whatever output
                     // already holds and is never cleared here.
@@ -610,8 +604,8 @@ namespace Database
                             output += rdr[i].ToString();
                         }
                     }
-                    rdr.Close();
                 }
+                rdr.Close();
             }
             catch (Exception e)
             {

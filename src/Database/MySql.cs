@@ -50,8 +50,12 @@ namespace Database
         public System.Data.DataTable GetDatabases()
         {
             // Each row carries the name in "SCHEMA_NAME"; RemoveDatabases reads column index 2 of
-            // these rows as a modification time when days-to-keep is set.
-            DataTable tblSchema = sqlConn.GetSchema(global::MySql.Data.MySqlClient.MySqlClientSchemaCollectionNames.Databases);
+            // these rows as a modification time when days-to-keep is set: the newest update or
+            // create time of the database's tables (empty for a database without tables).
+            DataTable tblSchema = new DataTable();
+            new MySqlDataAdapter("SELECT s.CATALOG_NAME, s.SCHEMA_NAME, MAX(COALESCE(t.UPDATE_TIME, t.CREATE_TIME)) AS MODIFIED"
+                + " FROM information_schema.SCHEMATA s LEFT JOIN information_schema.TABLES t ON t.TABLE_SCHEMA = s.SCHEMA_NAME"
+                + " GROUP BY s.CATALOG_NAME, s.SCHEMA_NAME", sqlConn).Fill(tblSchema);
             return tblSchema;
         }
 
@@ -202,8 +206,6 @@ namespace Database
                                 {
                                     foreach (string s in chrExcludeArray)
                                     {
-                                        // Patterns are upper-cased but dbName is not, so wildcard
-                                        // and exact tests only hit names already in upper case.
                                         string x = s.ToUpper().Trim();
                                         if (x.Contains("*"))
                                         {
@@ -231,7 +233,7 @@ namespace Database
                                                 // below.
                                                 if (!String.IsNullOrEmpty(start[1]) && start.Length == 3)
                                                 {
-                                                    if (dbName.Contains(chkParse))
+                                                    if (dbName.ToUpper().Contains(chkParse))
                                                     {
                                                         found = true;
                                                         break;
@@ -243,7 +245,7 @@ namespace Database
                                                 // tests EndsWith("A").
                                                 if (!String.IsNullOrEmpty(start[1]) && start.Length == 2)
                                                 {
-                                                    if (dbName.EndsWith(chkParse))
+                                                    if (dbName.ToUpper().EndsWith(chkParse))
                                                     {
                                                         found = true;
                                                         break;
@@ -255,7 +257,7 @@ namespace Database
                                                 // StartsWith("LOG") test.
                                                 if (!String.IsNullOrEmpty(start[0]))
                                                 {
-                                                    if (dbName.StartsWith(chkParse))
+                                                    if (dbName.ToUpper().StartsWith(chkParse))
                                                     {
                                                         found = true;
                                                         break;
@@ -273,7 +275,7 @@ namespace Database
                                             }
                                         }
 
-                                        if (dbName == x)
+                                        if (dbName.ToUpper() == x)
                                         {
                                             found = true;
                                             break;
@@ -465,7 +467,7 @@ namespace Database
 
                                                 if (!String.IsNullOrEmpty(start[1]) && start.Length == 3)
                                                 {
-                                                    if (tableName.Contains(chkParse))
+                                                    if (tableName.ToUpper().Contains(chkParse))
                                                     {
                                                         found = true;
                                                         break;
@@ -474,7 +476,7 @@ namespace Database
 
                                                 if (!String.IsNullOrEmpty(start[1]) && start.Length == 2)
                                                 {
-                                                    if (tableName.EndsWith(chkParse))
+                                                    if (tableName.ToUpper().EndsWith(chkParse))
                                                     {
                                                         found = true;
                                                         break;
@@ -484,7 +486,7 @@ namespace Database
 
                                                 if (!String.IsNullOrEmpty(start[0]))
                                                 {
-                                                    if (tableName.StartsWith(chkParse))
+                                                    if (tableName.ToUpper().StartsWith(chkParse))
                                                     {
                                                         found = true;
                                                         break;
@@ -499,7 +501,7 @@ namespace Database
                                             }
                                         }
 
-                                        if (tableName == x)
+                                        if (tableName.ToUpper() == x)
                                         {
                                             found = true;
                                             break;
@@ -565,8 +567,6 @@ namespace Database
         public string SendQuery(string sqlQuery, ref string output)
         {
             MySqlCommand myCommand;
-            object myScalarValue;
-            string myStrValue;
             MySqlDataReader data;
             bool first = true;
             int x = 0;
@@ -580,18 +580,11 @@ namespace Database
             try
             {
                 myCommand = new MySqlCommand(sqlQuery, this.sqlConn);
-                // The statement runs once here, again through ExecuteScalar, and a third time
-                // through ExecuteReader, so statements that change data take effect more than
-                // once.
-                myCommand.ExecuteNonQuery();
-                myScalarValue = myCommand.ExecuteScalar();
-
-                // A null first value, including a query with no rows, leaves output unchanged; a
-                // DBNull first value is non-null and still reads the rows.
-                if (myScalarValue != null)
+                // The statement runs once, through the reader; a statement or query without rows
+                // leaves output unchanged.
+                data = myCommand.ExecuteReader();
+                if (data.HasRows)
                 {
-                    myStrValue = myScalarValue.ToString();
-                    data = myCommand.ExecuteReader();
                     while (data.Read())
                     {
                         if (first)
@@ -614,8 +607,8 @@ namespace Database
                             output = output + data[x].ToString();
                         }
                     }
-                    data.Close();
                 }
+                data.Close();
             }
             catch (Exception ex)
             {

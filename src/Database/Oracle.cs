@@ -616,14 +616,10 @@ namespace Database
             {
                 //create command and assign the query and connection to it
                 OracleCommand command = new OracleCommand(sqlQuery, sqlConn);
-                // The text runs as a non-query and then as a scalar before any rows are read.
-                command.ExecuteNonQuery();
-                object results = command.ExecuteScalar();
-                // A null first value means no rows are gathered at all.
-                if (results != null)
+                // The statement runs once, through the reader; one without rows adds nothing.
+                OracleDataReader dataReader = command.ExecuteReader();
+                if (dataReader.HasRows)
                 {
-                    string value = results.ToString();
-                    OracleDataReader dataReader = command.ExecuteReader();
                     // newLine stops a line break from being placed before the first row.
                     bool newLine = true;
                     while (dataReader.Read())

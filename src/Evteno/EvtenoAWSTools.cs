@@ -26,6 +26,11 @@ namespace Evteno {
         public static AmazonEC2Client ec2Client;
         public static AmazonS3Client amazonS3Client;
 
+        static EvtenoAWSTools() {
+            // Request and response collections start empty, not null, as the calls below expect.
+            AWSConfigs.InitializeCollections = true;
+        }
+
         /// <summary>
         /// Blocks the calling thread. With seconds = 2 it sleeps 2000 ms.
         /// </summary>
@@ -307,41 +312,41 @@ namespace Evteno {
                     var index = resCounter + 1;
                     item = new Dictionary<string, string>();
 
-                    item.Add("instance-id", response.Reservations[resCounter].Instances[resCounter].InstanceId);
-                    item.Add("key-name", response.Reservations[resCounter].Instances[resCounter].KeyName);
-                    item.Add("instance-type", response.Reservations[resCounter].Instances[resCounter].InstanceType);
-                    item.Add("instance-state-name", response.Reservations[resCounter].Instances[resCounter].State.Name);
-                    item.Add("instance-state-code", response.Reservations[resCounter].Instances[resCounter].State.Code.ToString());
-                    item.Add("public-dns-name", response.Reservations[resCounter].Instances[resCounter].PublicDnsName);
-                    item.Add("public-ip-address", response.Reservations[resCounter].Instances[resCounter].PublicIpAddress);
-                    item.Add("private-ip-address", response.Reservations[resCounter].Instances[resCounter].PrivateIpAddress);
-                    item.Add("private-dns-name", response.Reservations[resCounter].Instances[resCounter].PrivateDnsName);
-                    item.Add("architecture", response.Reservations[resCounter].Instances[resCounter].Architecture);
-                    item.Add("kernel-id", response.Reservations[resCounter].Instances[resCounter].KernelId);
-                    item.Add("launch-time", response.Reservations[resCounter].Instances[resCounter].LaunchTime.ToString());
-                    item.Add("instance-lifecycle", response.Reservations[resCounter].Instances[resCounter].InstanceLifecycle);
-                    item.Add("platform", response.Reservations[resCounter].Instances[resCounter].Platform);
-                    item.Add("ramdisk-id", response.Reservations[resCounter].Instances[resCounter].RamdiskId);
-                    item.Add("root-device-name", response.Reservations[resCounter].Instances[resCounter].RootDeviceName);
-                    item.Add("root-device-type", response.Reservations[resCounter].Instances[resCounter].RootDeviceType);
-                    item.Add("subnet-id", response.Reservations[resCounter].Instances[resCounter].SubnetId);
-                    item.Add("vpc-id", response.Reservations[resCounter].Instances[resCounter].VpcId);
-                    item.Add("ami-launch-index", response.Reservations[resCounter].Instances[resCounter].AmiLaunchIndex.ToString());
-                    if (response.Reservations[resCounter].Instances[resCounter].BlockDeviceMappings.Count > 0) {
+                    item.Add("instance-id", response.Reservations[resCounter].Instances[0].InstanceId);
+                    item.Add("key-name", response.Reservations[resCounter].Instances[0].KeyName);
+                    item.Add("instance-type", response.Reservations[resCounter].Instances[0].InstanceType);
+                    item.Add("instance-state-name", response.Reservations[resCounter].Instances[0].State.Name);
+                    item.Add("instance-state-code", response.Reservations[resCounter].Instances[0].State.Code.ToString());
+                    item.Add("public-dns-name", response.Reservations[resCounter].Instances[0].PublicDnsName);
+                    item.Add("public-ip-address", response.Reservations[resCounter].Instances[0].PublicIpAddress);
+                    item.Add("private-ip-address", response.Reservations[resCounter].Instances[0].PrivateIpAddress);
+                    item.Add("private-dns-name", response.Reservations[resCounter].Instances[0].PrivateDnsName);
+                    item.Add("architecture", response.Reservations[resCounter].Instances[0].Architecture);
+                    item.Add("kernel-id", response.Reservations[resCounter].Instances[0].KernelId);
+                    item.Add("launch-time", response.Reservations[resCounter].Instances[0].LaunchTime.ToString());
+                    item.Add("instance-lifecycle", response.Reservations[resCounter].Instances[0].InstanceLifecycle);
+                    item.Add("platform", response.Reservations[resCounter].Instances[0].Platform);
+                    item.Add("ramdisk-id", response.Reservations[resCounter].Instances[0].RamdiskId);
+                    item.Add("root-device-name", response.Reservations[resCounter].Instances[0].RootDeviceName);
+                    item.Add("root-device-type", response.Reservations[resCounter].Instances[0].RootDeviceType);
+                    item.Add("subnet-id", response.Reservations[resCounter].Instances[0].SubnetId);
+                    item.Add("vpc-id", response.Reservations[resCounter].Instances[0].VpcId);
+                    item.Add("ami-launch-index", response.Reservations[resCounter].Instances[0].AmiLaunchIndex.ToString());
+                    if (response.Reservations[resCounter].Instances[0].BlockDeviceMappings.Count > 0) {
                         // Only one block device mapping is read. "volume-id" is an empty string
                         // when the instance has none, and RevertSnapshot stops on that empty
                         // value.
-                        item.Add("volume-id", response.Reservations[resCounter].Instances[resCounter].BlockDeviceMappings[resCounter].Ebs.VolumeId);
+                        item.Add("volume-id", response.Reservations[resCounter].Instances[0].BlockDeviceMappings[0].Ebs.VolumeId);
                     } else {
                         item.Add("volume-id", "");
                     }
-                    item.Add("placement-az", response.Reservations[resCounter].Instances[resCounter].Placement.AvailabilityZone);
-                    item.Add("placement-affinity", response.Reservations[resCounter].Instances[resCounter].Placement.Affinity);
-                    item.Add("placement-groupname", response.Reservations[resCounter].Instances[resCounter].Placement.GroupName);
-                    item.Add("placement-hostid", response.Reservations[resCounter].Instances[resCounter].Placement.HostId);
-                    item.Add("placement-spreaddomain", response.Reservations[resCounter].Instances[resCounter].Placement.SpreadDomain);
-                    item.Add("placement-tenancy", response.Reservations[resCounter].Instances[resCounter].Placement.Tenancy);
-                    result.Add(response.Reservations[resCounter].Instances[resCounter].InstanceId, item);
+                    item.Add("placement-az", response.Reservations[resCounter].Instances[0].Placement.AvailabilityZone);
+                    item.Add("placement-affinity", response.Reservations[resCounter].Instances[0].Placement.Affinity);
+                    item.Add("placement-groupname", response.Reservations[resCounter].Instances[0].Placement.GroupName);
+                    item.Add("placement-hostid", response.Reservations[resCounter].Instances[0].Placement.HostId);
+                    item.Add("placement-spreaddomain", response.Reservations[resCounter].Instances[0].Placement.SpreadDomain);
+                    item.Add("placement-tenancy", response.Reservations[resCounter].Instances[0].Placement.Tenancy);
+                    result.Add(response.Reservations[resCounter].Instances[0].InstanceId, item);
                 }
             }
             catch (Exception ex) {
@@ -558,7 +563,6 @@ namespace Evteno {
             var imageKey = string.Empty;
             var snapshotList = new List<string>();
             var snapshotDeleteList = new List<string>();
-            snapshotList.Add("");
             var amiInfo = new Dictionary<string, string>();
             var snapShotId = string.Empty;
             if (string.IsNullOrEmpty(amiId)) {
@@ -593,7 +597,7 @@ namespace Evteno {
                     }
                 }
                 if (deleteSnapshot) {
-                    var snapshotInformation = GetSnapshotsDescription(snapshotList, ref errorMessage);
+                    var snapshotInformation = GetSnapshotDescription(snapshotList, ref errorMessage);
                     var deleteList = new List<string>();
                     foreach (var snapshot in snapshotInformation) {
                         snapshotKey = snapshot.Key;
@@ -809,14 +813,15 @@ namespace Evteno {
 
         /// <summary>
         /// The mode is compared case-insensitively. "reboot" only reboots; "shutdown" reboots and
-        /// then stops; both stop modes send a forced stop; "start" and "restart" only start. An
-        /// unknown mode returns false without setting errorMessage, and a null mode throws.
+        /// then stops; the stop modes send a forced stop; "start" and "restart" only start;
+        /// "terminate" and "destroy" terminate. An unknown mode returns false without setting
+        /// errorMessage, and a null mode throws.
         /// </summary>
         public static bool ShutdownHelper(List<string> listOfInstances, string mode, ref string errorMessage) {
             var result = false;
             //
             // Possible values for mode are
-            // reboot, stop_regular, stop_force, start, restart, shutdown
+            // reboot, stop, stop_regular, stop_force, start, restart, shutdown, terminate, destroy
             //
             if (mode.ToLower() == "reboot" || mode.ToLower() == "shutdown") {
                 try {
@@ -829,7 +834,7 @@ namespace Evteno {
                     result = false;
                 }
             }
-            if (mode.ToLower() == "stop_regular" || mode.ToLower() == "stop_force" || mode.ToLower() == "shutdown") {
+            if (mode.ToLower() == "stop" || mode.ToLower() == "stop_regular" || mode.ToLower() == "stop_force" || mode.ToLower() == "shutdown") {
                 try {
                     var request = new StopInstancesRequest();
                     request.InstanceIds = listOfInstances;
@@ -861,6 +866,9 @@ namespace Evteno {
                     errorMessage = e.Message;
                     result = false;
                 }
+            }
+            if (mode.ToLower() == "terminate" || mode.ToLower() == "destroy") {
+                result = TerminateInstances(listOfInstances, ref errorMessage);
             }
             return result;
         }

@@ -320,7 +320,7 @@ namespace Evteno
             List<string> lParametersNames = new List<string>();
             Dictionary<string, string> dReturn = new Dictionary<string, string>();
             string xmlUrl = (string)jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath;
-            string xmlPath = (string)@"/freeStyleBuild/action/parameter/name";
+            string xmlPath = (string)@"/freeStyleBuild/action/parameter";
             string xmlPathValue = string.Empty;
             errorMessage = string.Empty;
 
@@ -339,7 +339,7 @@ namespace Evteno
                 }
 
                 XmlNodeList NodesList = null;
-                NodesList = doc.SelectNodes(xmlPath + @"/dispalyName");         // getting all parameter names
+                NodesList = doc.SelectNodes(xmlPath + @"/name");         // getting all parameter names
                 if (NodesList.Count > 0)
                 {
                     for (int i = 0; i < NodesList.Count; i++)
@@ -356,7 +356,7 @@ namespace Evteno
                     errorMessage = (string) "Sorry, there is no available data for your search.Please check name and number of  build and job.";
                 }
 
-                NodesList = doc.SelectNodes(xmlPath + @"/value");         // getting all parameter values
+                NodesList = doc.SelectNodes(xmlPath + @"/*");         // getting all parameter names and values
                 string paramName = string.Empty;
                 
                 for (int i = 0; i < NodesList.Count; i++)

@@ -163,7 +163,7 @@ namespace Evteno
                                 // request, so there is no exit status to read. The echoed markers
                                 // are the only way to tell the command's output from prompt and
                                 // echo text.
-                                success = ssh.ChannelSendString(channelNum, "echo " + startSepString + ";" + cmd + ";echo " + endSepString + Environment.NewLine, "ascii");
+                                success = ssh.ChannelSendString(channelNum, "echo '" + startSepString + "';" + cmd + ";echo '" + endSepString + "'" + Environment.NewLine, "ascii");
                                 if (!success)
                                 {
                                     if (debug)
@@ -498,11 +498,11 @@ namespace Evteno
                             cmd = "cd " + workingDir + ";" + cmd;
                         }
 
-                        // After the command, the marker, the value of $? and the end marker are
-                        // printed. $? is read right after cmd, so it is the exit status of the
-                        // last part of cmd. That number is then pulled out from between the two
-                        // markers.
-                        success = ssh.SendReqExec(channelNum, cmd + ";echo " + resultMarkStart + ";echo $?;echo __REnd__");
+                        // After the command, the marker followed by the value of $? and the end
+                        // marker are printed. $? is read right after cmd, so it is the exit status
+                        // of the last part of cmd. That number is then pulled out from between the
+                        // two markers.
+                        success = ssh.SendReqExec(channelNum, cmd + ";echo " + resultMarkStart + "$?;echo __REnd__");
                         if (!success)
                         {
                             Program.logger.WriteLineRed("FAILED", false);
@@ -934,8 +934,8 @@ namespace Evteno
 
         /// <summary>
         /// Runs cmd once and returns its exit status. It returns -1 for a missing machine, a failed
-        /// channel or a failed request, and -99 if opening the channel throws. A negative poll
-        /// result is passed back as is. consoleOutput is replaced, not appended.
+        /// channel or a failed request, and -99 if opening the channel throws. A failed poll (-1)
+        /// is passed back as is. consoleOutput is replaced, not appended.
         /// </summary>
         public static int LinuxExec(string cmd, string waitForExit, string workingDir, string remoteMachine, NetworkCredential credential, ref string consoleOutput, bool debug = true)
         {
@@ -1019,10 +1019,10 @@ namespace Evteno
             }
 
             int waitTimeoutMs = 2000;
-            // Waits up to 2000 ms for the first output. A negative result means timeout or error
-            // and is returned as the status.
+            // Waits for the first output. An error is returned as the status; -2 (no output came)
+            // goes on to read the exit status of a command that prints nothing.
             exitCode = ssh.ChannelReadAndPoll(channelNum, waitTimeoutMs);
-            if (exitCode < 0)
+            if (exitCode == -1)
             {
                 // Close the channel (which is the SSH terminal session started above)
                 success = ssh.ChannelSendClose(channelNum);

@@ -603,9 +603,9 @@ namespace Evteno
         {
             remoteMachine = SetStringProperty(remoteMachine, false);
             // Slashes are turned into backslashes after processing, so forward-slash paths work
-            // for UNC shares; a null from SetStringProperty would throw at the Replace call.
+            // for UNC shares; a missing directory stays null for the checks below.
             directoryName = SetStringProperty(directoryName, false);
-            directoryName = directoryName.Replace("/", @"\");
+            directoryName = directoryName?.Replace("/", @"\");
             var _result = false;
 
             if (debug)

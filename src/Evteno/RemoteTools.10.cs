@@ -204,13 +204,11 @@ namespace Evteno
 
             svcName = SetStringProperty(svcName, true);
             
-            // Number of one-second polls to wait for the target state; 300 unless timeout passes
-            // Misc.isBool and is converted to an int.
+            // Number of one-second polls to wait for the target state; 300 unless timeout is a
+            // whole number.
             int controllerSleep = 300;
 
-            // Convert.ToInt32 throws on text that is not a number, so timeout is only used when
-            // Misc.isBool accepts it.
-            if(Misc.isBool(timeout))
+            if(Misc.isNumber(timeout))
             {
                 controllerSleep = Convert.ToInt32(timeout);
             }
@@ -317,7 +315,7 @@ namespace Evteno
 
             int controllerSleep = 300;
             
-            if(Misc.isBool(timeout))
+            if(Misc.isNumber(timeout))
             {
                 controllerSleep = Convert.ToInt32(timeout);
             }
@@ -425,7 +423,7 @@ namespace Evteno
 
             int controllerSleep = 300;
             
-            if(Misc.isBool(timeout))
+            if(Misc.isNumber(timeout))
             {
                 controllerSleep = Convert.ToInt32(timeout);
             }
@@ -528,7 +526,7 @@ namespace Evteno
 
             int controllerSleep = 300;
             
-            if(Misc.isBool(timeout))
+            if(Misc.isNumber(timeout))
             {
                 controllerSleep = Convert.ToInt32(timeout);
             }
@@ -848,8 +846,8 @@ namespace Evteno
             }
 
             // The result comes only from SetNlbNodeState; the ValidAuthentication result above is
-            // not checked.
-            result = newWmi.SetNlbNodeState(remoteMachine, machineHostName, flag);
+            // not checked. Its last argument asks for the stopped (suspended) state.
+            result = newWmi.SetNlbNodeState(remoteMachine, machineHostName, !flag);
 
             return result;
         }

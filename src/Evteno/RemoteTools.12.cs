@@ -36,7 +36,7 @@ namespace Evteno
             bool success = false;
             nexusUserPassword = (SetStringProperty(nexusUserPassword, true));
             nexusUsername = (SetStringProperty(nexusUsername, true));
-            nexusUrl = (SetStringProperty(nexusUrl, true));
+            nexusUrl = (SetStringProperty(nexusUrl, true)) ?? string.Empty;
             repository = (SetStringProperty(repository, true));
             groupId = (SetStringProperty(groupId, true));
 
@@ -46,9 +46,9 @@ namespace Evteno
             string restResults = string.Empty;
             string groupIdUrlDir = string.Empty;
             bool worked = false;
-            // Only URLs ending in "store/content", with or without a trailing slash, stay
-            // unchanged. Every other URL gets the list query appended before it is validated and
-            // used to build requests.
+            string listUrl = nexusUrl;
+            // Only URLs ending in "store/content", with or without a trailing slash, are checked
+            // as they are. Every other URL is checked with the list query appended.
             if (nexusUrl.ToLower().EndsWith(@"store/content"))
             {
                 worked = true;
@@ -59,7 +59,7 @@ namespace Evteno
             }
             if (!worked)
             {
-                nexusUrl = nexusUrl + @"?list=true";
+                listUrl = nexusUrl + @"?list=true";
             }
 
             Program.logger.WriteInfo(@"Validating properties working.");
@@ -102,7 +102,7 @@ namespace Evteno
             }
             // The server is probed with a GET and a value of 5 before any delete. Every request
             // below assumes this check passed.
-            success = Tools.Misc.isUrlExists(nexusUrl,"GET", 5, ref msg, null, proxyServer, true);
+            success = Tools.Misc.isUrlExists(listUrl,"GET", 5, ref msg, null, proxyServer, true);
             if (!success)
             {
                 if (!string.IsNullOrEmpty(msg))
@@ -179,7 +179,7 @@ namespace Evteno
             bool success = false;
             nexusUserPassword = (SetStringProperty(nexusUserPassword, true));
             nexusUsername = (SetStringProperty(nexusUsername, true));
-            nexusUrl = (SetStringProperty(nexusUrl, true));
+            nexusUrl = (SetStringProperty(nexusUrl, true)) ?? string.Empty;
             repository = (SetStringProperty(repository, true));
             artifactId = (SetStringProperty(artifactId, true));
             groupId = (SetStringProperty(groupId, true));
@@ -208,6 +208,7 @@ namespace Evteno
             }
 
             bool worked = false;
+            string listUrl = nexusUrl;
             if (nexusUrl.ToLower().EndsWith(@"store/content"))
             {
                 worked = true;
@@ -218,7 +219,7 @@ namespace Evteno
             }
             if (!worked)
             {
-                nexusUrl = nexusUrl + @"?list=true";
+                listUrl = nexusUrl + @"?list=true";
             }
 
 
@@ -275,7 +276,7 @@ namespace Evteno
                 Program.logger.WriteLineError(@"artifactId is null or Empty. Please check properties.", 1);
                 return false;
             }
-            success = Tools.Misc.isUrlExists(nexusUrl, "GET", 5, ref msg, null, proxyServer, true);
+            success = Tools.Misc.isUrlExists(listUrl, "GET", 5, ref msg, null, proxyServer, true);
             if (!success)
             {
                 if (!string.IsNullOrEmpty(msg))
@@ -352,9 +353,9 @@ namespace Evteno
                         allArtifactIdVersions.Add(strOneResult);
                     }
                 }
-                // List.Sort uses culture-aware string order, not numeric version order, so "10.0"
-                // sorts before "9.0". The versions that come first are the ones deleted.
-                allArtifactIdVersions.Sort();
+                // Oldest first, in version order ("9.0" before "10.0"): the versions that come
+                // first are the ones deleted.
+                allArtifactIdVersions.Sort(Tools.Misc.CompareVersions);
                 // From here on this variable holds how many versions to delete, not how many to
                 // keep. Example: 5 versions with 2 to keep gives 3, so the first three sorted
                 // entries go. If more are kept than exist, the result is negative, the loop below
@@ -463,7 +464,7 @@ namespace Evteno
             securityValidation = (SetStringProperty(securityValidation, true));
             nexusUserPassword = (SetStringProperty(nexusUserPassword, true));
             nexusUsername = (SetStringProperty(nexusUsername, true));
-            nexusUrl = (SetStringProperty(nexusUrl, true));
+            nexusUrl = (SetStringProperty(nexusUrl, true)) ?? string.Empty;
             repository = (SetStringProperty(repository, true));
             version = (SetStringProperty(version, true));
             streamFileLog = "";
@@ -492,6 +493,7 @@ namespace Evteno
 
 
             bool worked = false;
+            string listUrl = nexusUrl;
             if (nexusUrl.ToLower().EndsWith(@"store/content"))
             {
                 worked = true;
@@ -502,7 +504,7 @@ namespace Evteno
             }
             if (!worked)
             {
-                nexusUrl = nexusUrl + @"?list=true";
+                listUrl = nexusUrl + @"?list=true";
             }
 
             Program.logger.WriteInfo(@"Validating properties working.");
@@ -542,7 +544,7 @@ namespace Evteno
                 Program.logger.WriteLineError(@"nexusUrl is null or Empty. Please check properties.", 1);
                 return false;
             }
-            success = Tools.Misc.isUrlExists(nexusUrl, "GET", 5, ref msg, null, proxyServer, true);
+            success = Tools.Misc.isUrlExists(listUrl, "GET", 5, ref msg, null, proxyServer, true);
             if (!success)
             {
                 if (!string.IsNullOrEmpty(msg))

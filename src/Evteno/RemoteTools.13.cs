@@ -157,7 +157,7 @@ namespace Evteno
             description = SetStringProperty(description, true, false);
             nexusUsername = SetStringProperty(nexusUsername, true, false);
             nexusUserPassword = SetStringProperty(nexusUserPassword, true, false);
-            nexusUrl = SetStringProperty(nexusUrl, true, false);
+            nexusUrl = SetStringProperty(nexusUrl, true, false) ?? string.Empty;
             stagedRepositoryId = SetStringProperty(stagedRepositoryId, true, false);
 
             // Clears the shared stream log on the class before each promotion, so the log holds
@@ -180,7 +180,7 @@ namespace Evteno
             if ((nexusUrl.ToLower().EndsWith(Tools.SystemStrings.SLASH_F)) == true) nexusUrlWasNOTprovided = true;
             if ((nexusUrl.ToLower().EndsWith(Tools.ReservedWord.F)) == true) nexusUrlWasNOTprovided = true;
 
-            if (nexusUrlWasNOTprovided == false) nexusUrl = nexusUrl + Tools.RestUris.Service_Local_Staging_Profiles;
+            if (nexusUrlWasNOTprovided == false && string.IsNullOrEmpty(nexusUrl) == false) nexusUrl = nexusUrl + Tools.RestUris.Service_Local_Staging_Profiles;
 
             // Keeps the service URL before the profile name and finish path are appended below. It
             // is logged later as the input the search was made against.
@@ -188,8 +188,6 @@ namespace Evteno
 
             Program.logger.WriteInfo(Tools.SystemStrings.PREFIX_STARTING_TO_SEARCH_FOR_PROFILE);
 
-            // The URL is checked only after the suffix step has run, so the EndsWith calls above
-            // need a non-null URL to reach this check.
             if (string.IsNullOrEmpty(nexusUrl) == true)
             {
                 Program.logger.WriteLineRed(Tools.SystemStrings.FAILURE_BRACKETS, false);
@@ -457,7 +455,7 @@ namespace Evteno
             nexusUserPassword = SetStringProperty(nexusUserPassword, true, false);
             nexusUsername = SetStringProperty(nexusUsername, true, false);
             sourceFileName = SetStringProperty(sourceFileName, true, false);
-            nexusUrl = SetStringProperty(nexusUrl, true, false);
+            nexusUrl = SetStringProperty(nexusUrl, true, false) ?? string.Empty;
             repository = SetStringProperty(repository, true, false);
             artifactId = SetStringProperty(artifactId, true, false);
             version = SetStringProperty(version, true, false);
@@ -473,7 +471,7 @@ namespace Evteno
             // is kept as given, and any other URL gets the NuGet artifact service path appended.
             if ((nexusUrl.ToLower().EndsWith(Tools.SystemStrings.SLASH_F)) == true) nexusUrlWasNOTprovided = true;
             if ((nexusUrl.ToLower().EndsWith(Tools.ReservedWord.F)) == true) nexusUrlWasNOTprovided = true;
-            if (nexusUrlWasNOTprovided == false) nexusUrl = nexusUrl + Tools.RestUris.Service_Local_Artifact_Nuget;
+            if (nexusUrlWasNOTprovided == false && string.IsNullOrEmpty(nexusUrl) == false) nexusUrl = nexusUrl + Tools.RestUris.Service_Local_Artifact_Nuget;
 
 
             Program.logger.WriteInfo(Tools.SystemStrings.PREFIX_STARTING_TO_UPLOAD_ARTIFACT);
@@ -498,9 +496,6 @@ namespace Evteno
                 return false;
             }
 
-            // The URL check runs after the path may have been appended. Because of that, it can
-            // only fail for a URL that was empty or whitespace and also ended with one of the
-            // suffixes.
             if (string.IsNullOrEmpty(nexusUrl) == true)
             {
                 Program.logger.WriteLineRed(Tools.SystemStrings.FAILURE_BRACKETS, false);
@@ -605,10 +600,8 @@ namespace Evteno
                 // supplied already ending in a suffix gets the path added directly to it.
                 statusCode = Tools.Misc.PostRestRequest(nexusUrl + Tools.RestUris.Service_Local_Nuget_Package_Upload, nexusUsername, nexusUserPassword, dataPost, false, true, Tools.HttpVerb.POST, proxyServer);
                 
-                // A status is treated as failure only when it is non-empty and does not contain
-                // the 400 marker. A status that does contain the marker, like an empty status,
-                // goes on to success.
-                if(string.IsNullOrEmpty(statusCode)==false && statusCode.ToLower().Contains(Tools.SystemStrings._400_BASIC_ERROR)==false)
+                // Any status text is a failure; a 400 is reported with its own message.
+                if(string.IsNullOrEmpty(statusCode)==false)
                 {
                     Program.logger.WriteLineRed(Tools.SystemStrings.FAILURE_BRACKETS, false);
                     if(statusCode.ToLower()==Tools.SystemStrings._400_BASIC_ERROR)
@@ -652,7 +645,7 @@ namespace Evteno
             nexusUserPassword = SetStringProperty(nexusUserPassword, true, false);
             nexusUsername = SetStringProperty(nexusUsername, true, false);
             sourceFileName = SetStringProperty(sourceFileName, true, false);
-            nexusUrl = SetStringProperty(nexusUrl, true, false);
+            nexusUrl = SetStringProperty(nexusUrl, true, false) ?? string.Empty;
             repository = SetStringProperty(repository, true, false);
             artifactId = SetStringProperty(artifactId, true, false);
             groupId = SetStringProperty(groupId, true, false);
@@ -680,7 +673,7 @@ namespace Evteno
             if ((nexusUrl.ToLower().EndsWith(Tools.ReservedWord.F)) == true) nexusUrlWasNOTprovided = true;
             // Uses the Maven content service path instead of the NuGet one, with the same rule for
             // URLs that already end in a suffix.
-            if (nexusUrlWasNOTprovided == false) nexusUrl = nexusUrl + Tools.RestUris.Service_Local_Artifact_Maven_Content;
+            if (nexusUrlWasNOTprovided == false && string.IsNullOrEmpty(nexusUrl) == false) nexusUrl = nexusUrl + Tools.RestUris.Service_Local_Artifact_Maven_Content;
 
 
             Program.logger.WriteInfo(Tools.SystemStrings.PREFIX_STARTING_TO_UPLOAD_ARTIFACT);
@@ -822,10 +815,8 @@ namespace Evteno
 
                     statusCode = Tools.Misc.PostRestRequest(nexusUrl + Tools.RestUris.Service_Local_Artifact_Maven_Upload,nexusUsername,nexusUserPassword,dataPost,false,true,Tools.HttpVerb.POST,proxyServer);
                 
-                    // Same acceptance rule as the NuGet upload: a non-empty status that does not
-                    // contain the 400 marker is a failure, and anything else falls through to
-                    // success.
-                    if(string.IsNullOrEmpty(statusCode) == false && statusCode.ToLower().Contains(Tools.SystemStrings._400_BASIC_ERROR)==false)
+                    // Same acceptance rule as the NuGet upload: any status text is a failure.
+                    if(string.IsNullOrEmpty(statusCode) == false)
                     {
                         Program.logger.WriteLineRed(Tools.SystemStrings.FAILURE_BRACKETS, false);
                         if(statusCode.ToLower()==Tools.ReservedWord._400_BASIC_ERROR)

@@ -59,7 +59,7 @@ namespace Evteno
 
             saveFileNameToProperty = SetStringProperty(saveFileNameToProperty, true);
             targetFileName = SetStringProperty(targetFileName, true);
-            nexusUrl = SetStringProperty(nexusUrl, true);
+            nexusUrl = SetStringProperty(nexusUrl, true) ?? string.Empty;
             repository = SetStringProperty(repository, true);
             artifactId = SetStringProperty(artifactId, true);
             groupId = SetStringProperty(groupId, true);
@@ -140,7 +140,7 @@ namespace Evteno
                                 count++;
                             }
                             // sort the version list 
-                            versionList.Sort();
+                            versionList.Sort(Tools.Misc.CompareVersions);
                             if (versionList.Count > 0)
                             {
                                 // The last entry after sorting is treated as the newest version.

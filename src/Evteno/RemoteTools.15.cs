@@ -57,18 +57,15 @@ namespace Evteno
             // SSL defaults to off and passive mode defaults to on. A flag string changes them only
             // when the Misc.isBool gate lets Convert.ToBoolean run.
             bool useSsl = false;
-            if (!Misc.isBool(ssl))
+            if (Misc.isBool(ssl))
             {
-                // Convert.ToBoolean accepts only "True" or "False" in any letter case, with
-                // surrounding whitespace allowed. Any other text throws a FormatException, and it
-                // is not caught in this method.
                 useSsl = Convert.ToBoolean(ssl);
             }
 
             // Passive mode is the default because it is the mode most often allowed through
             // client-side firewalls.
             bool usePass = true;
-            if (!Misc.isBool(usePassive))
+            if (Misc.isBool(usePassive))
             {
                 usePass = Convert.ToBoolean(usePassive);
             }
@@ -308,13 +305,13 @@ namespace Evteno
             // ***********************
             bool success = false;
             bool useSsl = false;
-            if (!Misc.isBool(ssl))
+            if (Misc.isBool(ssl))
             {
                 useSsl = Convert.ToBoolean(ssl);
             }
 
             bool usePass = true;
-            if (!Misc.isBool(usePassive))
+            if (Misc.isBool(usePassive))
             {
                 usePass = Convert.ToBoolean(usePassive);
             }
@@ -402,7 +399,7 @@ namespace Evteno
                     proxyInfo = hostAndPort.Split(':');
                     if (!String.IsNullOrEmpty(proxyInfo[0]))
                     {
-                        client.ProxyHostname = proxyInfo[0];
+                        client.ProxyHostname = proxyServer.Address.Host;
 
                         // Credentials must be a NetworkCredential. A null value or another
                         // credential type throws here, and the catch below reports it as a proxy
@@ -531,13 +528,13 @@ namespace Evteno
             bool success = false;
 
             bool useSsl = false;
-            if (!Misc.isBool(ssl))
+            if (Misc.isBool(ssl))
             {
                 useSsl = Convert.ToBoolean(ssl);
             }
 
             bool usePass = true;
-            if (!Misc.isBool(usePassive))
+            if (Misc.isBool(usePassive))
             {
                 usePass = Convert.ToBoolean(usePassive);
             }
@@ -639,7 +636,7 @@ namespace Evteno
                     proxyInfo = hostAndPort.Split(':');
                     if (!String.IsNullOrEmpty(proxyInfo[0]))
                     {
-                        client.ProxyHostname = proxyInfo[0];
+                        client.ProxyHostname = proxyServer.Address.Host;
 
                         if (!String.IsNullOrEmpty(((NetworkCredential)proxyServer.Credentials).UserName))
                         {
@@ -755,13 +752,13 @@ namespace Evteno
             bool success = false;
 
             bool useSsl = false;
-            if (!Misc.isBool(ssl))
+            if (Misc.isBool(ssl))
             {
                 useSsl = Convert.ToBoolean(ssl);
             }
 
             bool usePass = true;
-            if (!Misc.isBool(usePassive))
+            if (Misc.isBool(usePassive))
             {
                 usePass = Convert.ToBoolean(usePassive);
             }
@@ -854,7 +851,7 @@ namespace Evteno
                     proxyInfo = hostAndPort.Split(':');
                     if (!String.IsNullOrEmpty(proxyInfo[0]))
                     {
-                        client.ProxyHostname = proxyInfo[0];
+                        client.ProxyHostname = proxyServer.Address.Host;
 
                         if (!String.IsNullOrEmpty(((NetworkCredential)proxyServer.Credentials).UserName))
                         {
@@ -995,13 +992,13 @@ namespace Evteno
             FileStream sourceFile = null;
 
             bool useSsl = false;
-            if (!Misc.isBool(ssl))
+            if (Misc.isBool(ssl))
             {
                 useSsl = Convert.ToBoolean(ssl);
             }
 
             bool usePass = true;
-            if (!Misc.isBool(usePassive))
+            if (Misc.isBool(usePassive))
             {
                 usePass = Convert.ToBoolean(usePassive);
             }

@@ -269,7 +269,7 @@ namespace Evteno
                             // be collected from an address that then fails the check. It is
                             // printed only when the check passes.
                             string mySource = url_ + "/job/" + jobName + "/api/xml";
-                            jobInformation = Evteno.Jenkins.GetJobInformation(mySource);
+                            jobInformation = Evteno.Jenkins.GetJobInformation(url_ + "/job/" + jobName + "/lastBuild/api/xml");
                             Program.logger.WriteInfo("Status result is being checking...");
                             urlExistResult = Tools.Misc.isUrlExists(mySource, "job status", 2, ref urlExistsHttpStatusCode, Evteno.Jenkins.networkCredential, proxyServer);
                             if (!urlExistResult)
@@ -434,9 +434,9 @@ namespace Evteno
                                     {
                                         by = "GET";
                                         Jenkins cmd = new Jenkins(_url + "/job/" + jobName + "/api/xml");
-                                        if (cmd.GetValue("inQueue").ToLower() == "false")
+                                        if (cmd.GetValue("/freeStyleProject/inQueue").ToLower() == "false")
                                         {
-                                            buildNumber = cmd.GetValue("lastBuild/number");
+                                            buildNumber = new JenkinsAPI(_url).GetLastBuildNumberByJobName(jobName);
                                         }
                                     }
                                     catch (Exception)
@@ -467,6 +467,13 @@ namespace Evteno
                                 _url = _url + "/job/" + jobName + "/config.xml";
                                 sendRequest = true;
                                 by = "GET";
+                            }
+                            else if (action.ToLower() == "disable")
+                            {
+                                _url = _url + "/job/" + jobName + "/disable";
+                                sendRequest = true;
+                                critical = true;
+                                by = "POST";
                             }
                             else if (action.ToLower() == "asyncjobdelete")
                             {
@@ -616,7 +623,7 @@ namespace Evteno
                                     }
                                     else
                                     {
-                                        jobInformationFinal = Evteno.Jenkins.GetJobInformation(url_ + "/job/" + jobName + "/api/xml");
+                                        jobInformationFinal = Evteno.Jenkins.GetJobInformation(url_ + "/job/" + jobName + "/lastBuild/api/xml");
                                     }
 
                                     if (!string.IsNullOrEmpty(jobInformationFinal))
@@ -656,9 +663,9 @@ namespace Evteno
 
 
         /// <summary>
-        /// Reports a container command result and returns whether it succeeded. Unusually, an
-        /// exitCode of 0 or -2 goes through the failure checks, and any other code counts as
-        /// success. "No such image" and "unsupported" in the output always count as failures.
+        /// Reports a container command result and returns whether it succeeded. An exitCode of 0
+        /// or -2 counts as success, any other code goes through the failure checks. "No such
+        /// image" and "unsupported" in the output always count as failures.
         /// </summary>
         private static bool DockerResultMessage(int exitCode, string consoleOutput, bool successConsoleOuput = false, string customFailureText ="", string customSuccessText ="", bool showExitCode = false)
         {
@@ -704,9 +711,9 @@ namespace Evteno
                 }
             }
 
-            // With exit code 0 or -2, non-empty output is reported as the error text. Empty output
-            // is reported as a missing parameter with error code 1.
-            if (exitCode == 0 || exitCode == -2)
+            // With any other exit code, non-empty output is reported as the error text. Empty
+            // output is reported as a missing parameter with error code 1.
+            if (exitCode != 0 && exitCode != -2)
             {
                 if (consoleOutput.Contains("Error: No such image"))
                 {

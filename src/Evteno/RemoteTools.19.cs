@@ -17,6 +17,7 @@ namespace Evteno {
             memory = SetStringProperty(memory, false, false);
             env = SetStringProperty(env, false, false);
             volume = SetStringProperty(volume, false, false);            
+            action = SetStringProperty(action, false, false) ?? string.Empty;
             waitForExit = SetStringProperty(waitForExit, true, false);
             string cmdOutput = string.Empty;
             string cmd = string.Empty;

@@ -338,7 +338,7 @@ namespace Evteno {	public partial class RemoteTools {
 						if (!string.IsNullOrEmpty (pattern)) {
 							// Each pattern is searched separately, so a file matching two patterns
 							// is listed twice; the key check below keeps one entry.
-							dataFilesAndPath.AddRange (Directory.GetFiles (path, pattern, searchOption));
+							dataFilesAndPath.AddRange (Directory.GetFiles (path, containsSearch ? "*" + pattern + "*" : pattern, searchOption));
 						}
 					}
 					var IncludeThis = false;

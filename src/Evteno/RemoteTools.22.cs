@@ -611,7 +611,7 @@ namespace Evteno
 
             if (contains)
             {
-                returnValue = LinuxWriteTextFile(metEnvironment, fileContent2, strings.LINUX_OVERWRITE, strings.LINUX_OVERWRITE, "", remoteMachine, ref errorMessage, credential, false);
+                returnValue = LinuxWriteTextFile(metEnvironment, fileContent2, strings.LINUX_OVERWRITE, strings.LINUX_APPEND, "", remoteMachine, ref errorMessage, credential, false);
 
                 Program.logger.Write(".");
 

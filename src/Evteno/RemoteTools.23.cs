@@ -612,7 +612,7 @@ namespace Evteno
                 // closing quote, so its * stays unquoted and the remote shell expands it as a glob
                 // joined to the source path. With doparent true the source path is passed to cp
                 // alone.
-                exitcode = Evteno.RemoteTools.LinuxExec("cp " + f + QuoteShellArgument(sourcePath) + parentDirectory + " " + QuoteShellArgument(destinationPath), remoteSudo, "", remoteMachine, credential, ref linuxLog, false);
+                exitcode = Evteno.RemoteTools.LinuxExec("cp -r " + f + QuoteShellArgument(sourcePath) + parentDirectory + " " + QuoteShellArgument(destinationPath), remoteSudo, "", remoteMachine, credential, ref linuxLog, false);
                 if (exitcode != -1 && exitcode != -2 && exitcode != 0)
                 {
                     if (debug)

@@ -106,7 +106,7 @@ namespace Evteno
                         // check if process exist
                         stderr = RemoteTools.LinuxExec("pgrep " + processName, "", "", remoteMachine, credential, ref stdout, false);
 
-                        if (stderr == 0 || stderr == -2)
+                        if (stderr != 0)
                         {
                             if (debug)
                             {

@@ -216,11 +216,9 @@ namespace Evteno
                 if (fileSource.IndexOf('/') != -1 && fileTarget.IndexOf('/') != -1)
                 {
                     string keyword = string.Empty;
-                    if (Boverwrite) keyword = "\\f\\";
+                    if (Boverwrite) keyword = "-f ";
                     string response = string.Empty;
-                    // The "\f\" prefix is quoted together with the source path, so it reaches mv
-                    // as part of the first argument rather than as a separate option.
-                    int exitCode = LinuxExec("mv " + ShellQuote(keyword + fileSource) + " " + ShellQuote(fileTarget), "$", "", remoteMachine, credential, ref response, false);
+                    int exitCode = LinuxExec("mv " + keyword + ShellQuote(fileSource) + " " + ShellQuote(fileTarget), "$", "", remoteMachine, credential, ref response, false);
                     // Only exit codes other than 0, -1 and -2 are treated as a failed mv; -1 and
                     // -2 fall through to success.
                     if (exitCode != -1 && exitCode != -2 && exitCode != 0)

@@ -176,7 +176,7 @@ namespace Evteno
             {
                 endWithCarriage = Evteno.StringResources.LinuxNewLine;
             }
-            wasSuccessfull = sftp.WriteFileText(sftpFile, "UTF-16", text + endWithCarriage);
+            wasSuccessfull = sftp.WriteFileText(sftpFile, "utf-8", text + endWithCarriage);
             if (wasSuccessfull == false)
             {
                 theError = Tools.Misc.GetValueFromString(sftp.LastErrorText, "failed with the message: \"", "\"\r\n", true);

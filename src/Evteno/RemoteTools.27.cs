@@ -312,14 +312,13 @@ namespace Evteno
             String returnValue = String.Empty;
             String tmp = String.Empty;
 
-            // The version is whatever /proc/version prints, with the kernel prefix constant
-            // removed and the result trimmed. A non-zero exit gives an empty string, which callers
-            // treat as "unknown".
+            // The version is the first word /proc/version prints after the kernel prefix
+            // constant. A non-zero exit gives an empty string, which callers treat as "unknown".
             int exitCode = LinuxExec("cat /proc/version", "Reading /proc/version", "", remoteMachine, credential,   ref tmp, false);
 
             if (exitCode == 0)
             {
-                returnValue = tmp.Replace(ConstantValuesVariables.LINUX_KERNEL_OS_VERSION, "").Trim();
+                returnValue = tmp.Replace(ConstantValuesVariables.LINUX_KERNEL_OS_VERSION, "").Trim().Split(' ')[0];
             }
 
             return returnValue;
@@ -333,13 +332,13 @@ namespace Evteno
             String returnValue = String.Empty;
             String tmp = String.Empty;
 
-            // The primary source is /etc/os-release with a prefix constant stripped out. Only when
+            // The primary source is the version line of /etc/os-release, without quotes. Only when
             // that cat fails does the method try the glob below.
             int exitCode = LinuxExec("cat /etc/os-release", "Reading /proc/version", "", remoteMachine, credential, ref tmp, false);
 
             if (exitCode == 0)
             {
-                returnValue = tmp.Replace(ConstantValuesVariables.LINUX_OS_VERSION, "").Trim();
+                returnValue = Tools.Misc.GetValueFromString("\n" + tmp, "\n" + ConstantValuesVariables.LINUX_OS_VERSION, "\n", true).Replace("\"", "");
             }
             else
             {
@@ -390,9 +389,8 @@ namespace Evteno
 
             if (exitCode == 0)
             {
-                // With os-release readable, the ID prefix constant is stripped from the whole file
-                // text and the rest is returned. It is not limited to the ID line.
-                returnValue = tmp.Replace(ConstantValuesVariables.LINUX_OS_RELEASE_ID, "").Trim();
+                // With os-release readable, the value of its ID line is returned, without quotes.
+                returnValue = Tools.Misc.GetValueFromString("\n" + tmp, "\n" + ConstantValuesVariables.LINUX_OS_RELEASE_ID, "\n", true).Replace("\"", "");
             }
             else
             {
@@ -827,10 +825,9 @@ namespace Evteno
                                 }
 
                                 
-                                // Parts are compared in order, and the first part that is smaller
-                                // or equal ends the loop with a result. When every requested part
-                                // is larger, the loop finishes and the method falls through to
-                                // false.
+                                // Parts are compared in order: the first part that is smaller
+                                // passes and the first that is larger fails; equal parts go on to
+                                // the next, and a version equal in every part passes.
                                 if (strMenores < strIguales)
                                 {
                                     if (debug == true)
@@ -846,7 +843,7 @@ namespace Evteno
                                 }
 
 
-                                if (strMenores == strIguales)
+                                if (strMenores > strIguales)
                                 {
                                     if (debug == true)
                                     {
@@ -859,6 +856,7 @@ namespace Evteno
 
 
                             }
+                            return true;
 
                         }
                         catch (Exception error)
@@ -905,8 +903,7 @@ namespace Evteno
                                
 
                                 // This is the mirror of the '+' branch. The first requested part
-                                // that is larger returns true, and the first equal part returns
-                                // false.
+                                // that is larger returns true, and the first smaller one false.
                                 if (strMenores > strIguales)
                                 {
                                     if (debug == true)
@@ -922,7 +919,7 @@ namespace Evteno
                                 }
 
 
-                                if (strMenores == strIguales)
+                                if (strMenores < strIguales)
                                 {
                                     if (debug == true)
                                     {
@@ -935,6 +932,7 @@ namespace Evteno
 
 
                             }
+                            return true;
 
                         }
                         catch (Exception error)
@@ -950,8 +948,6 @@ namespace Evteno
 
                     }
                 }
-                // This point is reached when the loop ends without a larger or smaller part
-                // deciding the result.
                 return false;
             }
             

@@ -109,15 +109,14 @@ namespace Evteno
                 command = Resources.ProgramSpecific.linux_stopWebmethodsNode103;
                 // The exit code from this service command decides whether the server command below
                 // runs at all.
-                exitCode = LinuxExec(Resources.ProgramSpecific.runCommand, command, string.Empty, remoteMachine, credential, ref returnMessage, false);
-                // The shutdown command runs only when the service command returned something other
-                // than 0 or -1. If it returned 0 or -1, that code stays in exitCode and is
-                // reported below as success.
-                if (exitCode != 0 && exitCode != -1)
+                exitCode = LinuxExec(command, Resources.ProgramSpecific.runCommand, string.Empty, remoteMachine, credential, ref returnMessage, false);
+                // The shutdown command runs unless the service command could not be sent (-1);
+                // -1 stays in exitCode and is reported below as success.
+                if (exitCode != -1)
                 {
                     //shut down the server
                     command = Resources.ProgramSpecific.linux_shutdown;
-                    exitCode = LinuxExec(Resources.ProgramSpecific.runCommand, command, string.Empty, remoteMachine, credential, ref returnMessage, false);
+                    exitCode = LinuxExec(command, Resources.ProgramSpecific.runCommand, string.Empty, remoteMachine, credential, ref returnMessage, false);
                 }
             }
             if (action.ToLower() == Resources.ProgramSpecific.restart)
@@ -130,14 +129,13 @@ namespace Evteno
                 command = Resources.ProgramSpecific.linux_restartWebmethodsNode103;
                 // The restart path follows the same rule as shutdown: the exit code from the
                 // service command decides the next step.
-                exitCode = LinuxExec(Resources.ProgramSpecific.runCommand, command, string.Empty, remoteMachine, credential, ref returnMessage, false);
-                // The reboot command runs only when the service restart returned something other
-                // than 0 or -1.
-                if (exitCode != 0 && exitCode != -1)
+                exitCode = LinuxExec(command, Resources.ProgramSpecific.runCommand, string.Empty, remoteMachine, credential, ref returnMessage, false);
+                // The reboot command runs unless the service restart could not be sent (-1).
+                if (exitCode != -1)
                 {
                     //restart the server
                     command = Resources.ProgramSpecific.linux_restart;
-                    exitCode = LinuxExec(Resources.ProgramSpecific.runCommand, command, string.Empty, remoteMachine, credential, ref returnMessage, false);
+                    exitCode = LinuxExec(command, Resources.ProgramSpecific.runCommand, string.Empty, remoteMachine, credential, ref returnMessage, false);
                 }
             }
 
@@ -815,7 +813,7 @@ namespace Evteno
             if (!string.IsNullOrEmpty(label))
             {
                 //check if property does not exist
-                if (!Program.userProperties.ContainsKey(Resources.Evteno_ProgramSpecific.GotoLabelActivated) || !Program.userProperties.ContainsValue(label))
+                if (!Program.userProperties.ContainsKey(Resources.Evteno_ProgramSpecific.GotoLabelActivated) || Program.userProperties[Resources.Evteno_ProgramSpecific.GotoLabelActivated] != label)
                 {
                     // Any pending GotoLabel entry is cleared before the activated label is
                     // recorded, so both entries are never present at the same time.

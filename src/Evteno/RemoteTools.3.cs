@@ -397,7 +397,7 @@ namespace Evteno
 
                                     #endregion
 
-                                    if (string.IsNullOrEmpty(searchPattern))
+                                    if (string.IsNullOrEmpty(searchPattern) || searchPattern == "*")
                                     {
                                         includeSearch = true;
                                     }

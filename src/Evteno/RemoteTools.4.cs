@@ -792,7 +792,7 @@ namespace Evteno
 
                 errorMessage = string.Empty;
                 //get list of files from source directory
-                LinuxFilesList = LinuxGetFilesList(sourceDirectory, @"/", recursive, searchPattern, searchContains, excludePattern, remoteMachine, ref errorMessage, false, false);
+                LinuxFilesList = LinuxGetFilesList(sourceDirectory, "true", recursive, searchPattern, searchContains, excludePattern, remoteMachine, ref errorMessage, false, false);
                 if (!string.IsNullOrEmpty(errorMessage))
                 {
                     if (debug)

@@ -669,7 +669,7 @@ namespace Evteno
                     if (!string.IsNullOrEmpty(outputError) && returnStatus)
                     {
                         outputError = outputError.Replace(envName + "=", "");
-                        value = value.Replace("$env{" + envName, outputError.Trim());
+                        value = value.Replace("$env{" + envName + "}", outputError.Trim());
                     }
                 }
             }
@@ -891,7 +891,7 @@ namespace Evteno
                     value = value.Replace(key, property.Value);
 
                     // Verify if the current property value contains a key
-                    if (property.Value.Contains("ᤚ{"))
+                    if (property.Value.Contains("ᤀ{"))
                     {
                         // When a property value itself holds a placeholder, it is expanded and the
                         // whole string is resolved again by a recursive call.

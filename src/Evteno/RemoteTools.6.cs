@@ -510,7 +510,7 @@ namespace Evteno
             // later becomes "0".
             remoteMachine = SetStringProperty(remoteMachine, false, false);
 
-            file = SetStringProperty(file, false, false);
+            file = SetStringProperty(file, false, false) ?? string.Empty;
 
             bool success = false;
             System.IO.FileInfo fileInfo = null;
@@ -679,7 +679,7 @@ namespace Evteno
                         }
 
                         //// Get all files with a filter
-                        filesList = GetFilesList(filter, "*", "", path, "", "", ref errorMessage, remoteMachine, credential, false, false);
+                        filesList = GetFilesList(filter, "true", "", path, "", "", ref errorMessage, remoteMachine, credential, false, false);
 
                         // If keep or delete is enable
                         if (log == true)
@@ -797,7 +797,7 @@ namespace Evteno
                     // is logged on its own after that.
                     Program.logger.WriteLineGreen("successfull", false);
 
-                    foreach (string item in filesList.Keys)
+                    foreach (string item in (log ? filesListSorted : filesList).Keys)
                     {
                         ////Delete
                         if (log == true)

@@ -201,8 +201,9 @@ namespace Evteno
             {
                 thisCounter = thisCounter + 1;
                 // The retry count is also passed to NetworkConnection, so each pass of this loop
-                // may retry internally as well.
-                using (Tools.NetworkConnection networkConnection = new Tools.NetworkConnection(Properties.Resources.NETWORK_CONNECTION_PATH + remoteMachine, credential, thisRetriesInt))
+                // may retry internally as well; a single attempt passes 1, since 0 there means
+                // retrying without limit.
+                using (Tools.NetworkConnection networkConnection = new Tools.NetworkConnection(Properties.Resources.NETWORK_CONNECTION_PATH + remoteMachine, credential, Math.Max(thisRetriesInt, 1)))
                 {
 
                     // Any one of the four share roots being present counts as the machine being

@@ -144,19 +144,7 @@ namespace Evteno
                 Program.userProperties[saveOutputToProperty] = output;
             }
 
-            // A failure list fails only the codes it names; a success list fails every code it
-            // does not name; without a list any non-zero code fails.
-            bool failed = exitCode != 0;
-            if (!string.IsNullOrEmpty(failureOnExitCode))
-            {
-                failed = Array.Exists(failureOnExitCode.Split(','), s => s.Trim() == exitCode.ToString());
-            }
-            if (!string.IsNullOrEmpty(successOnExitCode))
-            {
-                failed = !Array.Exists(successOnExitCode.Split(','), s => s.Trim() == exitCode.ToString());
-            }
-
-            if (failed)
+            if (ExecFailed(exitCode, failureOnExitCode, successOnExitCode))
             {
                 return ExecFailure("Command: " + shell + " failed, returning error code: " + exitCode, exitCode, debug);
             }
@@ -165,6 +153,23 @@ namespace Evteno
                 Program.logger.WriteLineGreen("PASSED", false);
             }
             return exitCode;
+        }
+
+        /// <summary>
+        /// A failure list ("1,2") fails only the codes it names; a success list fails every code
+        /// it does not name; without a list any non-zero code fails.
+        /// </summary>
+        internal static bool ExecFailed(int exitCode, string failureOnExitCode, string successOnExitCode)
+        {
+            if (!string.IsNullOrEmpty(failureOnExitCode))
+            {
+                return Array.Exists(failureOnExitCode.Split(','), s => s.Trim() == exitCode.ToString());
+            }
+            if (!string.IsNullOrEmpty(successOnExitCode))
+            {
+                return !Array.Exists(successOnExitCode.Split(','), s => s.Trim() == exitCode.ToString());
+            }
+            return exitCode != 0;
         }
 
         private static int ExecFailure(string message, int exitCode, bool debug)

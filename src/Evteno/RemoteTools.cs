@@ -605,7 +605,7 @@ namespace Evteno {
 
                     // Looks for an active "Defaults ... requiretty" line. The command's output,
                     // including error text, is returned in result.
-                    RemoteTools.LinuxExec(Program.sudoCommand + @" grep -n '^Defaults.*requiretty' /etc/sudoers", "cat", "", Program.remoteMachine, Program.credential, ref result);
+                    RemoteTools.LinuxExec(Program.sudoCommand + @" grep -n '^Defaults.*requiretty' /etc/sudoers", "cat", "", Program.remoteMachine, Program.credential, ref result, false);
 
                     // An empty result means grep found no such line, and the check passes
                     // silently.

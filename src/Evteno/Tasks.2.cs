@@ -940,9 +940,9 @@ namespace Evteno
         // The dry-run notice is written before any cleanup, so the log shows the mode first.
         if (bdryRun) { Program.logger.WriteLineInfoBold("Deleting AMI-Connected SnapShots is disabled (dry run)"); }
 
-        // An empty ownerIds string splits into a single empty entry, so the helper receives a list
+        // An empty or absent ownerIds splits into a single empty entry, so the helper receives a list
         // of one "".
-        string[] words = task.ownerIds.Split(charSeparators);
+        string[] words = (task.ownerIds ?? string.Empty).Split(charSeparators);
         string arg = string.Empty;
         foreach (var cmd in words)
         {
@@ -1736,9 +1736,7 @@ namespace Evteno
         if (dbType.ToLower() == "mssql")
         {
           Program.logger.WriteInfo("Connecting to... Database " + dbServer + System.Environment.NewLine);
-          // The provider key given to GenerateConnectionString is "sqlServer", not the user's
-          // dbType text.
-          Database.MsSql obj = new Database.MsSql(Database.Settings.GenerateConnectionString("sqlServer", dbServer, dbPort, dbSid, dbUserName, dbPassword));
+          Database.MsSql obj = new Database.MsSql(Database.Settings.GenerateConnectionString("mssql", dbServer, dbPort, dbSid, dbUserName, dbPassword));
           errors = "";
           // Connect returns error text; an empty string means connected.
           errors = obj.Connect();
@@ -1944,7 +1942,7 @@ namespace Evteno
         if (dbType.ToLower() == "mssql")
         {
           Program.logger.WriteInfo("Connecting to... Database " + dbServer + System.Environment.NewLine);
-          Database.MsSql obj = new Database.MsSql(Database.Settings.GenerateConnectionString("sqlServer", dbServer, dbPort, dbSid, dbUserName, dbPassword));
+          Database.MsSql obj = new Database.MsSql(Database.Settings.GenerateConnectionString("mssql", dbServer, dbPort, dbSid, dbUserName, dbPassword));
           errors = "";
           errors = obj.Connect();
           if (!String.IsNullOrEmpty(errors))
@@ -2157,7 +2155,7 @@ namespace Evteno
         if (dbType.ToLower() == "mssql")
         {
           Program.logger.WriteInfo("Connecting to... Database " + dbServer + System.Environment.NewLine);
-          Database.MsSql obj = new Database.MsSql(Database.Settings.GenerateConnectionString("sqlServer", dbServer, dbPort, dbSid, dbUserName, dbPassword));
+          Database.MsSql obj = new Database.MsSql(Database.Settings.GenerateConnectionString("mssql", dbServer, dbPort, dbSid, dbUserName, dbPassword));
           errors = "";
           errors = obj.Connect();
           if (!String.IsNullOrEmpty(errors))
@@ -3097,7 +3095,7 @@ namespace Evteno
       // ***************************************************
       // ***************** WriteTextFile *******************
       // ***************************************************
-      else if (task.command.ToLower() == "writetextfile")
+      else if (task.command.ToLower() == "writetextfile" && Program.osType.ToLower() != "windows")
       {
         if (task.ignoreExitOnError.ToLower() == "true") { Program.ignoreExitOnError = true; }
 
@@ -3109,7 +3107,7 @@ namespace Evteno
       // ***************************************************
       // ***************** CleanupDirectories **************
       // ***************************************************
-      else if (task.command.ToLower() == "cleanupdirectory")
+      else if (task.command.ToLower() == "cleanupdirectory" && Program.osType.ToLower() != "windows")
       {
         // cleanupdirectory validates the raw task fields without resolving them first, unlike
         // cleanupfile.
@@ -3141,7 +3139,7 @@ namespace Evteno
       // ***************************************************
       // ***************** CleanupFile *********************
       // ***************************************************
-      else if (task.command.ToLower() == "cleanupfile")
+      else if (task.command.ToLower() == "cleanupfile" && Program.osType.ToLower() != "windows")
       {
         task.path = RemoteTools.SetStringProperty(task.path, false);
         task.fileName = RemoteTools.SetStringProperty(task.fileName, false);
@@ -3205,6 +3203,7 @@ namespace Evteno
         Tools.Misc.LocalReadValueFromIniFile(task.file, task.key, task.section);
 
         Program.ignoreExitOnError = false;
+        Program.resultOutputToFile = string.Empty;
         Program.resultOutputToProperty = string.Empty;
       }
       #endregion

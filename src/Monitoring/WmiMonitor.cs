@@ -308,7 +308,7 @@ namespace Monitoring
                 Program.logger.WriteInfo("\n  " + strState + " NLB Node " + machineHostName + " at ");
 
                 ManagementScope managementScope = new ManagementScope(
-                    string.Format(@"ROOT\MicrosoftNLB", serverNode), WmiServerConnection);
+                    string.Format(@"\\{0}\ROOT\MicrosoftNLB", serverNode), WmiServerConnection);
 
                 ObjectQuery query = new ObjectQuery(
                     string.Format("SELECT * FROM MicrosoftNLB_Node WHERE ComputerName ='" + EscapeWql(machineHostName) + "'", serverNode));

@@ -11,8 +11,9 @@ namespace Resources
         internal const string snapshotStatusDelete = "delete";
         internal const string snapshotStatusConsolidate = "consolidate";
 
-        // User property keys of the goto step
-        internal const string GotoLabel = "gotoLabel";
+        // User property keys of the goto step: a new goto removes the entry under GotoLabel before
+        // it adds GotoLabelActivated, so both name the one entry
+        internal const string GotoLabel = "gotoLabelActivated";
         internal const string GotoLabelActivated = "gotoLabelActivated";
 
         internal const string GotoLabelReached = "Goto: the following steps are skipped until the label '";

@@ -23,7 +23,7 @@ namespace Tools
             Int64 converted = 0;
             bool bRecordValue = false;
 
-            Dictionary<string, string> DictValues = new Dictionary<string, string>();
+            Dictionary<string, string> DictValues = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
             // The empty catch also swallows query and connection failures. An unreachable machine
             // or a denied scope returns an empty dictionary, and a failure inside the loop returns
@@ -120,7 +120,7 @@ namespace Tools
             Int64 converted = 0;
             bool bRecordValue = false;
 
-            Dictionary<string, string> DictValues = new Dictionary<string, string>();
+            Dictionary<string, string> DictValues = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
             try
             {
@@ -176,7 +176,7 @@ namespace Tools
             bool bRecordValue = false;
             Int64 converted = 0;
 
-            Dictionary<string, string> DictValues = new Dictionary<string, string>();
+            Dictionary<string, string> DictValues = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
             // driveType goes into the WQL filter as a number. The default 3 selects local fixed
             // disks in Win32_LogicalDisk.
@@ -248,7 +248,7 @@ namespace Tools
             bool bRecordValue = false;
             Int64 converted = 0;
 
-            Dictionary<string, string> DictValues = new Dictionary<string, string>();
+            Dictionary<string, string> DictValues = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
             ObjectQuery oQuery = new ObjectQuery("select * from " + strTargetClass);
 

@@ -145,6 +145,15 @@ namespace Tools
             return (text.Length - text.Replace(find, string.Empty).Length) / find.Length;
         }
 
+        /// <summary>
+        /// Orders two versions by their numbers, so "9.0" comes before "10.0".
+        /// </summary>
+        public static int CompareVersions(string x, string y)
+        {
+            Func<string, string> key = v => Regex.Replace(v ?? string.Empty, @"\d+", m => m.Value.PadLeft(10, '0'));
+            return string.CompareOrdinal(key(x), key(y));
+        }
+
         public static string SetStringProperty(string value, bool ignoreResolveHostName = false, bool overflow = false)
         {
             return RemoteTools.SetStringProperty(value, ignoreResolveHostName, overflow);
@@ -656,7 +665,7 @@ namespace Tools
         }
 
         /// <summary>
-        /// Posts postData, '&amp;' separated name=value pairs. As multipart form data a value that
+        /// Posts postData, ',' separated name=value pairs. As multipart form data a value that
         /// names an existing local file is sent as that file's content; otherwise the data goes
         /// as JSON or as a url encoded form. Returns "" on success, otherwise the error text.
         /// </summary>
@@ -672,7 +681,7 @@ namespace Tools
                     contentType = "multipart/form-data; boundary=" + boundary;
                     using (MemoryStream stream = new MemoryStream())
                     {
-                        foreach (string pair in (postData ?? string.Empty).Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+                        foreach (string pair in (postData ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                         {
                             int equals = pair.IndexOf('=');
                             string name = equals < 0 ? pair : pair.Substring(0, equals);
@@ -906,6 +915,11 @@ namespace Tools
             key = SetStringProperty(key, true);
             section = SetStringProperty(section, true);
             Program.logger.WriteInfo("Reading " + key + (string.IsNullOrEmpty(section) ? string.Empty : " in [" + section + "]") + " from INI file " + file + " ...");
+            if (string.IsNullOrEmpty(file) || string.IsNullOrEmpty(key))
+            {
+                IniFailed("The INI file and the key must be given.");
+                return string.Empty;
+            }
             try
             {
                 List<string> lines = File.ReadAllLines(file).ToList();

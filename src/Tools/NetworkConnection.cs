@@ -25,9 +25,10 @@ namespace Tools
                 RemoteName = networkName
             };
 
-            // Local or empty names skip the connection. For example "\\" (an empty remoteMachine)
-            // or "\\localhost" need no credentials, and Dispose has nothing to cancel for them.
-            if (networkName.ToLower().Contains("localhost") || networkName.Contains("127.0.0.1") || networkName.Contains("255.") || networkName == "\\\\")
+            // Local or empty names skip the connection. For example "\\" (an empty remoteMachine),
+            // "\\localhost" or this machine's own name need no credentials, and Dispose has nothing
+            // to cancel for them.
+            if (networkName.ToLower().Contains("localhost") || networkName.Contains("127.0.0.1") || networkName.Contains("255.") || networkName == "\\\\" || networkName == @"\\" + Environment.MachineName)
             {
                 // don't need to do anything.  \\localhost could be the original error call.
             }
@@ -122,8 +123,24 @@ namespace Tools
             }
         }
 
-        [DllImport("mpr.dll")]
-        static extern int WNetAddConnection2(NetResource netResource, string password, string username, int flags);
+        /// <summary>
+        /// Without mpr.dll (no Windows networking on this host) the result is 1222,
+        /// ERROR_NO_NETWORK, so the callers report it as a failed connection.
+        /// </summary>
+        static int WNetAddConnection2(NetResource netResource, string password, string username, int flags)
+        {
+            try
+            {
+                return MprAddConnection2(netResource, password, username, flags);
+            }
+            catch (DllNotFoundException)
+            {
+                return 1222;
+            }
+        }
+
+        [DllImport("mpr.dll", EntryPoint = "WNetAddConnection2")]
+        static extern int MprAddConnection2(NetResource netResource, string password, string username, int flags);
 
         [DllImport("mpr.dll")]
         private static extern int WNetCancelConnection2(string name, int flags, bool force);

@@ -58,7 +58,7 @@ namespace Tools
         public const string NEXUS_SOURCEFILENAME = "  Source file : ";
 
         // Reply of a rejected upload (lower case)
-        public const string _400_BASIC_ERROR = "(400) bad request";
+        public const string _400_BASIC_ERROR = "the remote server returned an error: (400) bad request.";
     }
 
     /// <summary>

@@ -83,8 +83,8 @@ namespace Tools
         public static bool SetRegistryValue(string registryPath, string valueName, string valueData, string valueType, ManagementScope manScope, bool debug = true)
         {
             valueType = RemoteTools.SetStringProperty(valueType, true, false);
-            RegValueType type = RegValueType.REG_SZ;
-            if (!string.IsNullOrEmpty(valueType) && (!Enum.TryParse(valueType.Trim(), true, out type) || !Enum.IsDefined(typeof(RegValueType), type)))
+            RegValueType type;
+            if (!TryParseValueType(valueType, out type))
             {
                 Begin("Writing registry value '" + valueName + "'...", debug);
                 End(new ArgumentException("Unknown registry value type '" + valueType + "'."), debug);
@@ -178,9 +178,18 @@ namespace Tools
         }
 
         /// <summary>
+        /// A type name in any case, such as "reg_dword"; empty means REG_SZ.
+        /// </summary>
+        internal static bool TryParseValueType(string valueType, out RegValueType type)
+        {
+            type = RegValueType.REG_SZ;
+            return string.IsNullOrEmpty(valueType) || (Enum.TryParse(valueType.Trim(), true, out type) && Enum.IsDefined(typeof(RegValueType), type));
+        }
+
+        /// <summary>
         /// Takes a leading hive name off the path; HKEY_LOCAL_MACHINE when there is none.
         /// </summary>
-        private static RegHive SplitHive(ref string registryPath)
+        internal static RegHive SplitHive(ref string registryPath)
         {
             registryPath = registryPath.Trim('\\');
             int slash = registryPath.IndexOf('\\');

@@ -120,25 +120,25 @@ namespace Tools
                 manScope = null;
             }
 
-            ConnectionOptions options = new ConnectionOptions();
-            // EnablePrivileges lets later WMI calls use privileges such as shutdown that need it.
-            options.EnablePrivileges = true;
-
-            if (string.IsNullOrEmpty(remoteMachine) || (remoteMachine.ToLower() == "." || remoteMachine == "(local)"))
-            {
-                // This overwrites the stored field, so RemoteMachine afterwards returns 127.0.0.1.
-                remoteMachine = "127.0.0.1";
-            }
-            else
-            {
-                options.Username = credential.UserName;
-                options.Password = credential.Password;
-            }
-            // For host server01 this gives \\server01\root\CIMV2.
-            manScope = new ManagementScope(string.Format(@"\\{0}\root\CIMV2", remoteMachine), options);
-
             try
             {
+                ConnectionOptions options = new ConnectionOptions();
+                // EnablePrivileges lets later WMI calls use privileges such as shutdown that need it.
+                options.EnablePrivileges = true;
+
+                if (string.IsNullOrEmpty(remoteMachine) || (remoteMachine.ToLower() == "." || remoteMachine == "(local)" || remoteMachine.ToLower() == "localhost"))
+                {
+                    // This overwrites the stored field, so RemoteMachine afterwards returns 127.0.0.1.
+                    remoteMachine = "127.0.0.1";
+                }
+                else
+                {
+                    options.Username = credential.UserName;
+                    options.Password = credential.Password;
+                }
+                // For host server01 this gives \\server01\root\CIMV2.
+                manScope = new ManagementScope(string.Format(@"\\{0}\root\CIMV2", remoteMachine), options);
+
                 manScope.Connect();
             }
             catch (Exception ex)
@@ -190,8 +190,6 @@ namespace Tools
                     return false;
                 }
 
-                Program.ignoreExitOnError = false;
-                
                 if (debug)
                 {
                     Program.logger.WriteLineError(ex.Message, 1);

@@ -289,7 +289,7 @@ namespace Tools
                 oldValue = line.Trim().Replace("<" + tag + ">", "");
                 if (oldValue.Contains("</"))
                 {
-                    oldValue = oldValue.Replace("</", "");
+                    oldValue = oldValue.Replace("</" + tag + ">", "");
                     openTag = false;
                 }
                 if (!string.IsNullOrEmpty(oldValue))
@@ -297,7 +297,7 @@ namespace Tools
                     result = line.Replace(oldValue, newValue);
                 }
             }
-            if (line.TrimEnd().EndsWith("</" + tag + ">"))
+            else if (line.TrimEnd().EndsWith("</" + tag + ">"))
             {
                 openTag = false;
                 oldValue = line.Trim().Replace("<" + tag + " ", "");
@@ -376,11 +376,11 @@ namespace Tools
 
             if (string.IsNullOrEmpty(tagParent))
             {
-                isParentFound = false;
+                isParentFound = true;
             }
             else
             {
-                isParentFound = true;
+                isParentFound = false;
             }
 
             foreach (string line in lines)

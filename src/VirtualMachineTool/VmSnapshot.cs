@@ -70,7 +70,7 @@ namespace VirtualMachineTool
                     if (debug) { Evteno.Program.logger.WriteLineRed("FAILED", false); Evteno.Program.logger.WriteLineError("Virtual Machine " + VMName + " was not found."); }
                     return false;
                 }
-                if (SnapshotOperations.Equals("revert") || SnapshotOperations.Equals("delete"))
+                if (SnapshotOperations.Equals("revert") || SnapshotOperations.Equals(Resources.Evteno_ProgramSpecific.snapshotStatusDelete))
                 {
                     snapmor = cb.getServiceUtil().GetDecendentMoRef(vmmor, "VirtualMachineSnapshot", _snapshotName);
                     if (snapmor == null)
@@ -84,7 +84,7 @@ namespace VirtualMachineTool
                     Evteno.Program.logger.Write(".");
                 }
 
-                if (SnapshotOperations.Equals("take"))
+                if (SnapshotOperations.Equals(Resources.Evteno_ProgramSpecific.snapshotStatusTake))
                 {
                     taskmor = cb.getConnection()._service.CreateSnapshot_Task(vmmor, _snapshotName, _snapshotDescription, false, false);
                 }
@@ -92,17 +92,17 @@ namespace VirtualMachineTool
                 {
                     taskmor = cb.getConnection()._service.RevertToSnapshot_Task(snapmor, null);
                 }
-                else if (SnapshotOperations.Equals("delete"))
+                else if (SnapshotOperations.Equals(Resources.Evteno_ProgramSpecific.snapshotStatusDelete))
                 {
                     taskmor = cb.getConnection()._service.RemoveSnapshot_Task(snapmor, _removeChildren);
                 }
-                else if (SnapshotOperations.Equals("consolidate"))
+                else if (SnapshotOperations.Equals(Resources.Evteno_ProgramSpecific.snapshotStatusConsolidate))
                 {
                     taskmor = cb.getConnection()._service.ConsolidateVMDisks_Task(vmmor);
                 }
                 else
                 {
-                    if (debug) { Evteno.Program.logger.WriteLineRed("FAILED", false); Evteno.Program.logger.WriteLineWarning("Unknown snapshot action: " + _snapshotOperation); }
+                    if (debug) { Evteno.Program.logger.WriteLineRed("FAILED", false); Evteno.Program.logger.WriteLineError("Unknown snapshot action: " + _snapshotOperation); }
                     return false;
                 }
 

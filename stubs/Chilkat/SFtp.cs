@@ -432,7 +432,7 @@ namespace Chilkat
         private bool Failed(string method, string target, string message, string status)
         {
             return Fail(method + " \"" + target + "\" failed with the message: \"" + message + "\"\r\n"
-                + "  failureInfo: " + status + "\r\n  LastMethodSuccess: false");
+                + "  failureInfo " + status + "\r\n  LastMethodSuccess: false");
         }
 
         private static TimeSpan Operation(int timeoutMs)

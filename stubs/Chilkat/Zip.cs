@@ -17,6 +17,8 @@ namespace Chilkat
 
         internal SharpZip.ZipFile Source;
 
+        private MemoryStream sourceData;
+
         public string FileName { get; set; } = string.Empty;
 
         public string DecryptPassword { get; set; } = string.Empty;
@@ -64,9 +66,13 @@ namespace Chilkat
             try
             {
                 // Read into memory, so the archive can be written back over its own file.
-                SharpZip.ZipFile source = new SharpZip.ZipFile(new MemoryStream(File.ReadAllBytes(zipPath)));
+                MemoryStream data = new MemoryStream();
+                byte[] bytes = File.ReadAllBytes(zipPath);
+                data.Write(bytes, 0, bytes.Length);
+                SharpZip.ZipFile source = new SharpZip.ZipFile(data);
                 Clear();
                 Source = source;
+                sourceData = data;
                 FileName = zipPath;
                 foreach (SharpZip.ZipEntry archived in source)
                 {
@@ -178,7 +184,7 @@ namespace Chilkat
                 foreach (ZipEntry entry in entries)
                 {
                     entry.ExtractTo(dirPath);
-                    if (!entry.FileName.EndsWith("/"))
+                    if (!entry.Name.EndsWith("/"))
                     {
                         count++;
                     }
@@ -220,10 +226,12 @@ namespace Chilkat
             return Write(zipPath, existing.entries);
         }
 
+        /// <summary>
+        /// Writes a plain zip archive to exePath, not a Windows self-extractor: no served package
+        /// makes one, and any unzip tool opens the file.
+        /// </summary>
         public bool WriteExe(string exePath)
         {
-            // A Windows self-extractor is not made here: the archive is written as a plain zip to
-            // the .exe path, which any unzip tool opens.
             if (!Check()) return false;
             return Write(exePath, null);
         }
@@ -232,6 +240,7 @@ namespace Chilkat
         {
             entries.Clear();
             Source = null;
+            sourceData = null;
             Encryption = 0;
             PasswordProtect = false;
         }
@@ -260,10 +269,19 @@ namespace Chilkat
 
         /// <summary>
         /// Writes kept (with their own encryption) and then this object's entries (with its
-        /// settings) to a temporary file that then replaces zipPath.
+        /// settings) to a temporary file that then replaces zipPath. Encrypted entries of an opened
+        /// archive with no password to read them are kept as they are, and the new entries are
+        /// added to that archive without encryption.
         /// </summary>
         private bool Write(string zipPath, List<ZipEntry> kept)
         {
+            List<ZipEntry> all = new List<ZipEntry>(kept ?? new List<ZipEntry>());
+            all.AddRange(entries);
+            ZipEntry unreadable = all.Find(e => e.Archived != null && e.Archived.IsCrypted && string.IsNullOrEmpty(e.Owner.ReadPassword));
+            if (unreadable != null)
+            {
+                return WriteKeeping(zipPath, unreadable.Owner, all);
+            }
             string password = string.IsNullOrEmpty(EncryptPassword) ? DecryptPassword : EncryptPassword;
             if ((Encryption != 0 || PasswordProtect) && string.IsNullOrEmpty(password))
             {
@@ -300,34 +318,74 @@ namespace Chilkat
                 }
             }
         }
+
+        /// <summary>
+        /// Adds the entries read from disk to the archive that source opened, leaving its own
+        /// entries untouched, and writes the result to zipPath.
+        /// </summary>
+        private bool WriteKeeping(string zipPath, Zip source, List<ZipEntry> all)
+        {
+            try
+            {
+                source.Source.BeginUpdate();
+                foreach (ZipEntry entry in all.FindAll(e => e.Archived == null))
+                {
+                    if (entry.Name.EndsWith("/"))
+                    {
+                        source.Source.AddDirectory(entry.Name);
+                    }
+                    else
+                    {
+                        source.Source.Add(entry.DiskPath, entry.Name);
+                    }
+                }
+                source.Source.CommitUpdate();
+                File.WriteAllBytes(zipPath, source.sourceData.ToArray());
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return Fail("Cannot write " + zipPath + ": " + ex.Message);
+            }
+        }
     }
 
     /// <summary>
     /// One entry of a Zip: either read from the opened archive or a file or directory on disk.
-    /// A name ending in "/" is a directory.
+    /// Name is its path inside the archive, with "/" between parts; a name ending in "/" is a
+    /// directory.
     /// </summary>
     public class ZipEntry : Component
     {
         internal readonly Zip Owner;
         internal readonly SharpZip.ZipEntry Archived;
-        private readonly string diskPath;
+        internal readonly string DiskPath;
+        internal string Name;
 
         internal ZipEntry(Zip owner, string name, SharpZip.ZipEntry archived, string path)
         {
             Owner = owner;
-            FileName = name;
+            Name = name;
             Archived = archived;
-            diskPath = path;
+            DiskPath = path;
         }
 
-        public string FileName { get; set; }
+        /// <summary>
+        /// The path inside the archive with Windows separators, as in "docs\readme.txt"; either
+        /// separator may be given when setting it.
+        /// </summary>
+        public string FileName
+        {
+            get { return Name.Replace('/', '\\'); }
+            set { Name = value.Replace('\\', '/'); }
+        }
 
         public bool IsDirectory
         {
             get
             {
                 if (!Check()) return false;
-                return FileName.EndsWith("/");
+                return Name.EndsWith("/");
             }
         }
 
@@ -348,13 +406,20 @@ namespace Chilkat
             }
         }
 
+        /// <summary>
+        /// A file entry whose place is taken by a directory fails with "Directory exists.".
+        /// </summary>
         internal void ExtractTo(string dirPath)
         {
-            string target = Path.Combine(dirPath, FileName.TrimEnd('/'));
-            if (FileName.EndsWith("/"))
+            string target = Path.Combine(dirPath, Name.TrimEnd('/'));
+            if (Name.EndsWith("/"))
             {
                 Directory.CreateDirectory(target);
                 return;
+            }
+            if (Directory.Exists(target))
+            {
+                throw new IOException("Directory exists.");
             }
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
             using (System.IO.Stream input = OpenData())
@@ -366,10 +431,10 @@ namespace Chilkat
 
         internal void WriteTo(SharpZip.ZipOutputStream output, string password, int aesKeySize)
         {
-            bool directory = FileName.EndsWith("/");
-            SharpZip.ZipEntry written = new SharpZip.ZipEntry(FileName)
+            bool directory = Name.EndsWith("/");
+            SharpZip.ZipEntry written = new SharpZip.ZipEntry(Name)
             {
-                DateTime = Archived != null ? Archived.DateTime : File.GetLastWriteTime(diskPath),
+                DateTime = Archived != null ? Archived.DateTime : File.GetLastWriteTime(DiskPath),
                 AESKeySize = directory || password == null ? 0 : aesKeySize,
             };
             if (directory)
@@ -392,7 +457,7 @@ namespace Chilkat
         {
             if (Archived == null)
             {
-                return File.OpenRead(diskPath);
+                return File.OpenRead(DiskPath);
             }
             Owner.Source.Password = Owner.ReadPassword;
             return Owner.Source.GetInputStream(Archived);

@@ -2,11 +2,10 @@
 namespace MySql.Data.MySqlClient
 {
     /// <summary>
-    /// Schema collection names that MySqlConnection.GetSchema accepts.
+    /// Schema collection name that MySqlConnection.GetSchema accepts.
     /// </summary>
     public static class MySqlClientSchemaCollectionNames
     {
-        public const string Databases = "Databases";
         public const string Tables = "Tables";
     }
 }

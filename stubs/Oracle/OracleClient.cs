@@ -1,7 +1,9 @@
-// Plain stand-in for the Oracle ODP.NET client (Oracle.ManagedDataAccess): no Oracle server can be reached, so Open always fails.
+// Plain stand-in for the Oracle ODP.NET client (Oracle.ManagedDataAccess): no Oracle protocol is spoken, so Open always fails.
 using System;
 using System.Data;
 using System.Data.Common;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
 
 namespace Oracle.ManagedDataAccess.Client
 {
@@ -14,21 +16,31 @@ namespace Oracle.ManagedDataAccess.Client
 
         public string ConnectionString { get; set; }
 
-        public ConnectionState State
-        {
-            get
-            {
-                return ConnectionState.Closed;
-            }
-        }
-
+        /// <summary>
+        /// Reaches for the listener named by HOST and PORT in the descriptor; past that this client
+        /// speaks no Oracle protocol, so Open never succeeds.
+        /// </summary>
         public void Open()
         {
-            DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
-            builder.ConnectionString = ConnectionString;
-            object dataSource;
-            builder.TryGetValue("Data Source", out dataSource);
-            throw new OracleException("No Oracle server can be reached at data source '" + dataSource + "': this program carries no Oracle client.");
+            Match host = Regex.Match(ConnectionString ?? string.Empty, @"\(HOST=([^)]+)\)", RegexOptions.IgnoreCase);
+            Match port = Regex.Match(ConnectionString ?? string.Empty, @"\(PORT=(\d+)\)", RegexOptions.IgnoreCase);
+            if (!host.Success || !port.Success)
+            {
+                throw new OracleException("The connection string names no HOST and PORT to connect to.");
+            }
+            string listener = host.Groups[1].Value + ":" + port.Groups[1].Value;
+            try
+            {
+                using (TcpClient client = new TcpClient())
+                {
+                    client.Connect(host.Groups[1].Value, int.Parse(port.Groups[1].Value));
+                }
+            }
+            catch (SocketException ex)
+            {
+                throw new OracleException("No Oracle listener answers at " + listener + ": " + ex.Message);
+            }
+            throw new OracleException("Something answers at " + listener + ", but this client speaks no Oracle protocol.");
         }
 
         public void Close()
@@ -73,11 +85,6 @@ namespace Oracle.ManagedDataAccess.Client
             throw OracleConnection.NotOpen();
         }
 
-        public object ExecuteScalar()
-        {
-            throw OracleConnection.NotOpen();
-        }
-
         public OracleDataReader ExecuteReader()
         {
             throw OracleConnection.NotOpen();
@@ -103,6 +110,14 @@ namespace Oracle.ManagedDataAccess.Client
         }
 
         public int FieldCount
+        {
+            get
+            {
+                throw Closed();
+            }
+        }
+
+        public bool HasRows
         {
             get
             {
@@ -153,4 +168,8 @@ namespace Oracle.ManagedDataAccess.Client
 
 namespace Oracle.ManagedDataAccess.Types
 {
+    // Holds the namespace open for the files that import it; nothing from it is used.
+    internal static class Namespace
+    {
+    }
 }

@@ -1,6 +1,7 @@
 // A plain in-memory stand-in for the VMware vSphere API (VimApi): one server's inventory, its tasks and the calls the code makes.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace VimApi
@@ -55,12 +56,61 @@ namespace VimApi
     }
 
     /// <summary>
-    /// The server. Its inventory lives for the process and is shared by every connection.
+    /// The server. Its inventory is shared by every connection. When the environment variable
+    /// VIM_INVENTORY_FILE names a file, the inventory is read from it at start and written back
+    /// after each change, so it outlives the process: one object a line, tab separated: type,
+    /// name, parent line, power state, current snapshot line, description (lines count from 0;
+    /// empty trailing fields may be left off, e.g. "VirtualMachine", tab, "vm1").
     /// </summary>
     public class VimService
     {
         public static readonly List<ManagedEntity> Inventory = new List<ManagedEntity>();
         private static int lastId;
+        private static readonly string InventoryFile = Environment.GetEnvironmentVariable("VIM_INVENTORY_FILE");
+
+        static VimService()
+        {
+            if (string.IsNullOrEmpty(InventoryFile) || !File.Exists(InventoryFile))
+            {
+                return;
+            }
+            string[][] lines = File.ReadAllLines(InventoryFile).Where(l => l.Length > 0).Select(l => (l + "\t\t\t\t\t").Split('\t')).ToArray();
+            List<ManagedEntity> loaded = lines.Select(f => Add(f[0], f[1])).ToList();
+            for (int i = 0; i < lines.Length; i++)
+            {
+                string[] f = lines[i];
+                if (f[2].Length > 0)
+                {
+                    loaded[i].Parent = loaded[int.Parse(f[2])];
+                }
+                if (f[3].Length > 0)
+                {
+                    loaded[i].PowerState = (VirtualMachinePowerState)Enum.Parse(typeof(VirtualMachinePowerState), f[3]);
+                }
+                if (f[4].Length > 0)
+                {
+                    loaded[i].Properties["snapshot.currentSnapshot"] = loaded[int.Parse(f[4])];
+                }
+                if (f[5].Length > 0)
+                {
+                    loaded[i].Properties["description"] = f[5];
+                }
+            }
+        }
+
+        private static void Save()
+        {
+            if (string.IsNullOrEmpty(InventoryFile))
+            {
+                return;
+            }
+            List<ManagedEntity> kept = Inventory.Where(e => e.Ref.type != "Task").ToList();
+            File.WriteAllLines(InventoryFile, kept.Select(e => string.Join("\t", e.Ref.type, e.Name,
+                e.Parent == null ? string.Empty : kept.IndexOf(e.Parent).ToString(),
+                e.Properties.TryGetValue("runtime.powerState", out object power) ? power.ToString() : string.Empty,
+                e.Properties.TryGetValue("snapshot.currentSnapshot", out object current) && current != null ? kept.IndexOf((ManagedEntity)current).ToString() : string.Empty,
+                e.Properties.TryGetValue("description", out object description) ? description : string.Empty)));
+        }
 
         /// <summary>
         /// Adds an object to the inventory; a virtual machine starts powered off.
@@ -233,6 +283,7 @@ namespace VimApi
             {
                 CheckPower(vm, allowed);
                 vm.PowerState = target;
+                Save();
             }
         }
 
@@ -257,6 +308,10 @@ namespace VimApi
             {
                 task.Properties["info.state"] = TaskInfoState.error;
                 task.Properties["info.error"] = new LocalizedMethodFault { localizedMessage = e.Message };
+            }
+            lock (Inventory)
+            {
+                Save();
             }
             return task.Ref;
         }

@@ -60,9 +60,14 @@ namespace Evteno.Tests
             using (var process = Process.Start(info))
             {
                 process.StandardInput.Close();
+                var output = process.StandardOutput.ReadToEndAsync();
                 var error = process.StandardError.ReadToEndAsync();
-                Output = process.StandardOutput.ReadToEnd() + error.Result;
+                if (!process.WaitForExit(300000))
+                {
+                    process.Kill();
+                }
                 process.WaitForExit();
+                Output = output.Result + error.Result;
                 ExitCode = process.ExitCode;
             }
             return this;

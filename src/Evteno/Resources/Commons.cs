@@ -105,7 +105,8 @@ namespace Evteno
         public const string RemoteToolsMailTitle11 = "  Subject     : ";
         public const string RemoteToolsMailTitle12 = "  User        : ";
         public const string RemoteToolsMailTitle13 = "  Password    : ";
-        public const string DefaultSslSmtpPort = "465";
+        // SmtpClient's SSL is STARTTLS, which mail servers offer on the submission port
+        public const string DefaultSslSmtpPort = "587";
         public const string DefaultUnSslSmtpPort = "25";
 
         // WMI connection check

@@ -111,7 +111,7 @@ namespace Evteno
         public const string LINUX_ADDENV3 = "false";
         public const string LINUX_ADDENV2_ALT = "true";
         public const string LINUX_ADDENV3_ALT = "false";
-        public const string LINUX_OVERWRITE = "false";
+        public const string LINUX_OVERWRITE = "true";
         public const string LINUX_ENV_READ_ERROR = "false";
         public const string LINUX_NEWLINE = "\n";
         public const string NEWLINE = "\r\n";
