@@ -478,15 +478,21 @@ namespace Tools
                     request.ContentLength = 0;
                 }
                 using (WebResponse response = request.GetResponse())
-                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
                 {
-                    body = reader.ReadToEnd();
+                    if (request.Method != "HEAD")
+                    {
+                        using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                        {
+                            body = reader.ReadToEnd();
+                        }
+                    }
                 }
                 return string.Empty;
             }
             catch (WebException ex)
             {
-                if (ex.Response != null)
+                // A reply to HEAD has no body to read, whatever length its headers give.
+                if (ex.Response != null && request.Method != "HEAD")
                 {
                     using (StreamReader reader = new StreamReader(ex.Response.GetResponseStream()))
                     {

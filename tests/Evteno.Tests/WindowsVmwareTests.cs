@@ -66,6 +66,13 @@ namespace Evteno.Tests
         }
 
         [Fact]
+        public void UnzipStopsAtTheWmiConnection()
+        {
+            var run = Windows("<Task command=\"unzip\" file=\"C:\\a.zip\" target=\"C:\\out\" />");
+            AssertEnd(run, 1, false, "Not able to establish WMI connection with winhost.");
+        }
+
+        [Fact]
         public void WmiConnectionFailureGoesOnWhenIgnored()
         {
             var run = Windows("<Task command=\"serviceinformation\" name=\"W32Time\" ignoreExitOnError=\"true\" />");
