@@ -954,49 +954,36 @@ namespace Tools
         /// </summary>
         public static bool ModifyValueInIniFile(string file, string key, string value, string remoteMachine, NetworkCredential credential)
         {
-            try
-            {
-                using (new NetworkConnection(@"\\" + remoteMachine, credential))
-                {
-                    return LocalModifyValueInIniFile(file, key, value);
-                }
-            }
-            catch (Exception ex)
-            {
-                IniFailed(ex.Message);
-                return false;
-            }
+            return OnShare(remoteMachine, credential, () => LocalModifyValueInIniFile(file, key, value), false);
         }
 
         public static bool WriteValueToIniFile(string file, string key, string value, string section, string remoteMachine, NetworkCredential credential)
         {
-            try
-            {
-                using (new NetworkConnection(@"\\" + remoteMachine, credential))
-                {
-                    return LocalWriteValueToIniFile(file, key, value, section);
-                }
-            }
-            catch (Exception ex)
-            {
-                IniFailed(ex.Message);
-                return false;
-            }
+            return OnShare(remoteMachine, credential, () => LocalWriteValueToIniFile(file, key, value, section), false);
         }
 
         public static string ReadValueFromIniFile(string file, string key, string section, string remoteMachine, NetworkCredential credential)
+        {
+            return OnShare(remoteMachine, credential, () => LocalReadValueFromIniFile(file, key, section), string.Empty);
+        }
+
+        /// <summary>
+        /// Runs work inside a connection to the machine's shares; a failure is reported and gives
+        /// failed.
+        /// </summary>
+        static T OnShare<T>(string remoteMachine, NetworkCredential credential, Func<T> work, T failed)
         {
             try
             {
                 using (new NetworkConnection(@"\\" + remoteMachine, credential))
                 {
-                    return LocalReadValueFromIniFile(file, key, section);
+                    return work();
                 }
             }
             catch (Exception ex)
             {
                 IniFailed(ex.Message);
-                return string.Empty;
+                return failed;
             }
         }
 

@@ -10,17 +10,12 @@ using Renci.SshNet.Sftp;
 
 namespace Chilkat
 {
-    public class SFtp : Component
+    public class SFtp : SshSession<SftpClient>
     {
-        private SftpClient client;
-        private string host;
-        private int port;
         private int idleTimeoutMs;
         private readonly Dictionary<string, SftpFileStream> files = new Dictionary<string, SftpFileStream>();
         private readonly Dictionary<string, SFtpDir> dirs = new Dictionary<string, SFtpDir>();
         private int dirCount;
-
-        public int ConnectTimeoutMs { get; set; } = 30000;
 
         public int IdleTimeoutMs
         {
@@ -32,53 +27,9 @@ namespace Chilkat
             }
         }
 
-        public bool IsConnected
+        protected override SftpClient NewClient(ConnectionInfo info)
         {
-            get { return Check() && client != null && client.IsConnected; }
-        }
-
-        public bool Connect(string hostname, int port)
-        {
-            if (!Check()) return false;
-            string failure = SshLink.Probe(hostname, port, ConnectTimeoutMs);
-            if (failure != null) return Fail("Connect to " + hostname + ":" + port + ": " + failure);
-            host = hostname;
-            this.port = port;
-            return true;
-        }
-
-        public bool AuthenticatePw(string login, string password)
-        {
-            if (!Check()) return false;
-            return Open(new PasswordAuthenticationMethod(login, password ?? string.Empty));
-        }
-
-        public bool AuthenticatePk(string login, SshKey key)
-        {
-            if (!Check()) return false;
-            if (key == null || key.Key == null) return Fail("AuthenticatePk: the SshKey holds no private key.");
-            return Open(new PrivateKeyAuthenticationMethod(login, key.Key));
-        }
-
-        /// <summary>
-        /// SSH.NET authenticates and starts the SFTP subsystem in one Connect.
-        /// </summary>
-        private bool Open(AuthenticationMethod login)
-        {
-            if (host == null) return Fail("Authenticate: not connected, Connect must succeed first.");
-            try
-            {
-                client?.Dispose();
-                client = new SftpClient(SshLink.Info(host, port, ConnectTimeoutMs, login));
-                client.OperationTimeout = Operation(idleTimeoutMs);
-                client.Connect();
-                return true;
-            }
-            catch (Exception ex)
-            {
-                client = null;
-                return Fail("Authenticate " + login.Username + "@" + host + ": " + SshLink.Reason(ex));
-            }
+            return new SftpClient(info) { OperationTimeout = Operation(idleTimeoutMs) };
         }
 
         public bool InitializeSftp()

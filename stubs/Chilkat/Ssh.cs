@@ -11,7 +11,7 @@ using Renci.SshNet.Common;
 
 namespace Chilkat
 {
-    public class Ssh : Component
+    public class Ssh : SshSession<SshClient>
     {
         /// <summary>
         /// One session channel. SSH.NET opens the channel together with its exec or shell request,
@@ -32,13 +32,8 @@ namespace Chilkat
             internal int? ExitStatus;
         }
 
-        private SshClient client;
-        private string host;
-        private int port;
         private readonly Dictionary<int, Channel> channels = new Dictionary<int, Channel>();
         private int nextChannel;
-
-        public int ConnectTimeoutMs { get; set; } = 30000;
 
         public int IdleTimeoutMs { get; set; }
 
@@ -48,60 +43,21 @@ namespace Chilkat
 
         public string ChannelOpenFailReason { get; private set; } = string.Empty;
 
-        public bool IsConnected
+        protected override SshClient NewClient(ConnectionInfo info)
         {
-            get { return Check() && client != null && client.IsConnected; }
+            return new SshClient(info);
         }
 
-        public bool Connect(string hostname, int port)
+        protected override void Close()
         {
-            if (!Check()) return false;
-            string failure = SshLink.Probe(hostname, port, ConnectTimeoutMs);
-            if (failure != null) return Fail("Connect to " + hostname + ":" + port + ": " + failure);
-            host = hostname;
-            this.port = port;
-            return true;
-        }
-
-        public bool AuthenticatePw(string login, string password)
-        {
-            if (!Check()) return false;
-            return Open(new PasswordAuthenticationMethod(login, password ?? string.Empty));
-        }
-
-        public bool AuthenticatePk(string login, SshKey key)
-        {
-            if (!Check()) return false;
-            if (key == null || key.Key == null) return Fail("AuthenticatePk: the SshKey holds no private key.");
-            return Open(new PrivateKeyAuthenticationMethod(login, key.Key));
-        }
-
-        private bool Open(AuthenticationMethod login)
-        {
-            if (host == null) return Fail("Authenticate: not connected, Connect must succeed first.");
-            try
-            {
-                Disconnect();
-                client = new SshClient(SshLink.Info(host, port, ConnectTimeoutMs, login));
-                client.Connect();
-                return true;
-            }
-            catch (Exception ex)
-            {
-                client = null;
-                return Fail("Authenticate " + login.Username + "@" + host + ": " + SshLink.Reason(ex));
-            }
+            base.Close();
+            channels.Clear();
         }
 
         public void Disconnect()
         {
             if (!Check()) return;
-            if (client != null)
-            {
-                client.Dispose();
-                client = null;
-            }
-            channels.Clear();
+            Close();
         }
 
         public int OpenSessionChannel()
@@ -380,6 +336,75 @@ namespace Chilkat
                 });
                 reader.IsBackground = true;
                 reader.Start();
+            }
+        }
+    }
+
+    /// <summary>
+    /// The session Ssh and SFtp share: Connect checks that an SSH server answers, and
+    /// AuthenticatePw or AuthenticatePk log in with SSH.NET's client of the kind each one makes.
+    /// </summary>
+    public abstract class SshSession<TClient> : Component where TClient : BaseClient
+    {
+        protected TClient client;
+        protected string host;
+        protected int port;
+
+        public int ConnectTimeoutMs { get; set; } = 30000;
+
+        public bool IsConnected
+        {
+            get { return Check() && client != null && client.IsConnected; }
+        }
+
+        public bool Connect(string hostname, int port)
+        {
+            if (!Check()) return false;
+            string failure = SshLink.Probe(hostname, port, ConnectTimeoutMs);
+            if (failure != null) return Fail("Connect to " + hostname + ":" + port + ": " + failure);
+            host = hostname;
+            this.port = port;
+            return true;
+        }
+
+        public bool AuthenticatePw(string login, string password)
+        {
+            if (!Check()) return false;
+            return Open(new PasswordAuthenticationMethod(login, password ?? string.Empty));
+        }
+
+        public bool AuthenticatePk(string login, SshKey key)
+        {
+            if (!Check()) return false;
+            if (key == null || key.Key == null) return Fail("AuthenticatePk: the SshKey holds no private key.");
+            return Open(new PrivateKeyAuthenticationMethod(login, key.Key));
+        }
+
+        protected abstract TClient NewClient(ConnectionInfo info);
+
+        protected virtual void Close()
+        {
+            client?.Dispose();
+            client = null;
+        }
+
+        /// <summary>
+        /// SSH.NET logs in (and for SFTP starts the subsystem) in one Connect.
+        /// </summary>
+        private bool Open(AuthenticationMethod login)
+        {
+            if (host == null) return Fail("Authenticate: not connected, Connect must succeed first.");
+            try
+            {
+                Close();
+                client = NewClient(SshLink.Info(host, port, ConnectTimeoutMs, login));
+                client.Connect();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                client = null;
+                return Fail("Authenticate " + login.Username + "@" + host + ": " + SshLink.Reason(ex));
             }
         }
     }
