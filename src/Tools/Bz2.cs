@@ -1,11 +1,10 @@
 using System.Net;
-using ICSharpCode.SharpZipLib.BZip2;
 
 namespace Tools
 {
     /// <summary>
     /// Static helpers that create or extract bzip2-compressed TAR archives, doing the work of the
-    /// Tgz helpers with a bzip2 stream.
+    /// Tgz helpers with the bzip2 calls of Chilkat.Tar.
     /// </summary>
     class Bz2
     {
@@ -13,12 +12,12 @@ namespace Tools
 
         public static bool Compress(string fileName, string directory, string writeFormat, string overwrite, string remoteMachine, NetworkCredential credential)
         {
-            return Tgz.CompressWith(fileName, directory, overwrite, remoteMachine, credential, output => new BZip2OutputStream(output));
+            return Tgz.CompressWith(fileName, directory, overwrite, remoteMachine, credential, (tar, file) => tar.WriteTarBz2(file));
         }
 
         public static bool Extract(string fileName, string target, string overwrite, string remoteMachine, NetworkCredential credential)
         {
-            return Tgz.ExtractWith(fileName, target, overwrite, remoteMachine, credential, input => new BZip2InputStream(input));
+            return Tgz.ExtractWith(fileName, target, overwrite, remoteMachine, credential, (tar, file) => tar.UntarBz2(file));
         }
 
         #endregion

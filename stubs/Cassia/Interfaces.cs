@@ -19,15 +19,11 @@ namespace Cassia
 
     public interface ITerminalServicesSession
     {
-        ITerminalServer Server { get; }
-        int SessionId { get; }
     }
 
     public interface ITerminalServerHandle : IDisposable
     {
         IntPtr Handle { get; }
-        bool IsOpen { get; }
-        string ServerName { get; }
         void Open();
         void Close();
     }

@@ -55,13 +55,7 @@ namespace Cassia.Impl
     {
         public TerminalServicesSession(ITerminalServer server, int sessionId)
         {
-            Server = server;
-            SessionId = sessionId;
         }
-
-        public ITerminalServer Server { get; private set; }
-
-        public int SessionId { get; private set; }
     }
 
     /// <summary>
@@ -69,42 +63,33 @@ namespace Cassia.Impl
     /// </summary>
     public class RemoteServerHandle : ITerminalServerHandle
     {
+        private readonly string _serverName;
         private IntPtr _handle = IntPtr.Zero;
 
         public RemoteServerHandle(string serverName)
         {
-            ServerName = serverName;
+            _serverName = serverName;
         }
 
         public IntPtr Handle
         {
             get
             {
-                if (!IsOpen)
+                if (_handle == IntPtr.Zero)
                 {
-                    throw new InvalidOperationException("Server connection to " + ServerName + " is not open.");
+                    throw new InvalidOperationException("Server connection to " + _serverName + " is not open.");
                 }
                 return _handle;
             }
         }
 
-        public bool IsOpen
-        {
-            get
-            {
-                return _handle != IntPtr.Zero;
-            }
-        }
-
-        public string ServerName { get; private set; }
-
         public void Open()
         {
-            if (IsOpen)
+            if (_handle != IntPtr.Zero)
             {
                 return;
             }
-            _handle = NativeMethods.WTSOpenServer(ServerName);
+            _handle = NativeMethods.WTSOpenServer(_serverName);
             if (_handle == IntPtr.Zero)
             {
                 throw new Win32Exception();
@@ -113,7 +98,7 @@ namespace Cassia.Impl
 
         public void Close()
         {
-            if (IsOpen)
+            if (_handle != IntPtr.Zero)
             {
                 NativeMethods.WTSCloseServer(_handle);
                 _handle = IntPtr.Zero;

@@ -1,8 +1,11 @@
-// Part of the stand-in for the Chilkat .NET library: tar archives (Tar), handed on to SharpZipLib.
+// Part of the stand-in for the Chilkat .NET library: tar archives (Tar), plain or compressed with
+// gzip or bzip2, handed on to SharpZipLib.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using ICSharpCode.SharpZipLib.BZip2;
+using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Tar;
 
 namespace Chilkat
@@ -37,10 +40,44 @@ namespace Chilkat
 
         public bool WriteTar(string tarPath)
         {
+            return Write(tarPath, file => file);
+        }
+
+        public bool WriteTarGz(string gzPath)
+        {
+            return Write(gzPath, file => new GZipOutputStream(file));
+        }
+
+        public bool WriteTarBz2(string bz2Path)
+        {
+            return Write(bz2Path, file => new BZip2OutputStream(file));
+        }
+
+        /// <summary>
+        /// Extracts into UntarFromDir, replacing existing files. Returns the number of files written,
+        /// or -1 on failure.
+        /// </summary>
+        public int Untar(string tarPath)
+        {
+            return Read(tarPath, file => file);
+        }
+
+        public bool UntarGz(string tgzPath)
+        {
+            return Read(tgzPath, file => new GZipInputStream(file)) >= 0;
+        }
+
+        public bool UntarBz2(string bz2Path)
+        {
+            return Read(bz2Path, file => new BZip2InputStream(file)) >= 0;
+        }
+
+        private bool Write(string path, Func<System.IO.Stream, System.IO.Stream> compression)
+        {
             if (!Check()) return false;
             try
             {
-                using (TarOutputStream output = new TarOutputStream(File.Create(tarPath), Encoding.UTF8))
+                using (TarOutputStream output = new TarOutputStream(compression(File.Create(path)), Encoding.UTF8))
                 {
                     foreach (string root in roots)
                     {
@@ -55,17 +92,13 @@ namespace Chilkat
             }
         }
 
-        /// <summary>
-        /// Extracts into UntarFromDir, replacing existing files. Returns the number of files written,
-        /// or -1 on failure.
-        /// </summary>
-        public int Untar(string tarPath)
+        private int Read(string path, Func<System.IO.Stream, System.IO.Stream> decompression)
         {
             if (!Check()) return -1;
             int count = 0;
             try
             {
-                using (TarInputStream input = new TarInputStream(File.OpenRead(tarPath), Encoding.UTF8))
+                using (TarInputStream input = new TarInputStream(decompression(File.OpenRead(path)), Encoding.UTF8))
                 {
                     TarEntry entry;
                     while ((entry = input.GetNextEntry()) != null)

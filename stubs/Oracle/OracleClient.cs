@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 
 namespace Oracle.ManagedDataAccess.Client
 {
-    public class OracleConnection : IDisposable
+    public class OracleConnection
     {
         public OracleConnection(string connectionString)
         {
@@ -45,11 +45,6 @@ namespace Oracle.ManagedDataAccess.Client
 
         public void Close()
         {
-        }
-
-        public void Dispose()
-        {
-            Close();
         }
 
         public OracleCommand CreateCommand()
@@ -105,10 +100,6 @@ namespace Oracle.ManagedDataAccess.Client
     /// </summary>
     public class OracleDataReader : IDisposable
     {
-        private OracleDataReader()
-        {
-        }
-
         public int FieldCount
         {
             get

@@ -12,15 +12,12 @@ namespace VMware.Security.CredentialStore
     /// </summary>
     public class CredentialStore : ICredentialStore
     {
-        private readonly FileInfo _file;
-
         public CredentialStore()
         {
         }
 
         public CredentialStore(FileInfo file)
         {
-            _file = file;
         }
     }
 }

@@ -12,7 +12,7 @@ namespace VimApi
         public string Value;
     }
 
-    public enum TaskInfoState { queued, running, success, error }
+    public enum TaskInfoState { success, error }
 
     public enum VirtualMachinePowerState { poweredOff, poweredOn, suspended }
 

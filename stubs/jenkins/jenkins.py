@@ -3,7 +3,7 @@
 bash, its parameters in the environment, and keeps the console text and the result. Reading is
 open to anonymous users; changing needs the configured user (Basic authorization), and wrong
 credentials are refused on every request."""
-import argparse, base64, json, os, re, subprocess, tempfile, threading, time
+import argparse, base64, os, re, subprocess, tempfile, threading, time
 import xml.etree.ElementTree as ET
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qsl, quote, urlsplit
@@ -130,9 +130,7 @@ class Jenkins(BaseHTTPRequestHandler):
             data["action"] = {"parameterDefinition": [{"defaultParameterValue": {"name": n, "value": d}, "name": n} for n, d in definitions]}
         return data
 
-    def api(self, kind, tail, data):
-        if tail.endswith("/api/json"):
-            return self.reply(200, json.dumps(data), "application/json;charset=utf-8")
+    def api(self, kind, data):
         return self.reply(200, ET.tostring(xml_of(kind, data), encoding="unicode"), "application/xml;charset=utf-8")
 
     def find_build(self, job, which):
@@ -152,18 +150,18 @@ class Jenkins(BaseHTTPRequestHandler):
             return self.reply(401, "Invalid password/token for user", headers={"WWW-Authenticate": 'Basic realm="Jenkins"'})
         path = re.sub("/+", "/", urlsplit(self.path).path)
         with LOCK:
-            if path in ("/", "/api/xml", "/api/json"):
+            if path in ("/", "/api/xml"):
                 data = {"mode": "NORMAL", "nodeName": "", "url": self.base(),
                         "job": [{"name": n, "url": self.job_url(n), "color": self.color(j)} for n, j in sorted(JOBS.items())]}
                 if path == "/":
                     return self.reply(200, "<html><body>Jenkins: %d job(s)</body></html>" % len(JOBS), "text/html;charset=utf-8")
-                return self.api("hudson", path, data)
-            m = re.fullmatch(r"/view/([^/]+)/api/(xml|json)", path)
+                return self.api("hudson", data)
+            m = re.fullmatch(r"/view/([^/]+)/api/xml", path)
             if m:
                 if m.group(1) not in VIEWS:
                     return self.reply(404, "No such view")
                 jobs = [{"name": n, "url": self.job_url(n), "color": self.color(JOBS[n])} for n in VIEWS[m.group(1)] if n in JOBS]
-                return self.api("listView", path, {"job": jobs, "name": m.group(1)})
+                return self.api("listView", {"job": jobs, "name": m.group(1)})
             m = re.fullmatch(r"/job/([^/]+)(/.*)?", path)
             job = JOBS.get(m.group(1)) if m else None
             if job is None:
@@ -173,9 +171,9 @@ class Jenkins(BaseHTTPRequestHandler):
                 return self.reply(200, "<html><body>Project %s</body></html>" % name, "text/html;charset=utf-8")
             if tail == "/config.xml":
                 return self.reply(200, job["config"], "application/xml;charset=utf-8")
-            if tail in ("/api/xml", "/api/json"):
-                return self.api("freeStyleProject", tail, self.job_data(name, job))
-            m = re.fullmatch(r"/([^/]+)(/api/(?:xml|json)|/consoleText|/nextBuildNumber)", tail)
+            if tail == "/api/xml":
+                return self.api("freeStyleProject", self.job_data(name, job))
+            m = re.fullmatch(r"/([^/]+)(/api/xml|/consoleText|/nextBuildNumber)", tail)
             build = self.find_build(job, m.group(1)) if m else None
             if build is None:
                 return self.reply(404, "Not Found")
@@ -183,7 +181,7 @@ class Jenkins(BaseHTTPRequestHandler):
                 return self.reply(200, build["log"])
             if m.group(2) == "/nextBuildNumber":
                 return self.reply(200, str(build["number"] + 1))
-            return self.api("freeStyleBuild", m.group(2), self.build_data(build))
+            return self.api("freeStyleBuild", self.build_data(build))
 
     def do_POST(self):
         user = self.user()
@@ -215,7 +213,7 @@ class Jenkins(BaseHTTPRequestHandler):
                     return self.reply(500, "Failed to parse the job configuration: %s" % error)
                 JOBS[name] = {"config": body, "disabled": "<disabled>true</disabled>" in body, "builds": [], "next": 1}
                 return self.reply(200)
-            m = re.fullmatch(r"/job/([^/]+)/(config\.xml|build|buildWithParameters|delete|doDelete|disable|enable)", path)
+            m = re.fullmatch(r"/job/([^/]+)/(config\.xml|build|buildWithParameters|delete|disable)", path)
             job = JOBS.get(m.group(1)) if m else None
             if job is None:
                 return self.reply(404, "Not Found")
@@ -227,11 +225,11 @@ class Jenkins(BaseHTTPRequestHandler):
                     return self.reply(500, "Failed to parse the job configuration: %s" % error)
                 job["config"] = body
                 return self.reply(200)
-            if action in ("delete", "doDelete"):
+            if action == "delete":
                 del JOBS[name]
                 return self.reply(302, headers={"Location": self.base()})
-            if action in ("disable", "enable"):
-                job["disabled"] = action == "disable"
+            if action == "disable":
+                job["disabled"] = True
                 return self.reply(302, headers={"Location": self.job_url(name)})
             if job["disabled"]:
                 return self.reply(409, "Job %s is disabled" % name)

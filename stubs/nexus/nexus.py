@@ -165,7 +165,7 @@ class Nexus(BaseHTTPRequestHandler):
         if m:
             known = any(m.group(1) in (p["id"], p["name"]) for p in staging["profiles"])
             return self.reply(405 if known else 404, "Method Not Allowed" if known else "Not Found")
-        if path not in ("/service/local/staging/profiles", "/service/local/staging/profiles.json"):
+        if path != "/service/local/staging/profiles.json":
             return self.reply(404, "Not Found")
         rows = [element("stagingProfileRepository", leaves(profileId=p["id"], profileName=p["name"], repositoryId=r["id"],
                                                            description=r.get("description", ""), type=r["state"]))

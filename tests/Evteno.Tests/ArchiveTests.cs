@@ -87,12 +87,10 @@ namespace Evteno.Tests
         [InlineData("bzip2", "unbzip2", "bzip2")]
         public void TarCommandsRoundTripTheDirectory(string create, string extract, string compression)
         {
-            var run = Sources(Task(create, "file=\"out.t\" directory=\"in/src\"") + Task(extract, "file=\"out.t\" target=\"x\""));
-            // tar and untar are Chilkat's; the compressed forms are Evteno's own and run from its start.
-            run = compression == null ? run.RunUnlocked() : run.Run();
+            var run = Sources(Task(create, "file=\"out.t\" directory=\"in/src\"") + Task(extract, "file=\"out.t\" target=\"x\"")).RunUnlocked();
             AssertDone(run);
-            Assert.Contains("Untared 2 files", run.Output);
             Assert.Equal("hello", run.Read("x/src/a.txt"));
+            Assert.Equal("world", run.Read("x/src/sub/b.txt"));
             Stream file = File.OpenRead(run.PathOf("out.t"));
             file = compression == "gzip" ? new GZipInputStream(file) : compression == "bzip2" ? new BZip2InputStream(file) : file;
             Assert.Equal("src/a.txt=hello;src/sub/b.txt=world", TarFiles(file));
@@ -107,7 +105,7 @@ namespace Evteno.Tests
         [InlineData(Zipped + "<Task command=\"extract\" file=\"out.zip\" target=\"y\" password=\"pw\" />", "target directory [y] already exist")]
         [InlineData("<Task command=\"tar\" file=\"in/extra.txt\" directory=\"in/src\" />", "file [in/extra.txt] exist, if you wish to overwrite")]
         [InlineData("<Task command=\"untar\" file=\"none.tar\" target=\"x\" />", "File: [none.tar] does not exists.")]
-        [InlineData("<Task command=\"tgz\" file=\"out.t\" directory=\"in/src\" /><Task command=\"untgz\" file=\"out.t\" target=\"in\" />", "target file [in/src/a.txt] exist")]
+        [InlineData("<Task command=\"tgz\" file=\"out.t\" directory=\"in/src\" /><Task command=\"untgz\" file=\"out.t\" target=\"in/extra.txt\" />", "target file [in/extra.txt] exist")]
         public void FailuresStopTheRunWithTheirMessage(string tasks, string message)
         {
             var run = Sources(tasks).Write("y/src/a.txt/keep", "").RunUnlocked();
@@ -121,11 +119,12 @@ namespace Evteno.Tests
         [InlineData("appendandrename", "file=\"out.zip\" source=\"in/extra.txt\" target=\"\"", "Did not specify a target name for this file")]
         [InlineData("zip", "file=\"out.zip\" objectToCompress=\"in/src\"", "Component is not unlocked")]
         [InlineData("untar", "file=\"in/extra.txt\" target=\"x\"", "Component is not unlocked")]
+        [InlineData("tgz", "file=\"out.t\" directory=\"in/src\"", "Component is not unlocked")]
         public void FromTheStartEmptyFieldsAndTheLockedComponentStopTheRun(string command, string fields, string message)
         {
             var run = Sources(Task(command, fields)).Run();
             Assert.True(run.ExitCode == 1 && run.Output.Contains(message), run.Output);
-            Assert.False(File.Exists(run.PathOf("out.zip")) || Directory.Exists(run.PathOf("x")), run.Output);
+            Assert.False(File.Exists(run.PathOf("out.zip")) || File.Exists(run.PathOf("out.t")) || Directory.Exists(run.PathOf("x")), run.Output);
         }
     }
 }
