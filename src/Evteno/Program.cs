@@ -100,6 +100,10 @@ namespace Evteno
         /// </summary>
         private static void Main(string[] args)
         {
+            // However the run ends, Mono then stops the thread pool's threads; one still handing on
+            // the last network reply stops the runtime with it. That work is left a moment first.
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => System.Threading.Thread.Sleep(100);
+
             bool taskParse = false;
             if (args.Length > 0)
             {

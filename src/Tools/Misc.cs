@@ -492,11 +492,14 @@ namespace Tools
             catch (WebException ex)
             {
                 // A reply to HEAD has no body to read, whatever length its headers give.
-                if (ex.Response != null && request.Method != "HEAD")
+                using (WebResponse response = ex.Response)
                 {
-                    using (StreamReader reader = new StreamReader(ex.Response.GetResponseStream()))
+                    if (response != null && request.Method != "HEAD")
                     {
-                        body = reader.ReadToEnd();
+                        using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                        {
+                            body = reader.ReadToEnd();
+                        }
                     }
                 }
                 return ex.Message;

@@ -184,6 +184,8 @@ class Jenkins(BaseHTTPRequestHandler):
             return self.api("freeStyleBuild", self.build_data(build))
 
     def do_POST(self):
+        # The body is read before any answer, so a refused request leaves no bytes on the connection.
+        body = self.rfile.read(int(self.headers.get("Content-Length") or 0)).decode("utf-8", "replace")
         user = self.user()
         if user is None:
             return self.reply(401, "Invalid password/token for user", headers={"WWW-Authenticate": 'Basic realm="Jenkins"'})
@@ -191,7 +193,6 @@ class Jenkins(BaseHTTPRequestHandler):
             return self.reply(403, "Authentication required")
         url = urlsplit(self.path)
         query = dict(parse_qsl(url.query))
-        body = self.rfile.read(int(self.headers.get("Content-Length") or 0)).decode("utf-8", "replace")
         path = re.sub("/+", "/", url.path)
         with LOCK:
             if path in ("/createItem", "/createView"):

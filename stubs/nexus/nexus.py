@@ -173,12 +173,13 @@ class Nexus(BaseHTTPRequestHandler):
         return self.reply(200, element("stagingRepositories", [element("data", rows)]))
 
     def do_POST(self):
+        # The body is read before any answer, so a refused request leaves no bytes on the connection.
+        body = self.rfile.read(int(self.headers.get("Content-Length") or 0))
         path, _ = self.route()
         if path is None:
             return self.reply(404, "Not Found")
         if not self.allowed(True):
             return
-        body = self.rfile.read(int(self.headers.get("Content-Length") or 0))
         with LOCK:
             if path in ("/service/local/artifact/maven/content", "/service/local/artifact/nuget/content"):
                 return self.upload(path, body)
