@@ -4,7 +4,7 @@ namespace Tools
 {
     /// <summary>
     /// Static helpers that create or extract bzip2-compressed TAR archives, doing the work of the
-    /// Tgz helpers with the bzip2 calls of Chilkat.Tar.
+    /// TAR helpers with the bzip2 calls of Chilkat.Tar.
     /// </summary>
     class Bz2
     {
@@ -12,12 +12,12 @@ namespace Tools
 
         public static bool Compress(string fileName, string directory, string writeFormat, string overwrite, string remoteMachine, NetworkCredential credential)
         {
-            return Tgz.CompressWith(fileName, directory, overwrite, remoteMachine, credential, (tar, file) => tar.WriteTarBz2(file));
+            return Tar.CompressWith(fileName, directory, overwrite, remoteMachine, credential, (tar, file) => tar.WriteTarBz2(file));
         }
 
         public static bool Extract(string fileName, string target, string overwrite, string remoteMachine, NetworkCredential credential)
         {
-            return Tgz.ExtractWith(fileName, target, overwrite, remoteMachine, credential, (tar, file) => tar.UntarBz2(file));
+            return Tar.ExtractWith(fileName, target, overwrite, remoteMachine, credential, (tar, file) => tar.UntarBz2(file));
         }
 
         #endregion

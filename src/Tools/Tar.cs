@@ -17,6 +17,15 @@ namespace Tools
 
         public static bool Compress(string fileName, string directory, string writeFormat, string overwrite, string remoteMachine, NetworkCredential credential)
         {
+            return CompressWith(fileName, directory, overwrite, remoteMachine, credential, (tar, file) => tar.WriteTar(file));
+        }
+
+        /// <summary>
+        /// The work of Compress, with the call that writes the archive given: Tgz and Bz2 pass
+        /// the compressed forms.
+        /// </summary>
+        internal static bool CompressWith(string fileName, string directory, string overwrite, string remoteMachine, NetworkCredential credential, Func<Chilkat.Tar, string, bool> write)
+        {
             Chilkat.Tar tar = new Chilkat.Tar();
             fileName = RemoteTools.SetStringProperty(fileName, false, false);
             directory = RemoteTools.SetStringProperty(directory, false, false);
@@ -55,7 +64,7 @@ namespace Tools
                 }
 
                 // An existing output file is only a problem when overwrite is off. When it is on,
-                // WriteTar is left to replace the file.
+                // the archive's write is left to replace the file.
                 if (File.Exists(fileName))
                 {
                     if (!boolOverwrite)
@@ -91,7 +100,7 @@ namespace Tools
                     return false;
                 }
 
-                success = tar.WriteTar(fileName);
+                success = write(tar, fileName);
                 if (!success)
                 {
                     Evteno.Program.logger.WriteLineRed("FAILED", false);
@@ -115,6 +124,22 @@ namespace Tools
         }
 
         public static bool Extract(string fileName, string target, string overwrite, string remoteMachine, NetworkCredential credential)
+        {
+            int numFilesUnTared = 0;
+            // A negative count means failure. Zero files extracted still reports SUCCESS.
+            if (!ExtractWith(fileName, target, overwrite, remoteMachine, credential, (tar, file) => (numFilesUnTared = tar.Untar(file)) >= 0))
+            {
+                return false;
+            }
+            Evteno.Program.logger.WriteLineSuccess("Untared " + Convert.ToString(numFilesUnTared) + " files");
+            return true;
+        }
+
+        /// <summary>
+        /// The work of Extract, with the call that extracts the archive given: Tgz and Bz2 pass
+        /// the compressed forms.
+        /// </summary>
+        internal static bool ExtractWith(string fileName, string target, string overwrite, string remoteMachine, NetworkCredential credential, Func<Chilkat.Tar, string, bool> untar)
         {
             Chilkat.Tar tar = new Chilkat.Tar();
             fileName = RemoteTools.SetStringProperty(fileName, false, false);
@@ -179,16 +204,13 @@ namespace Tools
                 // under UntarFromDir.
                 tar.NoAbsolutePaths = true;
 
-                int numFilesUnTared = tar.Untar(fileName);
-                // A negative count means failure. Zero files extracted still reports SUCCESS.
-                if (numFilesUnTared < 0)
+                if (!untar(tar, fileName))
                 {
                     Evteno.Program.logger.WriteLineRed("FAILED", false);
                     Evteno.Program.logger.WriteLineError("Unable to Untar file [" + fileName + "]" + ": " + tar.LastErrorText);
                     return false;
                 }
                 Evteno.Program.logger.WriteLineGreen("SUCCESS", false);
-                Evteno.Program.logger.WriteLineSuccess("Untared " + Convert.ToString(numFilesUnTared) + " files");
             }
             return true;
         }

@@ -89,6 +89,8 @@ namespace Evteno.Tests
         {
             var run = Sources(Task(create, "file=\"out.t\" directory=\"in/src\"") + Task(extract, "file=\"out.t\" target=\"x\"")).RunUnlocked();
             AssertDone(run);
+            // Chilkat's Untar counts the files it wrote; the compressed forms only succeed or fail.
+            Assert.Equal(compression == null, run.Output.Contains("Untared 2 files"));
             Assert.Equal("hello", run.Read("x/src/a.txt"));
             Assert.Equal("world", run.Read("x/src/sub/b.txt"));
             Stream file = File.OpenRead(run.PathOf("out.t"));
