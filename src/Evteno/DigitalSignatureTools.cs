@@ -120,18 +120,38 @@ namespace Evteno
             //The signature string can be used as a detached signature for other applications to verify. 
             //However, Chilkat also allows the signature to be embedded within the bindata object itself.
             success = crypt.OpaqueSignBd(bindata);
+            if (!success)
+            {
+                if (debug)
+                {
+                    Program.logger.WriteLineRed("Error: ", false);
+                    errMsg = Tools.Misc.GetValueFromString(crypt.LastErrorText, "ExpireMsg=", "IncludeVerboseLog=", true);
+                    Program.logger.WriteLineError(errMsg, 1);
+                }
+                System.Environment.Exit(1);
+            }
             // OpaqueSignBd replaces the contents of bindata with the signed data, so the written
             // file is the signed form, not the original bytes. With targetPath "out" and binFile
             // "app.exe" the output is "out\app.exe".
             if (!string.IsNullOrEmpty(targetPath))
             {
-                success = bindata.WriteFile(targetPath + @"\" + binFile);
+                success = bindata.WriteFile(System.IO.Path.Combine(targetPath, System.IO.Path.GetFileName(binFile)));
             }
             else
             {
                 // With an empty targetPath the output path is binFile itself, so the input file is
                 // overwritten with its signed form.
                 success = bindata.WriteFile(targetPath + binFile);
+            }
+            if (!success)
+            {
+                if (debug)
+                {
+                    Program.logger.WriteLineRed("Error: ", false);
+                    errMsg = "Signed file could not be written";
+                    Program.logger.WriteLineError(errMsg, 1);
+                }
+                System.Environment.Exit(1);
             }
         }
 
@@ -177,9 +197,6 @@ namespace Evteno
                 Chilkat.Cert signer = null;
                 Chilkat.Cert encryptor = null;
 
-                bool encrypted = mime.ContainsEncryptedParts();
-                bool signed = mime.ContainsSignedParts();
-
                 mime.UnwrapExtras = false;
 
                 success = mime.LoadMimeFile(mimeFile);
@@ -194,6 +211,9 @@ namespace Evteno
                     mime.UnwrapExtras = false;
                     System.Environment.Exit(1);
                 }
+
+                bool encrypted = mime.ContainsEncryptedParts();
+                bool signed = mime.ContainsSignedParts();
 
                 // UnwrapSecurity returns false when decryption or signature checking fails, and
                 // that exits with code 1.
@@ -237,6 +257,16 @@ namespace Evteno
 
                 Program.logger.WriteLineInfo("Saving new unwrapped MIME to " + fileName);
                 success = mime.SaveMime(fileName);
+                if (!success)
+                {
+                    if (debug)
+                    {
+                        Program.logger.WriteLineRed("Error: ", false);
+                        errMsg = Tools.Misc.GetValueFromString(mime.LastErrorText, "ExpireMsg=", "IncludeVerboseLog=", true);
+                        Program.logger.WriteLineError(errMsg, 1);
+                    }
+                    System.Environment.Exit(1);
+                }
             }
             catch (System.Exception)
             {
@@ -256,7 +286,7 @@ namespace Evteno
 
         /// <summary>
         /// Creates an enveloping XML digital signature with the RSA private key read from pemFile,
-        /// over XML fetched by HTTP.
+        /// over the XML read from xmlFile, and writes the signed XML back to xmlFile.
         /// </summary>
         public static void SignXMLRSAKey(string pemFile, string xmlFile, bool debug = true)
         {
@@ -325,19 +355,17 @@ namespace Evteno
                 System.Environment.Exit(1);
             }
 
-            string url = "https://svn.chilkatsoft.com/repos/DEMO-CS/trunk/PrivKey";
             http = new Http();
             
             Chilkat.StringBuilder sbXmlDSigKey = new Chilkat.StringBuilder();
-            // The document to sign is downloaded into a Chilkat StringBuilder rather than read
-            // from disk.
-            success = http.QuickGetSb(url, sbXmlDSigKey);
+            // The document to sign is read from xmlFile into a Chilkat StringBuilder.
+            success = sbXmlDSigKey.LoadFile(xmlFile, "utf-8");
             if (!success)
             {
                 if (debug)
                 {
                     Program.logger.WriteLineRed("Error: ", false);
-                    errMsg = Tools.Misc.GetValueFromString(http.LastErrorText, "ExpireMsg=", "IncludeVerboseLog=", true);
+                    errMsg = "XML file could not be loaded (" + xmlFile + ")";
                     Program.logger.WriteLineError(errMsg, 1);
                 }
                 System.Environment.Exit(1);
@@ -377,6 +405,18 @@ namespace Evteno
                 {
                     Program.logger.WriteLineRed("Error: ", false);
                     errMsg = Tools.Misc.GetValueFromString(dsigGen.LastErrorText, "ExpireMsg=", "IncludeVerboseLog=", true);
+                    Program.logger.WriteLineError(errMsg, 1);
+                }
+                System.Environment.Exit(1);
+            }
+
+            success = sbXmlDSigKey.WriteFile(xmlFile, "utf-8", false);
+            if (!success)
+            {
+                if (debug)
+                {
+                    Program.logger.WriteLineRed("Error: ", false);
+                    errMsg = "Signed XML could not be written (" + xmlFile + ")";
                     Program.logger.WriteLineError(errMsg, 1);
                 }
                 System.Environment.Exit(1);

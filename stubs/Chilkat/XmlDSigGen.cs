@@ -1,6 +1,7 @@
 // Part of the stand-in for the Chilkat .NET library: enveloping XML signatures (XmlDSigGen, StringBuilder), handed on to System.Security.Cryptography.Xml.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
 using System.Xml;
@@ -101,5 +102,42 @@ namespace Chilkat
     public class StringBuilder : Component
     {
         internal string Text = string.Empty;
+
+        /// <summary>
+        /// Replaces the text with the file's contents, read in the given charset.
+        /// </summary>
+        public bool LoadFile(string path, string charset)
+        {
+            if (!Check()) return false;
+            try
+            {
+                Text = System.IO.File.ReadAllText(path, System.Text.Encoding.GetEncoding(charset));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return Fail("LoadFile " + path + ": " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Writes the text to the file in the given charset, with its byte order mark only when
+        /// emitBom is set.
+        /// </summary>
+        public bool WriteFile(string path, string charset, bool emitBom)
+        {
+            if (!Check()) return false;
+            try
+            {
+                System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(charset);
+                byte[] bom = emitBom ? encoding.GetPreamble() : new byte[0];
+                System.IO.File.WriteAllBytes(path, bom.Concat(encoding.GetBytes(Text)).ToArray());
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return Fail("WriteFile " + path + ": " + ex.Message);
+            }
+        }
     }
 }
