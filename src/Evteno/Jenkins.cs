@@ -134,7 +134,7 @@ namespace Evteno
 
         /// <summary>
         /// Tries a plain load first. It retries over WebClient with credentials only when that load
-        /// failed with "Access is denied" and a user name is set. Returns false only when the retry
+        /// failed with "Access is denied" or HTTP 401 and a user name is set. Returns false only when the retry
         /// throws. Any other load failure returns true with an empty document, so callers see empty
         /// results rather than false.
         /// </summary>
@@ -151,8 +151,10 @@ namespace Evteno
             }
             catch (Exception ex)
             {
-                // The retry decision rests on the exception's message text, not on its type.
-                if (ex.Message.Contains("Access is denied"))
+                // The retry decision rests on the exception's message text or an HTTP 401 response.
+                WebException webException = ex as WebException;
+                HttpWebResponse httpResponse = webException != null ? webException.Response as HttpWebResponse : null;
+                if (ex.Message.Contains("Access is denied") || (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.Unauthorized))
                     flag = true;
             }
             try
@@ -225,7 +227,7 @@ namespace Evteno
         public Dictionary<string, string> GetBuildParameters(string jobName, string buildNumber)
         {
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
-            string str1 = apiXmlPath + "/" + jobName + "/" + buildNumber + apiXmlPath;
+            string str1 = jenkinsPath + "/job/" + jobName + "/" + buildNumber + apiXmlPath;
             string str2 = "/workflowRun/action/parameter";
             string empty = string.Empty;
             errorMessage = string.Empty;
@@ -374,7 +376,7 @@ namespace Evteno
                 string str13 = jenkins.GetValue("/freeStyleBuild/builtOn");
                 string str14 = jenkins.GetValue("/freeStyleBuild/action/cause/userId");
                 bool failed = false;
-                string buildUrl = str10 + str9;
+                string buildUrl = str2;
                 // The check ignores case and matches any status containing "failed".
                 if (status.ToLower().Contains("failed"))
                     failed = true;
@@ -430,13 +432,13 @@ namespace Evteno
                     str = str + "        User: " + Tools.Misc.UppercaseFirst(str12) + Environment.NewLine;
                 if (!string.IsNullOrEmpty(str11))
                     str = str + str11 + Environment.NewLine;
-                str = str + "        URL: " + str10 + Environment.NewLine;
+                str = str + "        URL: " + str2 + Environment.NewLine;
                 str += "   ALT TESTS";
                 if (failed)
                     str = str + Environment.NewLine + "     FAILED – Must fix." + Environment.NewLine;
                 else
                     str = str + Environment.NewLine + "      I]. Set is ready." + Environment.NewLine + "      II]. Set environment to START PROCESS." + Environment.NewLine;
-                str = str + "      III]  Machine running Jenkins Build: " + str9 + Environment.NewLine;
+                str = str + "      III]  Machine running Jenkins Build: " + str13 + Environment.NewLine;
                 if (failed)
                     str = str + "      IV]  Machines setup in Environments: NA" + Environment.NewLine;
                 else
@@ -571,13 +573,13 @@ namespace Evteno
             List<string> nodesByLabel = new List<string>();
             string str = string.Empty;
             List<string> list = GetNodesByLabel(labelName, jenkinsPath);
-            foreach (string key in list)
+            foreach (string key in list ?? nodesByLabel)
             {
                 str = jenkinsPath + "/computer/" + key + "/config.xml";
                 if (!string.IsNullOrEmpty(str) && Open(str))
                 {
                     XmlNode xmlNode = doc.SelectSingleNode("/slave/numExecutors/text()");
-                    if (!dictionary.ContainsKey(key))
+                    if (xmlNode != null && !dictionary.ContainsKey(key))
                         dictionary.Add(key, xmlNode.InnerText);
                 }
             }

@@ -1383,7 +1383,7 @@ namespace Evteno
             lNodes = GetNodesByLabel(labelName);
             XmlNode node;
             // Each node's computer page is loaded in turn, and each load replaces doc.
-            foreach ( string sNodeName in lNodes ) {
+            foreach ( string sNodeName in lNodes ?? new List<string>() ) {
                 xmlUrl = (string)jenkinsPath + "computer/"+ sNodeName + "/api/xml";
                 if (!string.IsNullOrEmpty(xmlUrl)) {
                     if (this.Open(xmlUrl)) {
@@ -1392,7 +1392,7 @@ namespace Evteno
                         node = doc.SelectSingleNode(@"/computer/executor/executable/number");
                         // A node name that appears twice is recorded only once, with the value
                         // from its first page.
-                        if (!dReturn.ContainsKey(sNodeName)) { 
+                        if (node != null && !dReturn.ContainsKey(sNodeName)) { 
                             dReturn.Add(sNodeName, node.InnerText);
                         }                        
                     }
