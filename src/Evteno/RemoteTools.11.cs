@@ -250,7 +250,7 @@ namespace Evteno
                             currentRemoteMachine = arrLine[0];
                             if (!string.IsNullOrEmpty(arrLine[1]))
                             {
-                                currentCredential.UserName = arrLine[1].Trim();
+                                currentCredential = new NetworkCredential(arrLine[1].Trim(), string.Empty);
                                 if (!string.IsNullOrEmpty(arrLine[2]))
                                     currentCredential.Password = arrLine[2].Trim();
                                 else
@@ -258,12 +258,12 @@ namespace Evteno
                             }
                             else
                             {
-                                currentCredential = Program.credential;
+                                currentCredential = new NetworkCredential(Program.credential.UserName, Program.credential.Password, Program.credential.Domain);
                             }
                         }
                         else
                         {
-                            currentCredential = Program.credential;
+                            currentCredential = new NetworkCredential(Program.credential.UserName, Program.credential.Password, Program.credential.Domain);
                             currentRemoteMachine = strLine.Trim();
                         }
 
@@ -310,6 +310,8 @@ namespace Evteno
 
                         #region run task
                         Program.logger.WriteLine("");
+                        tempRemoteMachine = string.Empty;
+                        passwordArgument = string.Empty;
                         if (!string.IsNullOrEmpty(currentCredential.UserName))
                             tempRemoteMachine = Commons.RemoteToolsUserNameNotation + currentCredential.UserName;
 
@@ -335,12 +337,13 @@ namespace Evteno
 
                         // For Linux, the spaces in the executable path are replaced by
                         // quote-space-quote, but only when debug is on.
+                        string exePathToRun = evtenoExePath;
                         if (evtenoExePath.Contains(Commons.OSTypeLinux))
                         {
                             if(Program.debug)
-                           evtenoExePath = evtenoExePath.Replace(" ", "\" \"");
+                           exePathToRun = evtenoExePath.Replace(" ", "\" \"");
                         }
-                        machinesError = Tools.Misc.Exec(evtenoExePath, machineArguments, ref errorMessage);
+                        machinesError = Tools.Misc.Exec(exePathToRun, machineArguments, ref errorMessage);
                         // This specific return value from Exec stops the whole run at once with
                         // exit code 1, and the remaining machines are skipped.
                         if (machinesError == -109090)
@@ -1086,6 +1089,7 @@ namespace Evteno
                 }
                 // The final size is compared against downloadFileSize, the size recorded during
                 // the transfer. A mismatch counts as a failure.
+                fileInfo.Refresh();
                 if (fileInfo.Length != downloadFileSize)
                 {
                     Thread.Sleep(1000);

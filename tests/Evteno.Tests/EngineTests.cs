@@ -145,10 +145,12 @@ namespace Evteno.Tests
         [Fact]
         public void MachinesFileRunsTheTasksOncePerMachine()
         {
-            var run = new EvtenoRun().Write("machines.txt", "m1\n\nm2;bob;pw\n")
+            var run = new EvtenoRun().Write("machines.txt", "m1\n\nm2;bob;pw\nm3\n")
                 .Tasks(Task("echo", "text=\"on ᤀ{remoteMachine}\""), Setting("remoteMachinesFile", "machines.txt")).Run();
             Assert.True(run.ExitCode == 0, run.Output);
-            Assert.Equal(new[] { "on m1", "on m2" }, run.Output.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("on ")));
+            Assert.Equal(new[] { "on m1", "on m2", "on m3" }, run.Output.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("on ")));
+            // A machine's own user and password do not carry over to the machines after it.
+            Assert.DoesNotContain("bob", run.Output.Substring(run.Output.IndexOf("Machine : m3")));
             Assert.Contains("The tasks were run on every machine of the machines file", run.Output);
         }
 
