@@ -120,9 +120,8 @@ namespace Evteno
                 // ******************
                 if (proxyServer != null)
                 {
-                    // Only the proxy address is copied into the new WebProxy. Credentials on
-                    // proxyServer are not carried over to the request.
                     WebProxy proxy = new WebProxy(proxyServer.Address);
+                    proxy.Credentials = proxyServer.Credentials;
                     ftpRequest.Proxy = proxy;
                 }
                 else
@@ -1083,6 +1082,7 @@ namespace Evteno
             if (proxyServer != null)
             {
                 WebProxy proxy = new WebProxy(proxyServer.Address);
+                proxy.Credentials = proxyServer.Credentials;
                 ftpRequest.Proxy = proxy;
             }
             else

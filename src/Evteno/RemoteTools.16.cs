@@ -199,7 +199,7 @@ namespace Evteno
             {
                 try
                 {
-                    String proxyAddr = proxyServer.Address.AbsoluteUri;
+                    String proxyAddr = proxyServer.Address.Authority;
 
                     string[] proxyAddrArr = proxyAddr.Split(new char[] { ':' });
 
@@ -243,7 +243,7 @@ namespace Evteno
                 return false;
             }
 
-            isLocked = ftp.DownloadTree(ftpDirName);
+            isLocked = ftp.ChangeRemoteDir(ftpDirName) && ftp.DeleteTree() && ftp.ChangeRemoteDir("/") && ftp.RemoveRemoteDir(ftpDirName);
             if (isLocked != true)
             {
                 Program.logger.WriteLineRed(" FAILED");
@@ -554,6 +554,7 @@ namespace Evteno
                 if (proxyServer != null)
                 {
                     System.Net.WebProxy proxyObject = new System.Net.WebProxy(proxyServer.Address);
+                    proxyObject.Credentials = proxyServer.Credentials;
                     reqFTP.Proxy = proxyObject;
                 }
                 else
@@ -605,11 +606,14 @@ namespace Evteno
                     line = reader.ReadLine();
                 }
 
-                result.Remove(result.ToString().LastIndexOf('\n'), 1);
+                if (result.Length > 0)
+                {
+                    result.Remove(result.ToString().LastIndexOf('\n'), 1);
+                }
                 reader.Close();
                 response.Close();
 
-                return result.ToString().Split('\n');
+                return result.Length == 0 ? new string[0] : result.ToString().Split('\n');
             }
             catch (Exception err)
             {

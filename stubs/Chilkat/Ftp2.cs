@@ -164,6 +164,47 @@ namespace Chilkat
             }
         }
 
+        /// <summary>
+        /// Deletes every file and subdirectory in the current remote directory; the directory
+        /// itself stays.
+        /// </summary>
+        public bool DeleteTree()
+        {
+            if (!Check()) return false;
+            if (client == null) return Fail("DeleteTree: not connected.");
+            try
+            {
+                foreach (FtpListItem item in client.GetListing(client.GetWorkingDirectory()))
+                {
+                    if (item.Type == FtpObjectType.Directory) client.DeleteDirectory(item.FullName);
+                    else client.DeleteFile(item.FullName);
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return Fail("DeleteTree: " + Reason(ex));
+            }
+        }
+
+        /// <summary>
+        /// Removes an empty remote directory (RMD).
+        /// </summary>
+        public bool RemoveRemoteDir(string remoteDirPath)
+        {
+            if (!Check()) return false;
+            if (client == null) return Fail("RemoveRemoteDir: not connected.");
+            try
+            {
+                FtpReply reply = client.Execute("RMD " + remoteDirPath);
+                return reply.Success || Fail("RemoveRemoteDir " + remoteDirPath + ": " + reply.Code + " " + reply.Message);
+            }
+            catch (Exception ex)
+            {
+                return Fail("RemoveRemoteDir " + remoteDirPath + ": " + Reason(ex));
+            }
+        }
+
         private static string Reason(Exception ex)
         {
             if (ex == null) return "failed.";
