@@ -58,7 +58,7 @@ namespace Evteno
             if (Evteno.Jenkins.networkCredential != null)
             {
                 // The shared Jenkins credential is switched to the source account because
-                // GetJobsFromViewPath and the job-existence checks below use it instead of a local
+                // GetJobsFromViewPath and the source job check below use it instead of a local
                 // credential.
                 Evteno.Jenkins.networkCredential.UserName = sourceUserName;
                 Evteno.Jenkins.networkCredential.Password = sourceUserPassword;
@@ -210,7 +210,7 @@ namespace Evteno
                     Program.logger.WriteLineError("Message Job: " + jobName + " does not exists in " + sourceURL + ".", 1);
                     return false;
                 }
-                else if (Tools.Misc.isUrlExists(targetURL + "/job/" + jobName, DateTime.Now.AddMinutes(3), 3, out remoteUrl, Evteno.Jenkins.networkCredential, proxyServer, false) && !_overWrite)
+                else if (Tools.Misc.isUrlExists(targetURL + "/job/" + jobName, DateTime.Now.AddMinutes(3), 3, out remoteUrl, targetCredential, proxyServer, false) && !_overWrite)
                 {
                     Program.logger.WriteLineYellow("WARNING", false);
                     Program.logger.WriteLineWarning("Message: Job: " + jobName + " already exists in " + targetURL + ". NOTE: To override existing job in target, overwrite must be set to 'true'");
@@ -256,6 +256,7 @@ namespace Evteno
                         catch (Exception) { }
                         Program.logger.WriteLineRed("FAIL", false);
                         Program.logger.WriteLineError("   Job is empty: " + jobName, 1);
+                        return false;
                     }
 
                     // add jenkins job (overwrite existing job)
@@ -269,7 +270,7 @@ namespace Evteno
                     }
                     else
                     {
-                        if (Tools.Misc.isUrlExists(targetURL + "/job/" + jobName, DateTime.Now.AddMinutes(3), 3, out remoteUrl, Evteno.Jenkins.networkCredential, proxyServer, false))
+                        if (Tools.Misc.isUrlExists(targetURL + "/job/" + jobName, DateTime.Now.AddMinutes(3), 3, out remoteUrl, targetCredential, proxyServer, false))
                         {
                             remoteUrl = targetURL + "/job/" + jobName + "/config.xml";
                             _doUpdateRequest = true;
