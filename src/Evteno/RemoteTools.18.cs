@@ -297,10 +297,10 @@ namespace Evteno
 
                             Program.logger.WriteInfo("Job parameters is listing...");
 
-                            // Parameters are read from the base api/xml, not from a per-job
-                            // address. Pairs come from defaultValue/value and string/name, and
-                            // choice options come from choice/string.
-                            Jenkins jenkins = new Jenkins(url_ + "/api/xml");
+                            // Parameters are read from the job's api/xml address. Pairs come from
+                            // defaultValue/value and string/name, and choice options come from
+                            // choice/string.
+                            Jenkins jenkins = new Jenkins(url_ + "/job/" + jobName + "/api/xml");
 
                             Dictionary<string, string> jobParameter = jenkins.GetTwoValues("defaultValue/value", "string/name");
                             List<string> jobString = jenkins.GetValues("choice/string");
@@ -392,7 +392,7 @@ namespace Evteno
                                 {
                                     Program.logger.WriteInfo("Job [" + jobName + "] is being building with paramaters...");
                                 }
-                                // With parameters, the path ends in "?" and the first appended
+                                // The path ends in "?" and the first appended
                                 // item starts with "&". For example, token abc and delay 5 give
                                 // ".../buildWithParameters?&token=abc&delay=5sec".
                                 if (!string.IsNullOrEmpty(buildParameters))
@@ -401,7 +401,7 @@ namespace Evteno
                                 }
                                 else
                                 {
-                                    _url = _url + "/job/" + jobName + "/buildWithParameters";
+                                    _url = _url + "/job/" + jobName + "/buildWithParameters?";
                                 }
                                 if (!string.IsNullOrEmpty(token))
                                 {
@@ -563,12 +563,12 @@ namespace Evteno
                                 }
                                 else
                                 {
-                                    // A reply containing the OK answer or an HTML page clears
+                                    // A reply containing the OK answer or an HTML page sets
                                     // criticalOtherAction. The non-empty response below is then
-                                    // reported as a failure, even for the create_json_* actions.
+                                    // reported as OK.
                                     if (jobInformation.Contains("<webMethodAnswer><message>OK") || jobInformation.Contains("<html>"))
                                     {
-                                        criticalOtherAction = false;
+                                        criticalOtherAction = true;
                                     }
                                 }
                             }
@@ -787,12 +787,8 @@ namespace Evteno
 
             if (Program.osType.ToLower() == "windows")
             {
-                // EnableWMI is only called when no scope exists yet. enableWMI starts false, so an
-                // already existing manScope skips Exec and the function returns 0.
-                if (Tools.WMIConn.manScope == null)
-                {
-                    enableWMI = EnableWMI(false);
-                }
+                // EnableWMI connects, or checks and reuses the scope that is already open.
+                enableWMI = EnableWMI(false);
                 
                 if (enableWMI == true)
                 {

@@ -110,10 +110,12 @@ namespace Evteno.Tests
             Ok(new EvtenoRun().Write("job.xml", JobConfig("echo new")).Tasks(
                 $"<Task command=\"jenkins\" action=\"update\" url=\"{Jenkins}\" jobName=\"{job}\" fileName=\"job.xml\" {JenkinsLogin} />" +
                 $"<Task command=\"jenkins\" action=\"build\" url=\"{Jenkins}\" jobName=\"{job}\" {JenkinsLogin} />" +
+                $"<Task command=\"jenkins\" action=\"buildwithparameters\" url=\"{Jenkins}\" jobName=\"{job}\" {JenkinsLogin} />" +
                 $"<Task command=\"jenkins\" action=\"disable\" url=\"{Jenkins}\" jobName=\"{other}\" {JenkinsLogin} />" +
                 $"<Task command=\"jenkins\" action=\"asyncjobdelete\" url=\"{Jenkins}\" jobName=\"{gone}\" {JenkinsLogin} />").Run());
             Assert.Equal(JobConfig("echo new"), Http(Jenkins + "/job/" + job + "/config.xml").TrimEnd());
             Assert.Contains("<number>1</number>", Http(Jenkins + "/job/" + job + "/1/api/xml"));
+            Assert.Contains("<number>2</number>", Http(Jenkins + "/job/" + job + "/2/api/xml"));
             Assert.Contains("<disabled>true</disabled>", Http(Jenkins + "/job/" + other + "/api/xml"));
             Assert.Equal(HttpStatusCode.NotFound, Status(Jenkins + "/job/" + gone + "/api/xml"));
         }
