@@ -61,7 +61,7 @@ namespace Evteno {
                 Program.logger.WriteLineRed(Global.alert_start, false);
                 Program.logger.WriteLineError(Global.docker_runerror, 1);
                 return false;
-            }else if(action.ToLower()==Global.docker_start&&string.IsNullOrEmpty(containerHostName)) {
+            }else if(action.ToLower()==Global.docker_start&&string.IsNullOrEmpty(containerName)) {
                 Program.logger.WriteLineRed(Global.alert_start, false);
                 Program.logger.WriteLineError(Global.docker_starterror, 1);
                 return false;

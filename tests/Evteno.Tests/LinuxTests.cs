@@ -417,6 +417,8 @@ namespace Evteno.Tests
                 + $"<Task command=\"docker\" action=\"run\" containerName=\"{name}\" containerHostName=\"h\" imageName=\"alpine\" shell=\"/bin/sh\" env=\"A=1;B=2\" />"
                 + $"<Task command=\"docker\" action=\"exec\" containerName=\"{name}\" shell=\"touch ᤀ{{w}}/made\" />"
                 + $"<Task command=\"docker\" action=\"stop\" containerName=\"{name}\" />"
+                + $"<Task command=\"docker\" action=\"start\" containerName=\"{name}\" />"
+                + $"<Task command=\"docker\" action=\"stop\" containerName=\"{name}\" />"
                 + $"<Task command=\"docker\" action=\"rename\" containerName=\"{name}\" containerNewName=\"{name}x\" />"));
             string state = File.ReadAllText(DockerState);
             Assert.True(File.Exists(run.PathOf("made")) && state.Contains($"\"name\": \"{name}x\"") && state.Contains("\"A=1\""), state);

@@ -74,7 +74,7 @@ namespace Evteno
         public const string docker_shelleror = "The exec action needs a 'shell' command to run in the container.";
         public const string docker_runerror = "The run action needs an 'imageName'.";
         public const string docker_llrun = "The run action needs a 'shell' command to start in the container.";
-        public const string docker_starterror = "The start action needs a 'containerHostName'.";
+        public const string docker_starterror = "The start action needs a 'containerName'.";
         public const string docker_createerror = "The create action needs an 'imageName'.";
         public const string docker_saveimerror = "The saveimage action needs an 'imageFile'.";
         public const string docker_tagerror = "The tag action needs an 'imageName'.";
