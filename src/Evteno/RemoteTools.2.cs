@@ -113,10 +113,8 @@ namespace Evteno {	public partial class RemoteTools {
 							// are dropped later by the key check.
 							directoriesList.Add (path);
 							if (IsRecursive) {
-								// Subfolders are chosen by the same pattern as files, so with a
-								// pattern like "*.txt" only folders whose names match are
-								// searched, not every subfolder.
-								directoriesList.AddRange (Directory.GetDirectories (path, pattern, SearchOption.AllDirectories));
+								// Every subfolder is searched; the pattern applies to files only.
+								directoriesList.AddRange (Directory.GetDirectories (path, "*", SearchOption.AllDirectories));
 							}
 							foreach (var di in directoriesList) {
 								directory = string.Empty;
@@ -197,7 +195,7 @@ namespace Evteno {	public partial class RemoteTools {
 
 							// Without full names, files with the same name in different folders
 							// collapse to one entry; the first one found keeps its access time.
-							if (!dataFilesAndPathUri.Keys.Contains (fileInfo.Name))
+							if (!dataFilesAndPathUri.Keys.Contains (directoryInfo.Name))
 							{
 								if (!string.IsNullOrEmpty(fileInfo.Name))
 								{							
@@ -327,7 +325,7 @@ namespace Evteno {	public partial class RemoteTools {
 					var dataFilesAndPath = new List<string>();
 					SearchOption searchOption;
 					// With AllDirectories every subfolder is searched regardless of pattern,
-					// unlike the folder pattern filter in the method above.
+					// as in the method above.
 					if (IsRecursive) {
 						searchOption = SearchOption.AllDirectories;
 					} else {
