@@ -623,7 +623,7 @@ namespace Evteno
             if (String.IsNullOrEmpty(itemNumber) || targetedItem == 0)
             {
                 replaceString = textInFile.Replace(searchFor, replaceWith);
-                replaceStatus = true;
+                replaceStatus = textInFile.Contains(searchFor);
             }
             else
             {
