@@ -111,7 +111,7 @@ namespace Evteno
                     bool sectionTitle = false;
                     bool keyWrote = false;
 
-                    if (ini.Contains(key + "=" + value))
+                    if (string.IsNullOrEmpty(section) && myLine.Any(l => l.Trim() == key + "=" + value))
                     {
                         Program.logger.WriteLineRed("ModifyValueFromIniFile INI File Exists but can't modify it");
                         Program.logger.WriteLineWarning("Key = Value[" + key + "=" + value + "] Already Exists on the file including Section [ " + section + " ] if defined .... Aborting");
@@ -134,6 +134,7 @@ namespace Evteno
                                     if (!keyWrote)
                                     {
                                         content = content + key + "=" + oldValue + controlLine + controlLine;
+                                        keyWrote = true;
                                     }
 
                                     foundSection = false;
@@ -734,6 +735,17 @@ namespace Evteno
                 failedReturnMessage = NoPackagesToDoInSuseSummary;
             }
 
+            if (string.IsNullOrEmpty(commandString))
+            {
+                if (debug)
+                {
+                    Program.logger.WriteLineRed("Cannot find the distributor from the remote machine");
+                    Program.logger.WriteLineSystem("Use the getDistributor.remotecenter for troubleshooting");
+                }
+
+                return false;
+            }
+
 
             returnCode = LinuxExec(commandString, FastestOutput, "", remoteMachine, Program.credential, ref returnValue);
 
@@ -1016,6 +1028,17 @@ namespace Evteno
                 failedReturnMessageDebian1 = "remove " + packageName + " ";
 
                 removeString = Remove;
+            }
+
+            if (string.IsNullOrEmpty(commandString))
+            {
+                if (debug)
+                {
+                    Program.logger.WriteLineRed("Cannot find the distributor from the remote machine");
+                    Program.logger.WriteLineSystem("Use the getDistributor.remotecenter for troubleshooting");
+                }
+
+                return false;
             }
 
                 returnCode = LinuxExec(commandString, FastestOutput, "", remoteMachine, Program.credential, ref returnValue);

@@ -326,11 +326,14 @@ namespace Evteno.Tests
 
         // ---------------- INI files ----------------
 
-        [Fact]
-        public void ModifyValueInIniChangesTheKeyInItsSection()
+        [Theory]
+        [InlineData("other", "port", "8080", "[main]\nport=80\n[other]\nport=8080\n")]
+        [InlineData("other", "port", "80", "[main]\nport=80\n[other]\nport=80\n")]
+        [InlineData("main", "host", "h", "[main]\nport=80\nhost=h\n\n[other]\nport=81\n\n")]
+        public void ModifyValueInIniChangesTheKeyInItsSection(string section, string key, string value, string ini)
         {
-            var run = Ok(Linux(Files("a.ini", "[main]\nport=80\n[other]\nport=81\n"), "<Task command=\"linuxmodifyvalueiniini\" file=\"ᤀ{w}/a.ini\" section=\"other\" key=\"port\" value=\"8080\" />"));
-            Assert.Equal("[main]\nport=80\n[other]\nport=8080\n", run.Read("a.ini"));
+            var run = Ok(Linux(Files("a.ini", "[main]\nport=80\n[other]\nport=81\n"), $"<Task command=\"linuxmodifyvalueiniini\" file=\"ᤀ{{w}}/a.ini\" section=\"{section}\" key=\"{key}\" value=\"{value}\" />"));
+            Assert.Equal(ini, run.Read("a.ini"));
         }
 
         [Fact]
