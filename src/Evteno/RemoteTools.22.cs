@@ -464,7 +464,7 @@ namespace Evteno
                 foreach (string strSplite in strSplites)
                 {
                     i++;
-                    if (!(strSplite.TrimStart(new char[0]).Contains(name)))
+                    if (!IsEnvironmentVariableLine(strSplite, name))
                     {
                         if (i == strSplites.Count)
                         {
@@ -557,7 +557,7 @@ namespace Evteno
                         foreach (string strSplite in strSplites2)
                         {
                             i++;
-                            if (!(strSplite.TrimStart(new char[0]).Contains(name)))
+                            if (!IsEnvironmentVariableLine(strSplite, name))
                             {
                                 if (i == strSplites2.Count)
                                 {
@@ -639,6 +639,12 @@ namespace Evteno
 
 
             return true;
+        }
+
+        private static bool IsEnvironmentVariableLine(string line, string name)
+        {
+            string[] tokens = line.Trim().Split(new char[] { ' ', '\t', '=' }, StringSplitOptions.RemoveEmptyEntries);
+            return tokens.Length > 0 && (tokens[0] == name || (tokens.Length > 1 && tokens[1] == name));
         }
 
         public static bool LinuxLinkName(string remoteMachine, string source, string target, string recursive, string force, System.Net.NetworkCredential credential, bool debug = true)

@@ -375,10 +375,13 @@ namespace Evteno.Tests
         [Fact]
         public void EnvironmentVariableIsAddedToAndRemovedFromTheProfile()
         {
-            string name = "EVT_" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            Ok(Linux(Files(), $"<Task command=\"linuxaddenvironmentvariable\" name=\"{name}\" value=\"42\" />"));
+            string name = "EVT_" + Guid.NewGuid().ToString("N").Substring(0, 6), longer = name + "_KEEP";
+            Ok(Linux(Files(), $"<Task command=\"linuxaddenvironmentvariable\" name=\"{name}\" value=\"42\" /><Task command=\"linuxaddenvironmentvariable\" name=\"{longer}\" value=\"1\" />"));
             Assert.Contains("export " + name + "=42\n", File.ReadAllText("/home/evteno/.profile"));
             Ok(Linux(Files(), $"<Task command=\"linuxremoveenvironmentvariable\" name=\"{name}\" />"));
+            string profile = File.ReadAllText("/home/evteno/.profile");
+            Assert.True(!profile.Contains("export " + name + "=") && profile.Contains("export " + longer + "=1\n"), profile);
+            Ok(Linux(Files(), $"<Task command=\"linuxremoveenvironmentvariable\" name=\"{longer}\" />"));
             Assert.DoesNotContain(name, File.ReadAllText("/home/evteno/.profile"));
         }
 
