@@ -219,7 +219,7 @@ namespace Evteno
                                         {
 
                                             // get max hour
-                                            if (processRunningHours != 0)
+                                            if (processRunningDays == numDayLimit && processRunningHours != 0)
                                             {
                                                 if (numHourLimit <= processRunningHours)
                                                 {
@@ -386,7 +386,7 @@ namespace Evteno
                         if (!sftp.IsConnected)
                         {
                             sftp = new Chilkat.SFtp();
-                            sftp = RemoteTools.SFtpConnect(Program.remoteMachine, Program.credential.UserName, Program.credential.Password, Program.privateKey, true);
+                            sftp = RemoteTools.SFtpConnect(remoteMachine, credential.UserName, credential.Password, Program.privateKey, true);
                             sftp.ConnectTimeoutMs = Program.linuxConnectTimeoutMs;
                             sftp.IdleTimeoutMs = Program.linuxConnectTimeoutMs;
                         }
@@ -522,7 +522,7 @@ namespace Evteno
                         if (!sftp.IsConnected)
                         {
                             sftp = new Chilkat.SFtp();
-                            sftp = RemoteTools.SFtpConnect(Program.remoteMachine, Program.credential.UserName, Program.credential.Password, Program.privateKey, true);
+                            sftp = RemoteTools.SFtpConnect(remoteMachine, credential.UserName, credential.Password, Program.privateKey, true);
                             sftp.ConnectTimeoutMs = Program.linuxConnectTimeoutMs;
                             sftp.IdleTimeoutMs = Program.linuxConnectTimeoutMs;
                         }
@@ -718,7 +718,7 @@ namespace Evteno
                                 if (!sftp.IsConnected)
                                 {
                                     sftp = new Chilkat.SFtp();
-                                    sftp = RemoteTools.SFtpConnect(Program.remoteMachine, Program.credential.UserName, Program.credential.Password, Program.privateKey, true);
+                                    sftp = RemoteTools.SFtpConnect(remoteMachine, credential.UserName, credential.Password, Program.privateKey, true);
                                     sftp.ConnectTimeoutMs = Program.linuxConnectTimeoutMs;
                                     sftp.IdleTimeoutMs = Program.linuxConnectTimeoutMs;
                                 }
@@ -729,32 +729,37 @@ namespace Evteno
                                 result = sftp.RemoveFile(file);
                                 if (!result)
                                 {
-                                    if (debug)
+                                    string controlText = Tools.Misc.GetValueFromString(sftp.LastErrorText, Program.messages.CCHILKAT_RESPONSE, ".", true);
+                                    if (controlText.ToLower().Contains(Program.messages.REMOVE_FILE_INVALID_PATH) && Program.sudoEnabled)
                                     {
-                                        string controlText = Tools.Misc.GetValueFromString(sftp.LastErrorText, Program.messages.CCHILKAT_RESPONSE, ".", true);
-                                        if (controlText.ToLower().Contains(Program.messages.REMOVE_FILE_INVALID_PATH) && Program.sudoEnabled)
+                                        // forcing delete because parameter is enabled
+                                        string stdout = string.Empty;
+                                        int stderr = RemoteTools.LinuxExec(Program.messages.REMOVE_FILE_COMMAND_EXPECT + file, Program.messages.REMOVE_FILE_COMMAND_EXPECT_3, "", remoteMachine, credential, ref stdout, false);
+                                        if ((stderr == 0 || stderr == -2))
                                         {
-                                            // forcing delete because parameter is enabled
-                                            string stdout = string.Empty;
-                                            int stderr = RemoteTools.LinuxExec(Program.messages.REMOVE_FILE_COMMAND_EXPECT + file, Program.messages.REMOVE_FILE_COMMAND_EXPECT_3, "", remoteMachine, credential, ref stdout, false);
-                                            if ((stderr == 0 || stderr == -2))
+                                            if (debug)
                                             {
                                                 Program.logger.WriteLineGreen(Program.messages.OK, false);
-                                                result = true;
-                                            } else {
+                                            }
+                                            result = true;
+                                        } else {
+                                            if (debug)
+                                            {
                                                 Program.logger.WriteLineRed(Program.messages.FAIL, false);
                                                 Program.logger.WriteLineError(Program.messages.REMOTE_REMOVE_COULD_NOT_REMOVE_FILE + file + Program.messages.REPLY_ERROR + stdout, 1);
-                                                result = false;
                                             }
-                                        } else {
-                                            Program.logger.WriteLineRed(Program.messages.FAIL, false);
-                                            if (!string.IsNullOrEmpty(controlText))
-                                            {
-                                                Program.logger.WriteLineError(controlText, 1);
-                                            }else
-                                            {
-                                                Program.logger.WriteLineError(sftp.LastErrorText, 1);
-                                            }
+                                            result = false;
+                                        }
+                                    }
+                                    else if (debug)
+                                    {
+                                        Program.logger.WriteLineRed(Program.messages.FAIL, false);
+                                        if (!string.IsNullOrEmpty(controlText))
+                                        {
+                                            Program.logger.WriteLineError(controlText, 1);
+                                        }else
+                                        {
+                                            Program.logger.WriteLineError(sftp.LastErrorText, 1);
                                         }
                                     }
                                 }
