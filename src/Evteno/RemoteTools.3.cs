@@ -58,7 +58,7 @@ namespace Evteno
 
             // A trailing "/" is added so that "path + name" forms a valid child path in the
             // listing and in the recursion.
-            if (string.IsNullOrEmpty(path)) { path = "."; }
+            if (string.IsNullOrEmpty(path)) { path = "./"; }
             else
             {
                 if (!path.EndsWith("/")) { path = path + "/"; }
@@ -328,8 +328,7 @@ namespace Evteno
                                                         }
                                                     }
 
-                                                    if (namesplit.Length == 3
-                                                        && string.IsNullOrEmpty(namesplit[1]))
+                                                    if (namesplit.Length == 3)
                                                     {
                                                         //3星通配模式！
                                                         //*ara*  ：aaa.file
