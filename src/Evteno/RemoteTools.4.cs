@@ -926,11 +926,11 @@ namespace Evteno
 
                     try
                     {
-                        // Without overwrite, an existing local folder for a file is treated as a
+                        // Without overwrite, an existing local file is treated as a
                         // conflict. The file is skipped and counted in fileerrors.
                         if (Directory.Exists(_targetDirectoryInfo))
                         {
-                            if (!_overwrite)
+                            if (!_overwrite && File.Exists(_localFile))
                             {
                                 try
                                 {

@@ -174,11 +174,14 @@ namespace Evteno.Tests
             Assert.Equal("down", run.Read("got.txt"));
         }
 
-        [Fact]
-        public void CopyRemoteDirectoryToLocalCopiesTheTree()
+        [Theory]
+        [InlineData("true")]
+        [InlineData("false")]
+        public void CopyRemoteDirectoryToLocalCopiesTheTree(string overwrite)
         {
-            var run = Ok(Linux(Files("d/a.txt", "a", "d/sub/c.txt", "c"), "<Task command=\"linuxcopyremotedirectorytolocal\" sourceDirectoryName=\"ᤀ{w}/d\" targetDirectoryName=\"ᤀ{w}/copy\" overwrite=\"true\" recursive=\"true\" />"));
+            var run = Ok(Linux(Files("d/a.txt", "a", "d/sub/c.txt", "c", "d/sub/e.txt", "e"), $"<Task command=\"linuxcopyremotedirectorytolocal\" sourceDirectoryName=\"ᤀ{{w}}/d\" targetDirectoryName=\"ᤀ{{w}}/copy\" overwrite=\"{overwrite}\" recursive=\"true\" />"));
             Assert.Equal("c", run.Read("copy/sub/c.txt"));
+            Assert.Equal("e", run.Read("copy/sub/e.txt"));
         }
 
         // ---------------- Files through shell commands ----------------
