@@ -142,7 +142,8 @@ namespace Evteno
                     {
                         //Compare old dns setting to the registry value
                         string[] DNSEntries = oldDNS.Split(new char[] { ',', ';' });
-                        string[] registryEntries = networkCardBinding.Split(new char[] { ',', ';' });
+                        string currentNameServers = Tools.Registry.ReadRegistryValue("SYSTEM\\CurrentControlSet\\services\\Tcpip\\Parameters\\Interfaces\\Tcpip_" + i, "NameServer", Tools.Registry.RegHive.HKEY_LOCAL_MACHINE, manScope, false) ?? string.Empty;
+                        string[] registryEntries = currentNameServers.Split(new char[] { ',', ';' });
                         foreach (string registryEntry in registryEntries)
                         {
                             foreach (string DNSEntry in DNSEntries)
@@ -154,7 +155,7 @@ namespace Evteno
                                 {
                                     changeDNSErrorMessage = "";
                                     //if the old DNS is right, then change it
-                                    result = Tools.Registry.SetRegistryValue("SYSTEM\\CurrentControlSet\\services\\" + networkCardGUID, "NameServer", newDNS, Registry.RegValueType.REG_SZ, manScope, false);
+                                    result = Tools.Registry.SetRegistryValue("SYSTEM\\CurrentControlSet\\services\\Tcpip\\Parameters\\Interfaces\\Tcpip_" + i, "NameServer", newDNS, Registry.RegValueType.REG_SZ, manScope, false);
                                     break;
                                 }
                             }
@@ -180,8 +181,8 @@ namespace Evteno
             }
 
             // Reached when debug is false, or when debug is true and no error message is left. The
-            // value of result does not change this return.
-            return true;
+            // value of result is returned.
+            return result;
         }
 
         /*
@@ -269,7 +270,7 @@ namespace Evteno
                 }
             }
 
-            return true;
+            return result;
         }
 
         /*
@@ -355,10 +356,8 @@ namespace Evteno
                     return false;
                 }
 
-                // These follow-up writes use REG_SZ and ignore their results. The
-                // CurrentControlSet value just written as REG_EXPAND_SZ is rewritten as REG_SZ,
-                // and ControlSet001 gets the same value.
-                Tools.Registry.SetRegistryValue("SYSTEM\\CurrentControlSet\\Control\\Session Manager\\Environment", variableName, variableValue, Tools.Registry.RegValueType.REG_SZ, manScope, false);
+                // This follow-up write ignores its result. ControlSet001 gets the same value as
+                // REG_SZ.
                 Tools.Registry.SetRegistryValue("SYSTEM\\ControlSet001\\Control\\Session Manager\\Environment", variableName, variableValue, Tools.Registry.RegValueType.REG_SZ, manScope, false);
             }
 
@@ -636,9 +635,8 @@ namespace Evteno
             }
             else
             {
-                // String.Replace removes all occurrences, including those inside longer entries.
-                // Removing "B" from "A;B;C" gives "A;;C", and from "A;BIN" gives "A;IN".
-                regValue = regValue.Replace(removePath, "");
+                // Only whole ';'-separated entries equal to removePath are removed.
+                regValue = string.Join(";", regValue.Split(';').Where(p => p != removePath));
             }
 
             // An empty regValue cannot reach this point, because the Contains test above has
