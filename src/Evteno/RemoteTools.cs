@@ -585,7 +585,7 @@ namespace Evteno {
                 if (sftp == null)
                     return false;
 
-                if (ssh.IsConnected)
+                if (ssh == null || !ssh.IsConnected)
                 {
                     ssh = new Chilkat.Ssh();
                     ssh = SshConnect(Program.remoteMachine, Program.credential.UserName, Program.credential.Password, Program.privateKey, Program.sshPort, 0, 180000, false);
@@ -778,7 +778,7 @@ namespace Evteno {
             {
                 string clsObj = string.Format("Win32_Service.Name='{0}'", svcName);
 
-                ManagementObject mngObj = new ManagementObject(new ManagementPath(clsObj));
+                ManagementObject mngObj = new ManagementObject(manScope, new ManagementPath(clsObj), new System.Management.ObjectGetOptions());
 
                 try
                 {
