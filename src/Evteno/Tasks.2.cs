@@ -486,8 +486,9 @@ namespace Evteno
         if (task.ignoreExitOnError.ToLower() == "true") { Program.ignoreExitOnError = true; }
 
         // The instance id is resolved here but never used. The image to delete comes from
-        // task.amiId, which is not resolved through SetStringProperty.
+        // task.amiId, which is resolved through SetStringProperty like the other fields.
         task.instanceId = RemoteTools.SetStringProperty(task.instanceId, true);
+        task.amiId = RemoteTools.SetStringProperty(task.amiId, true);
         task.deleteSnapshot = RemoteTools.SetStringProperty(task.deleteSnapshot, true);
         task.deleteVolume = RemoteTools.SetStringProperty(task.deleteVolume, true);
         string strProcess = "awsEC2DeleteImage";

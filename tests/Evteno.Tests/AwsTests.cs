@@ -118,7 +118,7 @@ namespace Evteno.Tests
         {
             var image = NewImage(NewInstance());
             var snapshot = ImageSnapshot(image);
-            Ok($"<Task command=\"awsec2deleteimage\" amiId=\"{image}\" deleteSnapshot=\"{deleteSnapshot}\" />");
+            Ok($"<Task command=\"setproperty\" propertyName=\"ami\" value=\"{image}\" /><Task command=\"awsec2deleteimage\" amiId=\"ᤀ{{ami}}\" deleteSnapshot=\"{deleteSnapshot}\" />");
             Assert.Empty(ec2.DescribeImages(new DescribeImagesRequest { Owners = { "self" } }).Images.Where(i => i.ImageId == image));
             Assert.Equal(!deleteSnapshot, Snapshots().Any(s => s.SnapshotId == snapshot));
         }
