@@ -60,7 +60,7 @@ namespace Evteno
                         taskIndex++;
                         // Connect steps among the already finished ones are replayed here, so
                         // skipped steps still leave the sessions open that later steps rely on.
-                        if (task.command.ToLower() == a.ᡚᜋ)
+                        if (!string.IsNullOrEmpty(task.command) && task.command.ToLower() == a.ᡚᜋ)
                         {
                             if (Program.encryptPasswords) RemoteTools.DecryptPassword(task, true);
                             RemoteTools.Connect(task);
@@ -359,6 +359,7 @@ namespace Evteno
                             // done before the walk.
                             if (task.command.ToLower() != previousTask.ToLower() && $"{a.cfj}{task.label.ToLower()}" != previousTask.ToLower())
                             {
+                                stepResult = RunListOfTasks(tasks, task);
                                 Program.logStepsEnabled = true;
                                 if (Program.fileStream != null)
                                 {
