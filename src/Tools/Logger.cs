@@ -739,6 +739,7 @@ namespace Tools
                                 // if "alwaysRun" is true
                                 if ( ( !String.IsNullOrEmpty(lastSqlTask.alwaysRun) ) && ( lastSqlTask.alwaysRun.ToLower() == Language.True ) )
                                 {
+                                    bool previousIgnoreExitOnError = Program.ignoreExitOnError;
                                     // ignore exit where we will send a mail
                                     if ( ( !String.IsNullOrEmpty(lastSqlTask.ignoreExitOnError) ) && ( lastSqlTask.ignoreExitOnError.ToLower() == Language.True ) )
                                     {
@@ -753,11 +754,16 @@ namespace Tools
                                     // we are able just to make one sendmail action
                                     isSentMail = true;
                                     
-                                    // run mail
-                                    RemoteTools.SendMail( lastSqlTask.from, lastSqlTask.to, lastSqlTask.subject, lastSqlTask.body, lastSqlTask.attachFile, lastSqlTask.htmlTemplateBodyFile, lastSqlTask.isBodyHtml );
-                                    
-                                    // ignore exit again
-                                    Program.ignoreExitOnError = false;
+                                    try
+                                    {
+                                        // run mail
+                                        RemoteTools.SendMail( lastSqlTask.from, lastSqlTask.to, lastSqlTask.subject, lastSqlTask.body, lastSqlTask.attachFile, lastSqlTask.htmlTemplateBodyFile, lastSqlTask.isBodyHtml );
+                                    }
+                                    finally
+                                    {
+                                        // restore the previous ignore-exit setting
+                                        Program.ignoreExitOnError = previousIgnoreExitOnError;
+                                    }
                                 }
                             }
                         }
