@@ -80,7 +80,7 @@ namespace Tools
                     tryCount++;
                     WMIConn.ValidAuthentication(true);
                     int result = WNetAddConnection2(netResource, credentials.Password, credentials.UserName, 0);
-                    if (result == 0)
+                    if (result == 0 || result == 1219)    // 1219 - Multiple Connections Error
                     {
                         // successfully attached
                         _connected = true;
