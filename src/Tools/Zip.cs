@@ -85,9 +85,8 @@ namespace Tools
 
                 if (!string.IsNullOrEmpty(fileToUnzip))
                 {
-                    // This test checks fileToUnzip as a path on its own, not a path inside
-                    // targetFolder.
-                    if (File.Exists(fileToUnzip) && !overwriteBool)
+                    // This test checks fileToUnzip as a path inside targetFolder.
+                    if (File.Exists(Path.Combine(targetFolder, fileToUnzip)) && !overwriteBool)
                     {
                         Evteno.Program.logger.WriteLineRed("FAILED", false);
                         Evteno.Program.logger.WriteLineError("File [" + fileToUnzip + "] already exist, if you wish to overwrite, use -overwrite=true");
@@ -106,10 +105,8 @@ namespace Tools
                             // entry named "docs\readme.txt".
                             if (entry.FileName.ToLower() == fileToUnzip.ToLower().Replace("/", "\\"))
                             {
-                                // The result of Extract is not checked, so a match counts as
-                                // success even if writing the file fails.
-                                entry.Extract(targetFolder);
-                                val = true;
+                                // A match counts as success only if writing the file succeeds.
+                                val = entry.Extract(targetFolder);
                             }
                         }
 

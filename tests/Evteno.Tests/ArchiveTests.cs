@@ -105,6 +105,7 @@ namespace Evteno.Tests
         [InlineData("<Task command=\"append\" file=\"none.zip\" objectToCompress=\"in/extra.txt\" />", "Unable to save zip to: [none.zip]")]
         [InlineData("<Task command=\"zip\" file=\"out.zip\" objectToCompress=\"in/none\" />", "Unable to append files to zip: [in/none]")]
         [InlineData(Zipped + "<Task command=\"extract\" file=\"out.zip\" target=\"y\" password=\"pw\" />", "target directory [y] already exist")]
+        [InlineData(Zipped + "<Task command=\"extract\" file=\"out.zip\" target=\"in\" fileToExtract=\"src/a.txt\" password=\"pw\" />", "File [src/a.txt] already exist")]
         [InlineData("<Task command=\"tar\" file=\"in/extra.txt\" directory=\"in/src\" />", "file [in/extra.txt] exist, if you wish to overwrite")]
         [InlineData("<Task command=\"untar\" file=\"none.tar\" target=\"x\" />", "File: [none.tar] does not exists.")]
         [InlineData("<Task command=\"tgz\" file=\"out.t\" directory=\"in/src\" /><Task command=\"untgz\" file=\"out.t\" target=\"in/extra.txt\" />", "target file [in/extra.txt] exist")]
