@@ -72,7 +72,7 @@ namespace Evteno
         public const string RemoteMachineFilePathOfLabel = " in the file '";
         public const string SingleQuoteText = "'";
 
-        // Stream file reader (RemoteTools.8.cs)
+        // Stream file reader (RemoteTools.StreamTextFile.cs)
         public const string READ_TOOLS_READ_FILE_IN_PATH = @"\\";
         public const string READ_TOOLS_READ_FILE_IN_FOLDER = "Reading the file '";
         public const string READ_TOOLS_READ_FILE_IN_FOLDER_2 = "' ...";
