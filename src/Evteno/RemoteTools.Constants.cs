@@ -30,9 +30,9 @@ namespace Evteno
         }
 
         // Certificate check of the FTP listing: every server certificate is accepted
-        private static RemoteCertificateValidationCallback mab;
+        private static RemoteCertificateValidationCallback acceptAnyCertificateCallback;
 
-        private static bool mai(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        private static bool AcceptAnyCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
             return true;
         }

@@ -131,7 +131,7 @@ namespace Evteno
 
             string serverAddr = String.Empty;
             bool enableSSL = false;
-            bool isLocked = false;
+            bool success = false;
             bool usePassiveMode = true;
 
             if (Tools.Misc.isBool(ssl))
@@ -167,8 +167,8 @@ namespace Evteno
 
             Chilkat.Ftp2 ftp = new Chilkat.Ftp2();
 
-            isLocked = ftp.UnlockComponent(Program.chikatFTPUnlockComponent);
-            if (isLocked != true)
+            success = ftp.UnlockComponent(Program.chikatFTPUnlockComponent);
+            if (success != true)
             {
                 Program.logger.WriteLineRed(" FAILED");
                 Program.logger.WriteLineError(ftp.LastErrorText, 1);
@@ -235,16 +235,16 @@ namespace Evteno
             }
 
             ftp.Passive = usePassiveMode;
-            isLocked = ftp.Connect();
-            if (isLocked != true)
+            success = ftp.Connect();
+            if (success != true)
             {
                 Program.logger.WriteLineRed(" FAILED");
                 Program.logger.WriteLineError("Failed to connect to server '" + serverAddr + "'. Error: " + ftp.LastErrorText, 1);
                 return false;
             }
 
-            isLocked = ftp.ChangeRemoteDir(ftpDirName) && ftp.DeleteTree() && ftp.ChangeRemoteDir("/") && ftp.RemoveRemoteDir(ftpDirName);
-            if (isLocked != true)
+            success = ftp.ChangeRemoteDir(ftpDirName) && ftp.DeleteTree() && ftp.ChangeRemoteDir("/") && ftp.RemoveRemoteDir(ftpDirName);
+            if (success != true)
             {
                 Program.logger.WriteLineRed(" FAILED");
                 if (Program.debug)
@@ -584,12 +584,12 @@ namespace Evteno
                 //            at System.Net.ConnectionPool.GetConnection(Object owningObject, GeneralAsyncDelegate asyncCallback, Int32 creationTimeout)
                 //            at System.Net.FtpWebRequest.SetupSession(ContextAwareResult result)
                 //            at System.Net.FtpWebRequest.CheckError()
-                if (mab == null)
+                if (acceptAnyCertificateCallback == null)
                 {
-                    mab = new System.Net.Security.RemoteCertificateValidationCallback(mai);
+                    acceptAnyCertificateCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptAnyCertificate);
                 }
 
-                ServicePointManager.ServerCertificateValidationCallback += mab;
+                ServicePointManager.ServerCertificateValidationCallback += acceptAnyCertificateCallback;
 
                 reqFTP.UsePassive = usePassiveMode;
                 reqFTP.UseBinary = true;

@@ -35,7 +35,7 @@ namespace Evteno
     {
         /// <summary>
         /// Runs one build-server action named by action and returns true on success. Every failure
-        /// path logs FAILED and returns false through the qwer label. Only the wait-for-build path
+        /// path logs FAILED and returns false through the end label. Only the wait-for-build path
         /// sets Environment.ExitCode.
         /// </summary>
         public static bool Jenkins(
@@ -166,7 +166,7 @@ namespace Evteno
                                 Program.logger.WriteLineRed("FAILED", false);
                                 Program.logger.WriteLineError("Job name parameter required for selected action -> " + action, 1);
                                 returnValue = false;
-                                goto qwer;
+                                goto end;
                             }
                         }
 
@@ -337,7 +337,7 @@ namespace Evteno
                                 Program.logger.WriteLineRed("FAILED", false);
                                 Program.logger.WriteLineWarning("Job parameters can not get from jenkins. Please check jenkins configuration...");
                                 returnValue = false;
-                                goto qwer;
+                                goto end;
                             }
                             returnValue = true;
                         }
@@ -449,7 +449,7 @@ namespace Evteno
                                     Program.logger.WriteLineRed("FAILED", false);
                                     Program.logger.WriteLineError("Build number can not be generated. Because last run is corrupted...", 1);
                                     returnValue = false;
-                                    goto qwer;
+                                    goto end;
                                 }
                                 _url = _url + "/job/" + jobName + "/" + buildNumber + "/nextBuildNumber";
                                 sendRequest = true;
@@ -516,8 +516,8 @@ namespace Evteno
                                     {
                                     }
 
-                                    Random rast = new Random();
-                                    int random = rast.Next(0, 100);
+                                    Random randomNumbers = new Random();
+                                    int random = randomNumbers.Next(0, 100);
 
                                     boolString = random + "-" + year + month + day + hour + minute + sec;
                                     buildParameters = buildWaitParameter + "=" + boolString + ";" + buildParameters;
@@ -578,7 +578,7 @@ namespace Evteno
                                 Program.logger.WriteLineRed("FAILED", false);
                                 Program.logger.WriteLineError("You can not make " + action + " action because of some reasons. ", 1);
                                 returnValue = false;
-                                goto qwer;
+                                goto end;
                             }
 
                             // An empty response means the request succeeded. Any text returned is
@@ -644,7 +644,7 @@ namespace Evteno
                                     Program.logger.WriteLineRed("FAILED", false);
                                     Program.logger.WriteLineError(jobInformation, 1);
                                     returnValue = false;
-                                    goto qwer;
+                                    goto end;
                                 }
                                 else
                                 {
@@ -657,7 +657,7 @@ namespace Evteno
                 }
             }
         // All early failures jump here. returnValue holds the outcome as of the jump.
-        qwer:
+        end:
             return returnValue;
         }
 

@@ -39,7 +39,7 @@ namespace Evteno
             recursive = SetStringProperty(recursive, true, false);
 
             string filePath = string.Empty;
-            bool recursiveFalg = false;
+            bool recursiveFlag = false;
             bool searchContainsFlag = false;
             bool fullNameFlag = false;
 
@@ -86,7 +86,7 @@ namespace Evteno
             {
                 if (Tools.Misc.isBool(recursive))
                 {
-                    recursiveFalg =
+                    recursiveFlag =
                 System.Convert.ToBoolean(recursive);
                 }
             }
@@ -102,7 +102,7 @@ namespace Evteno
                 string handle = string.Empty;
                 errorMessage = string.Empty;
 
-                bool runMachine = false;
+                bool includeEntry = false;
 
                 // The SFTP session is shared across calls, including recursive ones, and is only
                 // rebuilt when it is no longer connected.
@@ -204,7 +204,7 @@ namespace Evteno
                         SFtpFile sFtpFile = null;
 
                         sFtpFile = dirListing.GetFileObject(i);
-                        runMachine = true;
+                        includeEntry = true;
 
                         // Exclude patterns are plain substrings of the entry name, split on
                         // Program.delimiters; empty pieces are ignored, and one hit drops the
@@ -218,20 +218,20 @@ namespace Evteno
                                 {
                                     if (sFtpFile.Filename.Contains(pattern))
                                     {
-                                        runMachine = false;
+                                        includeEntry = false;
                                         break;
                                     }
                                 }
                             }
                         }
 
-                        if (!runMachine) { continue; }
+                        if (!includeEntry) { continue; }
 
                         // Only entries the server reports as "directory" are descended into, and
                         // only when recursion is on; with recursion off, directories and other
                         // non-regular entries are skipped and never listed.
                         if (sFtpFile.FileType.ToLower() == "directory"
-                            && recursiveFalg)
+                            && recursiveFlag)
                         {
                             //递归查找子系统！（递归调用本级函数！）
                             if (debug)
@@ -457,7 +457,7 @@ namespace Evteno
             // sorting.
             if (fileName.Count == 0)
             {
-                if (!recursiveFalg)
+                if (!recursiveFlag)
                 {
                     errorMessage = "Count not find file(s) in Linux directory: [" + path
                         + "], Searching pattern is :[" + searchPattern + "].";

@@ -28,7 +28,7 @@ namespace Evteno
             // reported. A successful match clears it, but a later non-matching index can set it
             // again before the loop ends.
             string changeDNSErrorMessage = string.Empty;
-            string poorlyDivosPublicDNS = string.Empty;
+            string cardDescription = string.Empty;
 
             networkCardDescription = RemoteTools.SetStringProperty(networkCardDescription, true, false);
             oldDNS = RemoteTools.SetStringProperty(oldDNS, true, false);
@@ -95,12 +95,12 @@ namespace Evteno
                 // Description equals it, ignoring case, go on to the GUID lookup.
                 if (!string.IsNullOrEmpty(networkCardDescription))
                 {
-                    poorlyDivosPublicDNS = string.Empty;
-                    poorlyDivosPublicDNS = Tools.Registry.ReadRegistryValue("SYSTEM\\CurrentControlSet\\services\\Tcpip\\Parameters\\Interfaces\\Tcpip_" + i, "Description", Tools.Registry.RegHive.HKEY_LOCAL_MACHINE, manScope, false);
+                    cardDescription = string.Empty;
+                    cardDescription = Tools.Registry.ReadRegistryValue("SYSTEM\\CurrentControlSet\\services\\Tcpip\\Parameters\\Interfaces\\Tcpip_" + i, "Description", Tools.Registry.RegHive.HKEY_LOCAL_MACHINE, manScope, false);
 
                     // A missing Description value counts as a mismatch, so absent Tcpip_N keys are
                     // skipped the same way as other cards.
-                    if (string.IsNullOrEmpty(poorlyDivosPublicDNS) || poorlyDivosPublicDNS.ToLower() != networkCardDescription.ToLower())
+                    if (string.IsNullOrEmpty(cardDescription) || cardDescription.ToLower() != networkCardDescription.ToLower())
                     {
                         // The enclosing branch already requires a non-empty description, so the
                         // message naming the card is the one always chosen here.
@@ -194,7 +194,7 @@ namespace Evteno
         {
             bool result = false;
             string changeDNSErrorMessage = string.Empty;
-            string poorlyDivosPublicDNS = string.Empty;
+            string cardDescription = string.Empty;
 
             oldDNS = RemoteTools.SetStringProperty(oldDNS, true, false);
             newDNS = RemoteTools.SetStringProperty(newDNS, true, false);
