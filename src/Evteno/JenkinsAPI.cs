@@ -62,7 +62,7 @@ namespace Evteno
                 {
                     jenkinsURL = jenkinsURL + "/"; 
                 }
-                jenkinsPath = (string)jenkinsURL;
+                jenkinsPath = jenkinsURL;
             }
         }
 
@@ -79,12 +79,12 @@ namespace Evteno
             {
                 if (string.IsNullOrEmpty(this.jenkinsPath)) 
                 {
-                    errorMessage = (string) "URL is empty";
+                    errorMessage = "URL is empty";
                     return false; 
                 }
                 if (string.IsNullOrEmpty(xmlFile)) 
                 {
-                    errorMessage = (string) "Path to xml document is empty";
+                    errorMessage = "Path to xml document is empty";
                     return false; 
                 }
 
@@ -132,7 +132,7 @@ namespace Evteno
                     }
                 } catch (Exception exp)
                 {
-                    errorMessage = (string)exp.Message;
+                    errorMessage = exp.Message;
                     return false;
                 }            
             }
@@ -157,7 +157,7 @@ namespace Evteno
                 isConnected = false;
             } catch (Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
                 return false;
             }
             return true;
@@ -171,7 +171,7 @@ namespace Evteno
         {
             if ( ! isConnected ) 
             {
-                errorMessage = (string) " is not connected";
+                errorMessage = " is not connected";
                 return false;
             }
             return true;
@@ -319,8 +319,8 @@ namespace Evteno
         {
             List<string> lParametersNames = new List<string>();
             Dictionary<string, string> dReturn = new Dictionary<string, string>();
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath;
-            string xmlPath = (string)@"/freeStyleBuild/action/parameter";
+            string xmlUrl = jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath;
+            string xmlPath = @"/freeStyleBuild/action/parameter";
             string xmlPathValue = string.Empty;
             errorMessage = string.Empty;
 
@@ -348,12 +348,12 @@ namespace Evteno
                     }
                 } else 
                 {
-                    errorMessage = (string) "There is no available parameters";
+                    errorMessage = "There is no available parameters";
                 }
 
                 int iCount = lParametersNames.Count;
                 if ( iCount == 0 ) {
-                    errorMessage = (string) "Sorry, there is no available data for your search.Please check name and number of  build and job.";
+                    errorMessage = "Sorry, there is no available data for your search.Please check name and number of  build and job.";
                 }
 
                 NodesList = doc.SelectNodes(xmlPath + @"/*");         // getting all parameter names and values
@@ -379,7 +379,7 @@ namespace Evteno
             }
             catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return dReturn;            
@@ -395,8 +395,8 @@ namespace Evteno
         public string GetParameterValueFromBuild(string jobName, string buildNumber, string parameterName)
         {
 
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath;
-            string xmlPath = (string)@"/freeStyleBuild/action/parameter";
+            string xmlUrl = jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath;
+            string xmlPath = @"/freeStyleBuild/action/parameter";
             string result = string.Empty;
             errorMessage = string.Empty;
             if (!this.Open(xmlUrl))            
@@ -432,11 +432,11 @@ namespace Evteno
                     }
                 } else 
                 {
-                    errorMessage = (string) "There is no available data for your search.Please check name and number of  build and job.";
+                    errorMessage = "There is no available data for your search.Please check name and number of  build and job.";
                 }
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return result; 
@@ -458,11 +458,11 @@ namespace Evteno
 
             // The "tree" query limits the response to the change set's items (user, msg) and kind,
             // which keeps the downloaded document small.
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath +"?tree=changeSet[items[user,msg],kind]";
-            string xmlPathUsers = (string)@"/freeStyleBuild/changeSet/item/user";       // getting value of "user" 
-            string xmlPathDates = (string)@"/freeStyleBuild/changeSet/item/date";       // getting value of "date" 
-            string xmlPathMessages = (string)@"/freeStyleBuild/changeSet/kind";         // getting value of "kind"  
-            string xmlPathItemMessages = (string)@"/freeStyleBuild/changeSet/item/msg"; // getting value of "msg"  
+            string xmlUrl = jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath +"?tree=changeSet[items[user,msg],kind]";
+            string xmlPathUsers = @"/freeStyleBuild/changeSet/item/user";       // getting value of "user" 
+            string xmlPathDates = @"/freeStyleBuild/changeSet/item/date";       // getting value of "date" 
+            string xmlPathMessages = @"/freeStyleBuild/changeSet/kind";         // getting value of "kind"  
+            string xmlPathItemMessages = @"/freeStyleBuild/changeSet/item/msg"; // getting value of "msg"  
             string xmlPathValue = string.Empty;
             errorMessage = string.Empty;      
 
@@ -490,7 +490,7 @@ namespace Evteno
                     }
                 } else 
                 {
-                    errorMessage = (string) "There is no available parameters";
+                    errorMessage = "There is no available parameters";
                 }
                 NodesList = null;
 
@@ -506,7 +506,7 @@ namespace Evteno
                     }
                 } else 
                 {
-                    errorMessage = (string) "There is no available parameters";
+                    errorMessage = "There is no available parameters";
                 }
                 NodesList = null;
 
@@ -523,7 +523,7 @@ namespace Evteno
                     }
                 } else 
                 {
-                    errorMessage = (string) "There is no available parameters";
+                    errorMessage = "There is no available parameters";
                 }
                 NodesList = null;
 
@@ -541,7 +541,7 @@ namespace Evteno
                     }
                 } else 
                 {
-                    errorMessage = (string) "There is no available parameters";
+                    errorMessage = "There is no available parameters";
                 }
 
                 int j = 0;
@@ -556,7 +556,7 @@ namespace Evteno
                 }
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             return dReturn;
         }
@@ -573,8 +573,8 @@ namespace Evteno
             List<string> dDownstreamProjectUrl = new List<string>();
             List<string> lDownstreamProjectName = new List<string>();
 
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string xmlPath = (string)@"/freeStyleProject/downstreamProject/name";       // getting value of "name" 
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string xmlPath = @"/freeStyleProject/downstreamProject/name";       // getting value of "name" 
             string xmlPathValue = string.Empty;
             errorMessage = string.Empty;
 
@@ -596,11 +596,11 @@ namespace Evteno
                         dReturn.Add(doc.SelectNodes(xmlPath)[i].InnerText, doc.SelectNodes(xmlPath+"/../color")[i].InnerText + "<br/>" + doc.SelectNodes(xmlPath+"/../url")[i].InnerText);
                     }
                 } else {
-                    errorMessage = (string) "There is no available parameters";
+                    errorMessage = "There is no available parameters";
                 }
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return dReturn;
@@ -615,8 +615,8 @@ namespace Evteno
         {
             List<string> lReturn = new List<string>();
 
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string)@"/*/build/number";      // getting value of "number" 
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/*/build/number";      // getting value of "number" 
             errorMessage = string.Empty;
 
             if (!this.Open(xmlUrl)) { 
@@ -638,11 +638,11 @@ namespace Evteno
                     }
                 } else 
                 { 
-                    errorMessage = (string) "There is no available parameters"; 
+                    errorMessage = "There is no available parameters"; 
                 }
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return lReturn;
@@ -656,8 +656,8 @@ namespace Evteno
         public string GetLastBuildNumberByJobName(string jobName)
         {
             string sReturn = string.Empty;
-            string xmlUrl = (string) jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string) @"/freeStyleProject/lastBuild/number";
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/freeStyleProject/lastBuild/number";
             errorMessage = string.Empty;
 
             if (!this.Open(xmlUrl)) { 
@@ -676,7 +676,7 @@ namespace Evteno
                 sReturn = node.InnerText;
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return sReturn;
@@ -691,8 +691,8 @@ namespace Evteno
         {
             Dictionary<string, string> dReturn = new Dictionary<string, string>();
 
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string)@"/freeStyleProject/lastBuild";
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/freeStyleProject/lastBuild";
             string BuildNumber = string.Empty;
             string BuildUrl = string.Empty;
             string BuilPath = string.Empty;
@@ -716,7 +716,7 @@ namespace Evteno
                 BuildNumber = node.InnerText;
             } catch (System.Exception excp) {
                 exp = excp;
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }
 
             BuilPath = ValueXmlPath+"/url";
@@ -729,7 +729,7 @@ namespace Evteno
                 BuildUrl = node.InnerText;
             } catch (System.Exception excp) {
                 exp = excp;
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }
 
             this.Close();
@@ -747,8 +747,8 @@ namespace Evteno
         public string GetLastCompletedBuildNumberByJobName(string jobName)
         {
             string sReturn = string.Empty;
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string)@"/freeStyleProject/lastCompletedBuild/number";
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/freeStyleProject/lastCompletedBuild/number";
             errorMessage = string.Empty;
 
             if (!this.Open(xmlUrl)) { 
@@ -763,7 +763,7 @@ namespace Evteno
                 sReturn = node.InnerText;
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return sReturn;
@@ -777,8 +777,8 @@ namespace Evteno
         {
             Dictionary<string, string> dReturn = new Dictionary<string, string>();
 
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string)@"/freeStyleProject/lastCompletedBuild";
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/freeStyleProject/lastCompletedBuild";
             string BuildNumber = string.Empty;
             string BuildUrl = string.Empty;
             string BuilPath = string.Empty;
@@ -800,7 +800,7 @@ namespace Evteno
                 BuildNumber = node.InnerText;
             } catch (System.Exception excp) {
                 exp = excp;
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }
 
             BuilPath = ValueXmlPath+"/url";
@@ -813,7 +813,7 @@ namespace Evteno
                 BuildUrl = node.InnerText;
             } catch (System.Exception excp) {
                 exp = excp;
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }
 
             this.Close();
@@ -829,8 +829,8 @@ namespace Evteno
         public string GetLastSuccessfulBuildNumberByJobName(string jobName)
         {
             string sReturn = string.Empty;
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string)@"/freeStyleProject/lastSuccessfulBuild/number";
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/freeStyleProject/lastSuccessfulBuild/number";
             errorMessage = string.Empty;
 
             if (!this.Open(xmlUrl)) { 
@@ -845,7 +845,7 @@ namespace Evteno
                 sReturn = node.InnerText;
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return sReturn;
@@ -860,8 +860,8 @@ namespace Evteno
         {
             Dictionary<string, string> dReturn = new Dictionary<string, string>();
 
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string)@"/freeStyleProject/lastSuccessfulBuild";
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/freeStyleProject/lastSuccessfulBuild";
             string BuildNumber = string.Empty;
             string BuildUrl = string.Empty;
             string BuilPath = string.Empty;
@@ -883,7 +883,7 @@ namespace Evteno
                 BuildNumber = node.InnerText;
             } catch (System.Exception excp) {
                 exp = excp;
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }
 
             BuilPath = ValueXmlPath+"/url";
@@ -896,7 +896,7 @@ namespace Evteno
                 BuildUrl = node.InnerText;
             } catch (System.Exception excp) {
                 exp = excp;
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }
 
             this.Close();
@@ -912,8 +912,8 @@ namespace Evteno
         public string GetLastUnstableBuildNumberByJobName(string jobName)
         {
             string sReturn = string.Empty;
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string)@"/freeStyleProject/lastUnstableBuild/number";
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/freeStyleProject/lastUnstableBuild/number";
             errorMessage = string.Empty;
 
             if (!this.Open(xmlUrl)) { 
@@ -928,7 +928,7 @@ namespace Evteno
                 sReturn = node.InnerText;
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return sReturn;
@@ -943,8 +943,8 @@ namespace Evteno
         {
             Dictionary<string, string> dReturn = new Dictionary<string, string>();
 
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string)@"/freeStyleProject/lastUnstableBuild";
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/freeStyleProject/lastUnstableBuild";
             string BuildNumber = string.Empty;
             string BuildUrl = string.Empty;
             string BuilPath = string.Empty;
@@ -966,7 +966,7 @@ namespace Evteno
                 BuildNumber = node.InnerText;
             } catch (System.Exception excp) {
                 exp = excp;
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }
 
             BuilPath = ValueXmlPath+"/url";
@@ -979,7 +979,7 @@ namespace Evteno
                 BuildUrl = node.InnerText;
             } catch (System.Exception excp) {
                 exp = excp;
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }
 
             this.Close();
@@ -995,8 +995,8 @@ namespace Evteno
         public string GetLastUnsuccessBuildNumberByJobName(string jobName)
         {
             string sReturn = string.Empty;
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string)@"/freeStyleProject/lastUnsuccessfulBuild/number";
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/freeStyleProject/lastUnsuccessfulBuild/number";
             errorMessage = string.Empty;
 
             if (!this.Open(xmlUrl)) { 
@@ -1011,7 +1011,7 @@ namespace Evteno
                 sReturn = node.InnerText;
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return sReturn;
@@ -1026,8 +1026,8 @@ namespace Evteno
         {
             Dictionary<string, string> dReturn = new Dictionary<string, string>();
 
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string)@"/freeStyleProject/lastUnsuccessfulBuild";
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/freeStyleProject/lastUnsuccessfulBuild";
             string BuildNumber = string.Empty;
             string BuildUrl = string.Empty;
             string BuilPath = string.Empty;
@@ -1049,7 +1049,7 @@ namespace Evteno
                 BuildNumber = node.InnerText;
             } catch (System.Exception excp) {
                 exp = excp;
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }
 
             BuilPath = ValueXmlPath+"/url";
@@ -1062,7 +1062,7 @@ namespace Evteno
                 BuildUrl = node.InnerText;
             } catch (System.Exception excp) {
                 exp = excp;
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }
 
             this.Close();
@@ -1078,8 +1078,8 @@ namespace Evteno
         public string GetLastFailedBuildNumberByJobName(string jobName)
         {
             string sReturn = string.Empty;
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string)@"/freeStyleProject/lastFailedBuild/number";
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/freeStyleProject/lastFailedBuild/number";
             errorMessage = string.Empty;
 
             if (!this.Open(xmlUrl)) { 
@@ -1094,7 +1094,7 @@ namespace Evteno
                 sReturn = node.InnerText;
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return sReturn;
@@ -1108,8 +1108,8 @@ namespace Evteno
         public string GetNextBuildNumberByJobName(string jobName)
         {
             string sReturn = string.Empty;
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string)@"/*/nextBuildNumber";
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/*/nextBuildNumber";
             errorMessage = string.Empty;
 
             if (!this.Open(xmlUrl)) { 
@@ -1124,7 +1124,7 @@ namespace Evteno
                 sReturn = node.InnerText;
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return sReturn;
@@ -1139,10 +1139,10 @@ namespace Evteno
         public string GetBuildResult(string jobName, string buildNumber)
         {
             string sReturn = string.Empty;
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath;
+            string xmlUrl = jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath;
             // This path is relative, but it is evaluated from the document node, so it still
             // reaches the root element freeStyleBuild.
-            string ValueXmlPath = (string)@"freeStyleBuild/result";
+            string ValueXmlPath = @"freeStyleBuild/result";
             errorMessage = string.Empty;
 
             if (!this.Open(xmlUrl)) { 
@@ -1157,7 +1157,7 @@ namespace Evteno
                 sReturn = node.InnerText;
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return sReturn;
@@ -1182,8 +1182,8 @@ namespace Evteno
             // "still building". StartJob relies on this to keep waiting instead of reading a
             // result too early.
             blReturn = true;
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath;
-            string ValueXmlPath = (string)@"freeStyleBuild/building";
+            string xmlUrl = jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath;
+            string ValueXmlPath = @"freeStyleBuild/building";
             errorMessage = string.Empty;
 
             if (!this.Open(xmlUrl)) { 
@@ -1204,7 +1204,7 @@ namespace Evteno
                 }
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return blReturn;
@@ -1218,8 +1218,8 @@ namespace Evteno
         public bool IsJobDisabled(string jobName)
         {
             bool blReturn = false;
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string)@"/freeStyleProject/disabled";
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/freeStyleProject/disabled";
             errorMessage = string.Empty;
 
             // Unlike IsBuilding, a load failure here reads as "not disabled".
@@ -1238,7 +1238,7 @@ namespace Evteno
                 }
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return blReturn;
@@ -1253,8 +1253,8 @@ namespace Evteno
         public string GetBuildOn(string jobName, string buildNumber)
         {
             string sReturn = string.Empty;
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath;
-            string ValueXmlPath = (string)@"freeStyleBuild/builtOn";
+            string xmlUrl = jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath;
+            string ValueXmlPath = @"freeStyleBuild/builtOn";
             errorMessage = string.Empty;
 
             if (!this.Open(xmlUrl)) { 
@@ -1269,7 +1269,7 @@ namespace Evteno
                 sReturn = node.InnerText;
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();
             return sReturn;
@@ -1284,8 +1284,8 @@ namespace Evteno
         {
             Dictionary<string, string> dReturn = new Dictionary<string, string>();
 
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + apiXmlPath;
-            string ValueXmlPath = (string)@"/freeStyleProject/lastFailedBuild";
+            string xmlUrl = jenkinsPath + "job/" + jobName + apiXmlPath;
+            string ValueXmlPath = @"/freeStyleProject/lastFailedBuild";
             string BuildNumber = string.Empty;
             string BuildUrl = string.Empty;
             string BuilPath = string.Empty;
@@ -1307,7 +1307,7 @@ namespace Evteno
                 BuildNumber = node.InnerText;
             } catch (System.Exception excp) {
                 exp = excp;
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }
 
             BuilPath = ValueXmlPath+"/url";
@@ -1320,7 +1320,7 @@ namespace Evteno
                 BuildUrl = node.InnerText;
             } catch (System.Exception excp) {
                 exp = excp;
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }
 
             this.Close();
@@ -1337,8 +1337,8 @@ namespace Evteno
         {
             List<string> lReturn = new List<string>();
             // Label pages live under "label/", not "job/".
-            string xmlUrl = (string)jenkinsPath + "label/" + labelName + apiXmlPath;
-            string ValueXmlPath = (string)@"/label/assignedNodes/node/name";             // getting value of "name" 
+            string xmlUrl = jenkinsPath + "label/" + labelName + apiXmlPath;
+            string ValueXmlPath = @"/label/assignedNodes/node/name";             // getting value of "name" 
             errorMessage = string.Empty;
 
             if (!this.Open(xmlUrl)) { 
@@ -1358,11 +1358,11 @@ namespace Evteno
                             lReturn.Add(doc.SelectNodes(ValueXmlPath)[i].InnerText);
                         }
                 } else {
-                    errorMessage = (string)"There is no available data for your search.Please check name and number of  build and job.";
+                    errorMessage = "There is no available data for your search.Please check name and number of  build and job.";
                 }
             } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }           
             this.Close();      
             return lReturn;      
@@ -1384,7 +1384,7 @@ namespace Evteno
             XmlNode node;
             // Each node's computer page is loaded in turn, and each load replaces doc.
             foreach ( string sNodeName in lNodes ?? new List<string>() ) {
-                xmlUrl = (string)jenkinsPath + "computer/"+ sNodeName + "/api/xml";
+                xmlUrl = jenkinsPath + "computer/"+ sNodeName + "/api/xml";
                 if (!string.IsNullOrEmpty(xmlUrl)) {
                     if (this.Open(xmlUrl)) {
                         // Only the first executor's running build number is read. An idle executor
@@ -1498,7 +1498,7 @@ namespace Evteno
                 } catch (System.Exception exp) {
                     // Only a failure outside the per-row loop returns null, and only here is
                     // errorMessage set.
-                    errorMessage = (string)exp.Message;
+                    errorMessage = exp.Message;
                     return null;
                 }
             }
@@ -1575,7 +1575,7 @@ namespace Evteno
 
             // consoleText is plain text, not XML, so it is read directly instead of going through
             // Open.
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + "/" + buildNumber + @"/consoleText";
+            string xmlUrl = jenkinsPath + "job/" + jobName + "/" + buildNumber + @"/consoleText";
             errorMessage = string.Empty;
             
             if (!string.IsNullOrEmpty(xmlUrl)) {
@@ -1584,7 +1584,7 @@ namespace Evteno
                     // only the user name and password.
                     sReturn = Misc.ReadTextFromWeb(xmlUrl, networkCredential.UserName, networkCredential.Password, ref errorMessage, networkCredential.Domain);
                 } catch (Exception exp) {
-                    errorMessage = (string)exp.Message;
+                    errorMessage = exp.Message;
                 }
             }
 
@@ -1600,8 +1600,8 @@ namespace Evteno
         public Dictionary<string, string>  GetMatrixUrl(string jobName, string buildNumber)
         {
             Dictionary<string, string> dReturn = new Dictionary<string, string>();
-            string xmlUrl = (string)jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath;       
-            string xmlPath = (string)@"/matrixBuild/runs/build";
+            string xmlUrl = jenkinsPath + "job/" + jobName + "/" + buildNumber + apiXmlPath;       
+            string xmlPath = @"/matrixBuild/runs/build";
             string result = string.Empty;
             string buildStatus = string.Empty;
             string buildNumberMatrix = string.Empty;
@@ -1659,11 +1659,11 @@ namespace Evteno
                         dReturn.Add(configUrlMatrix, buildStatus);
                     }
                 } else {
-                    errorMessage = (string) "There are no available matrix jobs for submitted job name or build number";
+                    errorMessage = "There are no available matrix jobs for submitted job name or build number";
                 }
                 } catch (System.Exception exp)
             {
-                errorMessage = (string)exp.Message;
+                errorMessage = exp.Message;
             }
             this.Close();
             return dReturn;
