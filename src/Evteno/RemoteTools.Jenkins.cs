@@ -395,14 +395,7 @@ namespace Evteno
                                 // The path ends in "?" and the first appended
                                 // item starts with "&". For example, token abc and delay 5 give
                                 // ".../buildWithParameters?&token=abc&delay=5sec".
-                                if (!string.IsNullOrEmpty(buildParameters))
-                                {
-                                    _url = _url + "/job/" + jobName + "/buildWithParameters?";
-                                }
-                                else
-                                {
-                                    _url = _url + "/job/" + jobName + "/buildWithParameters?";
-                                }
+                                _url = _url + "/job/" + jobName + "/buildWithParameters?";
                                 if (!string.IsNullOrEmpty(token))
                                 {
                                     _url = _url + "&token=" + token + "&delay=" + delay + "sec";
