@@ -268,7 +268,8 @@ namespace Database
                                             else if (
                                                      valueStar.Length == 2 &&
                                                      string.IsNullOrEmpty(valueStar[0]) &&
-                                                     !string.IsNullOrEmpty(valueStar[1])        // Pruefen ob *.* bzw. *-* angegeben wurde
+                                                     !string.IsNullOrEmpty(valueStar[1]) &&     // Pruefen ob *.* bzw. *-* angegeben wurde
+                                                     dbName.ToUpper().EndsWith(valueSearch)
                                                 )
                                             {
                                                 isExcludeMatch = true; break;
@@ -505,7 +506,8 @@ namespace Database
                                             else if (
                                                      valueStar.Length == 2 &&
                                                      string.IsNullOrEmpty(valueStar[0]) &&
-                                                     !string.IsNullOrEmpty(valueStar[1])        // Pruefen ob *.* bzw. *-* angegeben wurde
+                                                     !string.IsNullOrEmpty(valueStar[1]) &&     // Pruefen ob *.* bzw. *-* angegeben wurde
+                                                     tableName.EndsWith(valueSearch)
                                                 )
                                             {
                                                 isExcludeMatch = true; break;

@@ -265,9 +265,9 @@ namespace Database
                                                 }
 
                                                 // Reached only for "*X" patterns that failed
-                                                // EndsWith, and it marks them excluded anyway, so
-                                                // any "*X" entry excludes every name reaching it.
-                                                if (start.Length == 2 && String.IsNullOrEmpty(start[0]) && !String.IsNullOrEmpty(start[1]))
+                                                // EndsWith, so a name not ending in X is not
+                                                // excluded here either.
+                                                if (start.Length == 2 && String.IsNullOrEmpty(start[0]) && !String.IsNullOrEmpty(start[1]) && dbName.ToUpper().EndsWith(chkParse))
                                                 {
                                                     found = true;
                                                     break;
@@ -493,7 +493,7 @@ namespace Database
                                                     }
                                                 }
 
-                                                if (start.Length == 2 && String.IsNullOrEmpty(start[0]) && !String.IsNullOrEmpty(start[1]))
+                                                if (start.Length == 2 && String.IsNullOrEmpty(start[0]) && !String.IsNullOrEmpty(start[1]) && tableName.ToUpper().EndsWith(chkParse))
                                                 {
                                                     found = true;
                                                     break;

@@ -392,9 +392,9 @@ namespace Evteno
             // To create an enveloping signature, do this:
             dsigGen.SigLocation = "Object";
 
-            // The reference digest uses SHA-1. The empty arguments leave canonicalization, prefix
+            // The reference digest uses SHA-256. The empty arguments leave canonicalization, prefix
             // list and reference type at the library defaults.
-            dsigGen.AddSameDocRef("refToWholeDoc", "sha1", "", "", "");
+            dsigGen.AddSameDocRef("refToWholeDoc", "sha256", "", "", "");
             dsigGen.SetPrivateKey(privKey);
 
             // On success the signed XML replaces the contents of sbXmlDSigKey in place.

@@ -1259,7 +1259,8 @@ namespace Evteno {
         }
 
         /// <summary>
-        /// Sends the detach request, then polls the volume state up to 100 times. The loop always
+        /// Sends the detach request, then polls the volume state up to 100 times, until it reads
+        /// "available". The loop always
         /// ends after at most 100 describes, and true is returned whenever no exception occurred.
         /// </summary>
         public static bool DetachVolume(string volumeId, ref string errorMessage) {
@@ -1284,7 +1285,7 @@ namespace Evteno {
                     // A volume that cannot be described gives an empty dictionary, and this index
                     // throws into the catch.
                     stateResult = volumeDescription[volumeId]["state"];
-                    if ((!string.IsNullOrEmpty(stateResult) && stateResult.ToLower() == "in-use") || counter >= 100) {
+                    if ((!string.IsNullOrEmpty(stateResult) && stateResult.ToLower() == "available") || counter >= 100) {
                         break;
                     }
                 }

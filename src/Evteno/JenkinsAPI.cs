@@ -265,10 +265,10 @@ namespace Evteno
                     // the method returns without waiting.
                     if (!string.IsNullOrEmpty(sParameterValue)) 
                     {
-                        // This loop polls the newest build until its value for the wait parameter
-                        // equals the value that was just sent. The only exit is a match, and there
-                        // is no pause between polls of this outer loop. A build queued earlier
-                        // with the same value can also satisfy the match.
+                        // This loop polls the newest build once a second until its value for the
+                        // wait parameter equals the value that was just sent. The only exit is a
+                        // match. A build queued earlier with the same value can also satisfy the
+                        // match.
                         while (bNeedToWaitForWaitParameter)
                         {
                             // The newest build number is fetched again on every pass, because the
@@ -300,6 +300,7 @@ namespace Evteno
                                     }
                                 }
                             }
+                            Thread.Sleep(1000);
                         }
                     }
                 }

@@ -57,6 +57,7 @@ namespace Evteno
             public const string REMOVING = "Removing '";
             public const string FOLDER = "' folder ... ";
             public const string FORCE_REMOVE_COMMAND = "rm -rf ";
+            public const string REMOVE_COMMAND = "rmdir ";
             public const string FORCE_REMOVE_EXPECT_CMD = "true";
             public const string DIRECTORY_IS_NOT_EMPTY = "failure";
             public const string PERMISSION_DENIED = "permission denied";

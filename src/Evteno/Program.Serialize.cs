@@ -1029,10 +1029,7 @@ namespace Evteno
                 return exitCode;
             }
 
-            // Close the channel (which is the SSH terminal session started above)
-            success = ssh.ChannelSendClose(channelNum);
-
-            // According to the SSH protocol, after we send a channel close, the remote end will also send us a channel close.
+            // The remote end closes the channel when the command ends.
 
             // Therefore, the ChannelReceiveToClose method can be called to wait for and receive
             // the channel close.  Note: ChannelReceiveToClose method will automatically acknowledge
@@ -1041,13 +1038,16 @@ namespace Evteno
 
             if (waitForExitBool)
             {
-                // The exit status and text are read only after both ends have closed the channel.
-                // Before that the status is not final. waitForExitBool is never changed from true
-                // here, so this block always runs.
+                // The exit status and text are read only after the remote end has closed the
+                // channel. Before that the status is not final. waitForExitBool is never changed
+                // from true here, so this block always runs.
                 success = ssh.ChannelReceiveToClose(channelNum);
                 exitCodeNum = ssh.GetChannelExitStatus(channelNum);
                 returnString = ssh.GetReceivedText(channelNum, "ansi");
             }
+
+            // Close the channel (which is the SSH terminal session started above)
+            success = ssh.ChannelSendClose(channelNum);
 
             if (debug)
             {

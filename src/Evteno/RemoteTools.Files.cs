@@ -694,8 +694,8 @@ namespace Evteno
                                 {
                                     // With keep set, the number to delete is the file count minus
                                     // keep. For example, 10 files with keep 3 gives 7. When keep
-                                    // is greater than the count, the result is negative and never
-                                    // matches the loop counter, so every file is deleted.
+                                    // is greater than the count, the result is negative and
+                                    // nothing is deleted.
                                     totalFiles = filesListSorted.Count() - keepQuantity;
                                 }
 
@@ -706,9 +706,9 @@ namespace Evteno
                                     totalFiles = deleteQuantity;
                                 }
 
-                                // Zero to delete, for example keep equal to the file count,
-                                // returns true without deleting anything.
-                                if (totalFiles == 0)
+                                // Zero or fewer to delete, for example keep equal to or above
+                                // the file count, returns true without deleting anything.
+                                if (totalFiles <= 0)
                                 {
                                     if (debug)
                                     {

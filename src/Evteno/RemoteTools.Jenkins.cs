@@ -518,8 +518,8 @@ namespace Evteno
 
                                 jobInformation = Tools.Misc.SendRestCurl(_url, userName, userPassword, by, ref error_, buildParameters, "", proxyServer);
                                 // Waiting only starts when the trigger returned nothing. The loop
-                                // has no timeout and no sleep while it looks for the tagged build.
-                                // It spins until the latest build carries the matching tag value.
+                                // has no timeout; it looks for the tagged build once a second
+                                // until the latest build carries the matching tag value.
                                 if (!string.IsNullOrEmpty(buildWaitParameter) && string.IsNullOrEmpty(jobInformation))
                                 {
                                     JenkinsAPI jenkins = new JenkinsAPI(url_);
@@ -551,6 +551,10 @@ namespace Evteno
                                                     break;
                                                 }
                                             }
+                                        }
+                                        if (whileCondition)
+                                        {
+                                            System.Threading.Thread.Sleep(1000);
                                         }
                                     }
                                 }

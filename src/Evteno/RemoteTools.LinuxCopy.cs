@@ -276,8 +276,8 @@ namespace Evteno
                 }
 
                 // If the first open returns null, the connection is rebuilt once and the open is
-                // retried with "openExisting". A second null is reported as an error below.
-                handle = sftp.OpenFile(fileSource, "readOnly", "createTruncate");
+                // retried. A second null is reported as an error below.
+                handle = sftp.OpenFile(fileSource, "readOnly", "openExisting");
                 if (handle == null)
                 {
                     sftp = new Chilkat.SFtp();
@@ -388,11 +388,11 @@ namespace Evteno
                     }
                     return false;
                 }
-                string fileMode = "createTruncate";
-                // With overwrite the remote file is opened as "openExisting", and without it as
-                // "createTruncate". The mode chosen here is used again for the retry after a
-                // reconnect.
-                if (overwriteTarget) { fileMode = "openExisting"; }
+                string fileMode = "createNew";
+                // With overwrite the remote file is opened as "createTruncate", and without it as
+                // "createNew", which fails on an existing file. The mode chosen here is used again
+                // for the retry after a reconnect.
+                if (overwriteTarget) { fileMode = "createTruncate"; }
                 handle = sftp.OpenFile(fileTarget, "writeOnly", fileMode);
 
                 if (handle == null)

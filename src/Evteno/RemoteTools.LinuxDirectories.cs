@@ -354,7 +354,7 @@ namespace Evteno
                     string stdout = string.Empty;
                     if (boolForceToDelete)
                     {
-						stderr = RemoteTools.LinuxExec(Program.messages.FORCE_REMOVE_COMMAND + directoryName, Program.messages.FORCE_REMOVE_EXPECT_CMD, "", remoteMachine, credential, ref stdout, false);
+						stderr = RemoteTools.LinuxExec(Program.messages.FORCE_REMOVE_COMMAND + QuoteShellArgument(directoryName), Program.messages.FORCE_REMOVE_EXPECT_CMD, "", remoteMachine, credential, ref stdout, false);
                         if (stderr == 0 || stderr == -1 || stderr == -2)
                         {
                             if (RemoteTools.LinuxIsDirectoryExist(directoryName, remoteMachine, credential, "2", false))
@@ -397,9 +397,9 @@ namespace Evteno
                             string controlText = Tools.Misc.GetValueFromString(sftp.LastErrorText, Program.messages.CCHILKAT_RESPONSE, ".", true);
                             if (controlText.ToLower().Contains(Program.messages.DIRECTORY_IS_NOT_EMPTY) && Program.sudoEnabled)
                             {
-                                // Directory is not empty ... forcing delete because parameter is enabled
+                                // SFTP could not remove it ... with sudo enabled the shell tries again, still without force
                                 stdout = string.Empty;
-				                stderr = RemoteTools.LinuxExec(Program.messages.FORCE_REMOVE_COMMAND + directoryName, Program.messages.FORCE_REMOVE_EXPECT_CMD, "", remoteMachine, credential, ref stdout, false);
+				                stderr = RemoteTools.LinuxExec(Program.messages.REMOVE_COMMAND + QuoteShellArgument(directoryName), Program.messages.FORCE_REMOVE_EXPECT_CMD, "", remoteMachine, credential, ref stdout, false);
                                 if ((stderr == 0 || stderr == -2))
                                 {
                                     if (debug)
@@ -734,7 +734,7 @@ namespace Evteno
                                     {
                                         // forcing delete because parameter is enabled
                                         string stdout = string.Empty;
-                                        int stderr = RemoteTools.LinuxExec(Program.messages.REMOVE_FILE_COMMAND_EXPECT + file, Program.messages.REMOVE_FILE_COMMAND_EXPECT_3, "", remoteMachine, credential, ref stdout, false);
+                                        int stderr = RemoteTools.LinuxExec(Program.messages.REMOVE_FILE_COMMAND_EXPECT + QuoteShellArgument(file), Program.messages.REMOVE_FILE_COMMAND_EXPECT_3, "", remoteMachine, credential, ref stdout, false);
                                         if ((stderr == 0 || stderr == -2))
                                         {
                                             if (debug)

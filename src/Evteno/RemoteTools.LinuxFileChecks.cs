@@ -556,12 +556,10 @@ namespace Evteno
                     if (!string.IsNullOrEmpty(sizeGreaterThan))
                     {
                         if (debug) logger.WriteInfo("Checking if file '" + file + "' greater that '" + sizeGreaterThan + "' MB .... ");
-                        // The comparison uses the raw numbers with no unit conversion:
-                        // sizeGreaterThan is labelled MB and the size in the log is labelled KB,
-                        // while GetFileSize32 returns the value the server reports for the open
-                        // handle. For example, sizeGreaterThan "5" passes for any reported size of
-                        // 6 or more.
-                        if (maxFileSize < iFileSize)
+                        // sizeGreaterThan is in MB and GetFileSize32 returns bytes, so the
+                        // threshold is converted to bytes. For example, sizeGreaterThan "5" passes
+                        // for a file larger than 5242880 bytes.
+                        if ((long)maxFileSize * 1024 * 1024 < iFileSize)
                         {
                             if (debug) logger.WriteLineGreen("Done", false);
                             complete = true;

@@ -465,8 +465,8 @@ namespace Evteno
                     Program.logger.WriteInfo(String.Concat(ops));
                 }
                 // The distributor comparison ignores case and surrounding spaces. When a match is
-                // found and no version was asked for, the result is true right away. Otherwise,
-                // the version check below decides the result.
+                // found and no version was asked for, the result is true right away. With a
+                // version, the check below decides the result; a mismatch fails.
                 if (linuxDistributorID.ToLower().Trim() == distributorID.ToLower().Trim())
                 {
                     if (debug == true)
@@ -515,14 +515,9 @@ namespace Evteno
                             Program.logger.WriteLineRed(ConstantValuesMessages.LINUX_DISTRIBUTOR_ID_VALIDATION_FIRST_PART_ERROR, false);
                             Program.logger.WriteLineError(ConstantValuesMessages.LINUX_DISTRIBUTOR_ID_VALIDATION_SECOND_PART + Environment.NewLine + ConstantValuesMessages.LINUX_DISTRIBUTOR_ID_VALIDATION_THIRD_PART + linuxDistributorID + Environment.NewLine + ConstantValuesMessages.LINUX_DISTRIBUTOR_ID_VALIDATION_FOUR_PART + distributorID, 1);
                         }
-                        // A distributor mismatch fails the method only when no version was
-                        // requested. When a version is also given, the mismatch is logged and the
-                        // version check below alone decides the outcome.
-                        if (string.IsNullOrEmpty(version))
-                        {
-                            return false;
-
-                        }
+                        // A distributor mismatch fails the method, whether or not a version was
+                        // also requested.
+                        return false;
                         
                     }
 
@@ -1038,8 +1033,7 @@ namespace Evteno
                 return false;
             }
 
-            // An unknown type is logged but does not return. Neither command below runs, and
-            // exitCode keeps its initial value.
+            // An unknown type fails before any command runs.
             if (!(type.ToLower() == ConstantValuesVariables.VALUE_CHKCONFIG || type.ToLower() == ConstantValuesVariables.VALUE_SERVICE))
             {
                 if (debug == true)
@@ -1047,6 +1041,7 @@ namespace Evteno
                     Program.logger.WriteLineRed(ConstantValuesMessages.LINUX_SERVICE_TYPE_ERROR, false);
                     Program.logger.WriteLineError(ConstantValuesMessages.ASSIGN_VALUE_PARAMETER_START + Program.tasksFileName + ConstantValuesMessages.ASSIGN_VALUE_PARAMETER_END, 1);
                 }
+                return false;
             }
 
 

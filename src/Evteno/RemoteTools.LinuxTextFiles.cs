@@ -508,7 +508,7 @@ namespace Evteno
             int replaceItemNumber = 0;
             int errorLevel = 0;
             string newSearchFor = searchFor.Replace("/", Evteno.StringResources.ToForwardSlashReplacement);
-            string newReplaceWith = replaceWith.Replace("/", Evteno.StringResources.ToForwardSlashReplacement1);
+            string newReplaceWith = replaceWith?.Replace("/", Evteno.StringResources.ToForwardSlashReplacement1);
             string seperator = string.Empty;
             string infoStatement1 = string.Empty;
             if (string.IsNullOrEmpty(path) == false)
@@ -629,7 +629,15 @@ namespace Evteno
                 searchFor = Tools.Misc.CleanRegexString(searchFor);
                 replaceWith = Tools.Misc.CleanRegexString(replaceWith);
             }
-            errorLevel = Evteno.RemoteTools.LinuxExec(Evteno.StringResources.LinuxSearchAndReplaceCommand + searchFor + "/" + replaceWith + Evteno.StringResources.LinuxSearchReplaceExtraParameter + file, 
+            else
+            {
+                searchFor = newSearchFor;
+                replaceWith = newReplaceWith;
+            }
+            // Quotes in the texts are closed and reopened around an escaped quote, and the file is
+            // one quoted argument whose '*' stays outside the quotes, so a path pattern still
+            // expands.
+            errorLevel = Evteno.RemoteTools.LinuxExec(Evteno.StringResources.LinuxSearchAndReplaceCommand + searchFor.Replace("'", "'\\''") + "/" + replaceWith.Replace("'", "'\\''") + Evteno.StringResources.LinuxSearchReplaceExtraParameter + QuoteShellArgument(file).Replace("*", "'*'"), 
                                                                             Evteno.StringResources.LinuxCheckCreateDirectory, "", remoteMachine, credential, ref remoteExecResults, false);
             if (errorLevel != 0 && errorLevel != -1 && errorLevel != -2)
             {

@@ -41,6 +41,8 @@ namespace Evteno
             bool getServiceCanPauseAndContinue = false;
             bool getServiceCanShutdown = false;
             bool getServiceAcceptStop = false;
+            bool getServiceDescription = false;
+            bool getServicePath = false;
 
             int choice = 0;
 
@@ -109,13 +111,14 @@ namespace Evteno
                                         // Despite their names, the four get* flags only select
                                         // which line to print: the first selects the name, the
                                         // second the display name, the third the state and the
-                                        // fourth the start mode.
+                                        // fourth the start mode. The description and the path
+                                        // have flags of their own.
                                         if (value.ToLower() == MSTools.tStartType)
                                         {
                                             // The flags and choice are never reset between
                                             // services, so once a detail is selected for one match
                                             // it stays selected for every later match.
-                                            getServiceCanStop = true;
+                                            getServiceAcceptStop = true;
                                             choice = choice + 1;
                                         }
                                         if ((value.ToLower() == MSTools.tNameDisplay))
@@ -125,12 +128,12 @@ namespace Evteno
                                         }
                                         if ((value.ToLower() == MSTools.tDescription) || (value.ToLower() == MSTools.tDesc))
                                         {
-                                            getServiceCanShutdown = true;
+                                            getServiceDescription = true;
                                             choice = choice + 1;
                                         }
                                         if ((value.ToLower() == MSTools.tCmdLine) || (value.ToLower() == MSTools.tPath))
                                         {
-                                            getServiceAcceptStop = true;
+                                            getServicePath = true;
                                             choice = choice + 1;
                                         }
                                     }
@@ -162,6 +165,14 @@ namespace Evteno
                                 if (!string.IsNullOrEmpty(servicestartupType) && (getServiceAcceptStop))
                                 {
                                     Program.logger.WriteLineDim(" Startup: \t\t\t\t\t\t" + servicestartupType);
+                                }
+                                if (getServiceDescription)
+                                {
+                                    Program.logger.WriteLineDim(" Description: \t\t\t\t\t" + resObject["Description"]);
+                                }
+                                if (getServicePath)
+                                {
+                                    Program.logger.WriteLineDim(" Path: \t\t\t\t\t\t" + resObject["PathName"]);
                                 }
                                 // Prints a blank separator line after each matching service once
                                 // at least one detail is selected.
@@ -371,8 +382,8 @@ namespace Evteno
                     }
                     else
                     {
-                        // A non-zero ReturnValue is still counted as success when the service
-                        // reports it can stop; the code is logged as a warning.
+                        // A non-zero ReturnValue is a failure; for a service that reports it can
+                        // stop, the code is logged with it.
                         if (!IsServiceCanStop(svcName, manScope))
                         {
                             if (debug) { Program.logger.WriteLineRed(" FAIL ", false); Program.logger.WriteLineError("Service Cannot be stopped.", 1); }
@@ -380,8 +391,8 @@ namespace Evteno
                         }
                         else
                         {
-                            if (debug) { Program.logger.WriteLineGreen(" OK ", false); Program.logger.WriteLineWarning("Controller Warning Code: " + result1["ReturnValue"] + "."); }
-                            result = true;
+                            if (debug) { Program.logger.WriteLineRed(" FAIL ", false); Program.logger.WriteLineError("Controller Error Code: " + result1["ReturnValue"] + ".", 1); }
+                            result = false;
                         }
                     }
 

@@ -587,7 +587,7 @@ namespace Evteno
                     Program.logger.WriteInfo("Requesting shutdown in machine '" + remoteMachine + "'");
                 }
 
-                intFlags = 4;
+                intFlags = 5;
             }
 
             if (action.ToLower() == "restart")
@@ -597,7 +597,7 @@ namespace Evteno
                     Program.logger.WriteInfo("Requesting restart in machine '" + remoteMachine + "'");
                 }
 
-                intFlags = 5;
+                intFlags = 6;
             }
 
             if (action.ToLower() == "logoff")
@@ -607,7 +607,7 @@ namespace Evteno
                     Program.logger.WriteInfo("Requesting logoff in machine '" + remoteMachine + "'");
                 }
 
-                intFlags = 6;
+                intFlags = 4;
             }
 
             if (action.ToLower() == "folder_size")

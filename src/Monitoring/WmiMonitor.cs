@@ -146,7 +146,7 @@ namespace Monitoring
             try
             {
                 ManagementScope managementScope = new ManagementScope(
-                    string.Format(@"ROOT\WebAdministration", computer), WmiServerConnection);
+                    string.Format(@"\\{0}\ROOT\WebAdministration", computer), WmiServerConnection);
                 
                 ObjectQuery query = new ObjectQuery(
                     string.Format("SELECT * FROM ApplicationPool WHERE Name='{0}'", EscapeWql(applicationPoolName)));
@@ -205,7 +205,7 @@ namespace Monitoring
             try
             {
                 ManagementScope managementScope = new ManagementScope(
-                    string.Format(@"ROOT\WebAdministration", computer), WmiServerConnection);
+                    string.Format(@"\\{0}\ROOT\WebAdministration", computer), WmiServerConnection);
 
                 ObjectQuery query = new ObjectQuery(
                     string.Format("SELECT * FROM Site WHERE Name='{0}'", EscapeWql(WebSiteName)));
@@ -255,7 +255,7 @@ namespace Monitoring
             try
             {
                 ManagementScope managementScope = new ManagementScope(
-                    string.Format(@"ROOT\MicrosoftNLB", nlbServer), WmiServerConnection);
+                    string.Format(@"\\{0}\ROOT\MicrosoftNLB", nlbServer), WmiServerConnection);
 
                 ObjectQuery query = new ObjectQuery("SELECT * FROM MicrosoftNLB_Node");
 

@@ -79,7 +79,7 @@ namespace Evteno.Tests
             }
             Sql("CREATE TABLE " + p + "other.tmp_a (id INT)");
 
-            var run = new EvtenoRun().Tasks("<Task command=\"droptables\" " + Login + " dbName=\"" + p + "app\" dbPrefix=\"tmp_\" dbTableExclude=\"tmp_k*\" />").Run();
+            var run = new EvtenoRun().Tasks("<Task command=\"droptables\" " + Login + " dbName=\"" + p + "app\" dbPrefix=\"tmp_\" dbTableExclude=\"tmp_k*;*_zz\" />").Run();
 
             Assert.Equal(0, run.ExitCode);
             Assert.Contains("Attempt to drop table name 'tmp_a'...success.", run.Output);
@@ -110,6 +110,7 @@ namespace Evteno.Tests
         [InlineData("{0}KEEP; other")]
         [InlineData("{0}ke*")]
         [InlineData("*EEP*")]
+        [InlineData("*EEP")]
         public void DropDatabasesSkipsNamesInTheExcludeList(string exclude)
         {
             Databases("keep", "drop");

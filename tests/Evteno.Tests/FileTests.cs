@@ -128,6 +128,7 @@ namespace Evteno.Tests
         [Theory]
         [InlineData("delete", "file=\"~/n/*.log\" quantityToKeep=\"2\"", 0, "n1.log,n3.log,v1,v2,v3,v4")]
         [InlineData("delete", "file=\"~/n/*.log\" quantityToDelete=\"1\"", 0, "n1.log,n3.log,n4.log,v1,v2,v3,v4")]
+        [InlineData("delete", "file=\"~/n/*.log\" quantityToKeep=\"9\"", 0, "n1.log,n2.log,n3.log,n4.log,v1,v2,v3,v4")]
         [InlineData("delete", "file=\"~/n/*.log\"", 0, "v1,v2,v3,v4")]
         [InlineData("delete", "file=\"~/n/*.log\" quantityToKeep=\"2\" quantityToDelete=\"1\"", 1, "n1.log,n2.log,n3.log,n4.log,v1,v2,v3,v4")]
         [InlineData("removedirs", "directory=\"~/n\" quantityToKeep=\"1\"", 0, "n1.log,n2.log,n3.log,n4.log,v3")]

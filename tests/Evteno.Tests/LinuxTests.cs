@@ -151,12 +151,13 @@ namespace Evteno.Tests
         [Theory]
         [InlineData("linuxisfileexist", "file", "there.txt", true)]
         [InlineData("linuxisfileexist", "file", "gone.txt", false)]
+        [InlineData("linuxisfileexist", "minSize=\"1\" file", "there.txt", false)]
         [InlineData("linuxisfilenotexist", "file", "gone.txt", true)]
         [InlineData("linuxisdirectoryexist", "directory", "dir", true)]
         [InlineData("linuxisdirectorynotexist", "directory", "dir", false)]
         public void ExistenceChecksAnswerForThePath(string command, string attribute, string name, bool passes)
         {
-            var run = Linux(Files("there.txt", "x", "dir/f", "x"), $"<Task command=\"{command}\" {attribute}=\"ᤀ{{w}}/{name}\" />");
+            var run = Linux(Files("there.txt", "there", "dir/f", "x"), $"<Task command=\"{command}\" {attribute}=\"ᤀ{{w}}/{name}\" />");
             Assert.True((run.ExitCode == 0) == passes, run.Output);
         }
 
@@ -196,8 +197,8 @@ namespace Evteno.Tests
         [Fact]
         public void RemoveDirectoryRemovesTheTree()
         {
-            var run = Ok(Linux(Files("t/s/f.txt", "x"), "<Task command=\"linuxremovedirectory\" directory=\"ᤀ{w}/t\" force=\"true\" />"));
-            Assert.False(Directory.Exists(run.PathOf("t")));
+            var run = Ok(Linux(Files("t s/s/f.txt", "x"), "<Task command=\"linuxremovedirectory\" directory=\"ᤀ{w}/t s\" force=\"true\" />"));
+            Assert.False(Directory.Exists(run.PathOf("t s")));
         }
 
         [Fact]
@@ -207,11 +208,14 @@ namespace Evteno.Tests
             Assert.False(File.Exists(run.PathOf("del.txt")));
         }
 
-        [Fact]
-        public void SearchAndReplaceEditsTheFile()
+        [Theory]
+        [InlineData("s.conf", "/opt/old", "")]
+        [InlineData("it's s.conf", "it's", "")]
+        [InlineData("s.conf", "/opt/o.d", " cleanRegexTextEnabled=\"false\"")]
+        public void SearchAndReplaceEditsTheFile(string file, string searchFor, string fields)
         {
-            var run = Ok(Linux(Files("s.conf", "root=/opt/old/app\n"), "<Task command=\"linuxsearchandreplace\" file=\"ᤀ{w}/s.conf\" searchFor=\"/opt/old\" replaceWith=\"/srv/new\" />"));
-            Assert.Equal("root=/srv/new/app\n", run.Read("s.conf"));
+            var run = Ok(Linux(Files(file, "root=" + searchFor + "/app\n"), $"<Task command=\"linuxsearchandreplace\" file=\"ᤀ{{w}}/{file}\" searchFor=\"{searchFor}\" replaceWith=\"/srv/new\"{fields} />"));
+            Assert.Equal("root=/srv/new/app\n", run.Read(file));
         }
 
         [Fact]
@@ -226,6 +230,15 @@ namespace Evteno.Tests
         {
             var run = Ok(Linux(Files("m.txt", "moved", "t/m.txt", "old"), "<Task command=\"linuxmove\" source=\"ᤀ{w}/m.txt\" target=\"ᤀ{w}/t/m.txt\" />"));
             Assert.True(run.Read("t/m.txt") == "moved" && !File.Exists(run.PathOf("m.txt")));
+        }
+
+        [Theory]
+        [InlineData("false", "t.txt", "old")]
+        [InlineData("true", "new.txt", "up")]
+        public void CopyFromLocalKeepsAnExistingTargetWithoutOverwrite(string overwrite, string target, string text)
+        {
+            var run = Linux(Files("up.txt", "up", "t.txt", "old"), $"<Task command=\"linuxcopy\" source=\"up.txt\" target=\"ᤀ{{w}}/{target}\" overwrite=\"{overwrite}\" />");
+            Assert.True(run.Read(target) == text && (run.ExitCode == 0) == (overwrite == "true"), run.Output);
         }
 
         [Fact]
@@ -322,6 +335,7 @@ namespace Evteno.Tests
         [InlineData("<Task command=\"linuxchangedns\" oldDNS=\"10.0.0.1\" />", "You did not specify an 'newDNS' setting")]
         [InlineData("<Task command=\"docker\" />", "A 'containerName' or an 'imageName' is required")]
         [InlineData("<Task command=\"linuxmultios\" action=\"fly\" />", "Action 'fly' is not a valid action")]
+        [InlineData("<Task command=\"linuxsearchandreplace\" file=\"ᤀ{w}/x\" searchFor=\"a\" />", "A 'replaceWith' to replace in the file was not given")]
         public void EmptyOrWrongFieldsGetTheCodesMessage(string task, string message)
         {
             Fails(Linux(Files(), task), message);
@@ -360,6 +374,8 @@ namespace Evteno.Tests
             var release = File.ReadAllLines("/etc/os-release").Select(l => l.Split('=')).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1].Trim('"'));
             Ok(Linux(Files(), $"<Task command=\"linuxoperatingsystemversion\" distributorID=\"{release["ID"]}\" version=\"{release["VERSION_ID"]}\" />"));
             Fails(Linux(Files(), "<Task command=\"linuxoperatingsystemversion\" distributorID=\"centos\" />"), "Expected: centos");
+            var run = Linux(Files(), $"<Task command=\"linuxoperatingsystemversion\" distributorID=\"centos\" version=\"{release["VERSION_ID"]}\" ignoreExitOnError=\"true\" />");
+            Assert.True(run.Output.Contains("Expected: centos") && !run.Output.Contains("VALIDATE LINUX VERSION"), run.Output);
         }
 
         [Theory]
@@ -395,6 +411,7 @@ namespace Evteno.Tests
             Assert.True(File.Exists(DemoService));
             Ok(Linux(Files(), "<Task command=\"linuxsetservice\" name=\"evteno-demo\" type=\"service\" status=\"stop\" />"));
             Assert.False(File.Exists(DemoService));
+            Assert.DoesNotContain("ignored.\nOK", Linux(Files(), "<Task command=\"linuxsetservice\" name=\"evteno-demo\" type=\"bogus\" status=\"start\" ignoreExitOnError=\"true\" />").Output);
         }
 
         [Theory]
