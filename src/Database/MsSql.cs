@@ -483,7 +483,7 @@ namespace Database
                                             if (
                                                    !string.IsNullOrEmpty(valueStar[1])          // Pruefen ob *Test*, test*, *test, *.*, *-* oder *.* angegeben wurde
                                                    && valueStar.Length == 3                     // ^
-                                                   && tableName.Contains(valueSearch)           // Pruefen ob Datenbank vorhanden ist *Test*
+                                                   && tableName.ToUpper().Contains(valueSearch) // Pruefen ob Datenbank vorhanden ist *Test*
                                                 )
                                             {
                                                 isExcludeMatch = true; break;
@@ -491,14 +491,14 @@ namespace Database
                                             else if (
                                                      !string.IsNullOrEmpty(valueStar[1]) &&
                                                      valueStar.Length == 2 &&                   // Pruefen ob Entweder *Test oder *test angegeben wurde
-                                                     tableName.EndsWith(valueSearch)            // Pruefen ob Datenbank vorhanden ist *Test
+                                                     tableName.ToUpper().EndsWith(valueSearch)  // Pruefen ob Datenbank vorhanden ist *Test
                                                 )
                                             {
                                                 isExcludeMatch = true; break;
                                             }
                                             else if (
                                                      !string.IsNullOrEmpty(valueStar[0]) &&
-                                                     tableName.StartsWith(valueSearch)          // Pruefen ob Datenbank vorhanden ist Test*
+                                                     tableName.ToUpper().StartsWith(valueSearch) // Pruefen ob Datenbank vorhanden ist Test*
                                                 )
                                             {
                                                 isExcludeMatch = true; break;
@@ -507,14 +507,14 @@ namespace Database
                                                      valueStar.Length == 2 &&
                                                      string.IsNullOrEmpty(valueStar[0]) &&
                                                      !string.IsNullOrEmpty(valueStar[1]) &&     // Pruefen ob *.* bzw. *-* angegeben wurde
-                                                     tableName.EndsWith(valueSearch)
+                                                     tableName.ToUpper().EndsWith(valueSearch)
                                                 )
                                             {
                                                 isExcludeMatch = true; break;
                                             }
                                         }
                                     }
-                                    if (tableName == excludeDbName)                         // Direkter Vergleich: z.B. Stamm
+                                    if (tableName.ToUpper() == excludeDbName)               // Direkter Vergleich: z.B. Stamm
                                     {
                                         isExcludeMatch = true; break;
                                     }

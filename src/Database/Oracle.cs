@@ -77,7 +77,10 @@ namespace Database
             if (!string.IsNullOrEmpty(databaseName))
             {
                 OracleCommand command = sqlConn.CreateCommand();
-                command.CommandText = "SHOW TABLE STATUS WHERE Name NOT LIKE '*[_]%' AND Comment <> 'VIEW' FROM '" + databaseName.Replace("'", "''") + "'";
+                // Tables are listed by their owner, the schema. Oracle keeps an unquoted name in
+                // upper case, the form in which RemoveTable names the schema.
+                command.CommandText = "SELECT table_name FROM all_tables WHERE owner = UPPER(:owner)";
+                command.Parameters.Add("owner", databaseName);
                 OracleDataReader datareader = command.ExecuteReader();
                 while (datareader.Read())
                 {
@@ -168,8 +171,9 @@ namespace Database
                 string query = string.Empty;
                 string query1 = string.Empty;
                 
-                // Backticks in the name are doubled so it stays one quoted identifier.
-                query = "DROP SCHEMA `" + dbName.Replace("`", "``") + "`";
+                // A schema is dropped as its user, with all it owns. Double quotes in the name are
+                // doubled so it stays one quoted identifier.
+                query = "DROP USER \"" + dbName.Replace("\"", "\"\"") + "\" CASCADE";
                 command = new OracleCommand(query, sqlConn);
                 command.ExecuteNonQuery();
                 command.Clone();

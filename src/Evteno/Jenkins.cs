@@ -364,7 +364,7 @@ namespace Evteno
                 string str2 = jenkins.GetValue("/freeStyleBuild/url");
                 List<string> values = jenkins.GetValues("/freeStyleBuild/action/cause/upstreamProject");
                 string str3 = jenkins.GetValue("/freeStyleBuild/culprit/fullName");
-                string str4 = jenkins.GetValue("/freeStyleBuild/culprit/fullName");
+                string str4 = jenkins.GetValue("/freeStyleBuild/builtOn");
                 string str5 = jenkins.GetValue("/freeStyleBuild/culprit/name");
                 string str6 = jenkins.GetValue("/freeStyleBuild/culprit/culpritEmail");
                 string str7 = jenkins.GetValue("/freeStyleBuild/culprit/culpritEmail");

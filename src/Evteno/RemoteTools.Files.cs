@@ -434,16 +434,16 @@ namespace Evteno
                                 return false;
                             }
 
-                            //// Overwrite file
-                            if (fileOverwrite)
-                            {
-                                Delete(target, "", "", remoteMachine, credential, false);
-                            }
-
                             // if target file
                             if (string.IsNullOrEmpty(fileInfo.Name))
                             {
                                 target = target + fileInfoSource.Name;
+                            }
+
+                            //// Overwrite file
+                            if (fileOverwrite)
+                            {
+                                Delete(target, "", "", remoteMachine, credential, false);
                             }
 
                             System.IO.File.Move(source, target);

@@ -426,6 +426,8 @@ namespace Evteno
                     // this method treats as the file being gone.
                     responseStr = Misc.GetValueFromString(sftp.LastErrorText, "failureInfo", "LastMethodSuccess", true);
                     if (!string.IsNullOrEmpty(responseStr)) break;
+                    // The file is still there: its handle is closed before the next attempt.
+                    sftp.CloseHandle(handle);
                     // The loop makes iProcessTimeout + 1 attempts with a 3-second pause between
                     // them, so a timeout of 10 waits about 30 seconds; a timeout of 0 checks
                     // exactly once, and a negative timeout never equals i, so the loop only ends
@@ -543,7 +545,11 @@ namespace Evteno
                     // file was opened and sized without error; otherwise it retries every 3
                     // seconds for iProcessTimeout + 1 attempts in total.
                     responseStr = Misc.GetValueFromString(sftp.LastErrorText, "failureInfo", "LastMethodSuccess", true);
-                    if (string.IsNullOrEmpty(responseStr)) break;
+                    if (string.IsNullOrEmpty(responseStr))
+                    {
+                        sftp.CloseHandle(handle);
+                        break;
+                    }
                     if (i == iProcessTimeout) break;
                     Misc.Pause("3", false);
                     if (debug) logger.Write(".");

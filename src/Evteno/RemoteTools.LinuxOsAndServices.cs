@@ -953,9 +953,9 @@ namespace Evteno
         {
             serviceName = SetStringProperty(serviceName, true);
             type = SetStringProperty(type);
-            // ToLower runs before SetStringProperty, so a null status throws here instead of being
-            // reported like the other missing parameters.
-            status = SetStringProperty(status.ToLower());
+            // A missing status is lowered as an empty one, and reported below as not one of the
+            // known values.
+            status = SetStringProperty((status ?? string.Empty).ToLower());
 
             String statusName = "";
             Int32 exitCode = 0;

@@ -43,8 +43,9 @@ namespace Evteno
 
         /// <summary>
         /// Stops or restarts a Linux server in two SSH steps: first the service command, then the
-        /// operating system command. Returns true when the final exit code is 0 or -1. Returns
-        /// false when an input is empty or the action is neither shutdown nor restart.
+        /// operating system command. Returns true when the final exit code is 0, or -1 from the
+        /// operating system command itself. Returns false when an input is empty or the action is
+        /// neither shutdown nor restart.
         /// </summary>
         public static bool LinuxOperatingSystem(string action, string remoteMachine, NetworkCredential credential, bool debug = true)
         {
@@ -111,7 +112,7 @@ namespace Evteno
                 // runs at all.
                 exitCode = LinuxExec(command, Resources.ProgramSpecific.runCommand, string.Empty, remoteMachine, credential, ref returnMessage, false);
                 // The shutdown command runs unless the service command could not be sent (-1);
-                // -1 stays in exitCode and is reported below as success.
+                // -1 stays in exitCode and is reported below as a failed connection.
                 if (exitCode != -1)
                 {
                     //shut down the server
@@ -139,9 +140,10 @@ namespace Evteno
                 }
             }
 
-            // Both 0 and -1 count as success here. Because this test comes first, the -1 branch in
-            // the else part below is never reached from this point.
-            if (exitCode == 0 || exitCode == -1)
+            // 0 counts as success, and so does -1 from the shutdown or restart command, whose
+            // session ends with the server. A -1 from the service command reaches the -1 branch
+            // below.
+            if (exitCode == 0 || (exitCode == -1 && (command == Resources.ProgramSpecific.linux_shutdown || command == Resources.ProgramSpecific.linux_restart)))
             {
                 if (debug)
                 {

@@ -732,15 +732,17 @@ namespace Evteno
                 foreach (ManagementObject mo in moc)
                 {
                     // Terminate is invoked on every matching instance, and found turns true after
-                    // the first call returns.
-                    mo.InvokeMethod("Terminate", null);
+                    // the first call that ends its process. Any other return value (2: access
+                    // denied) is a failure.
+                    object returnValue = mo.InvokeMethod("Terminate", null);
+                    if (Convert.ToUInt32(returnValue) != 0) throw new Exception("Terminate Return Code: " + returnValue + ".");
                     found = true;
                 }
             }
             catch (Exception ex)
             {
-                // An exception after at least one Terminate call is ignored, and the call still
-                // counts as a success.
+                // An exception after at least one process was ended is ignored, and the call
+                // still counts as a success.
                 if (!found)
                 {
                     if (debug)
@@ -826,8 +828,10 @@ namespace Evteno
                 foreach (ManagementObject mo in moc)
                 {
                     // Each matching process is terminated in turn, so several instances of one
-                    // image name can be ended by a single call.
-                    mo.InvokeMethod("Terminate", null);
+                    // image name can be ended by a single call. A non-zero return value is a
+                    // failure, as in the PID variant.
+                    object returnValue = mo.InvokeMethod("Terminate", null);
+                    if (Convert.ToUInt32(returnValue) != 0) throw new Exception("Terminate Return Code: " + returnValue + ".");
                     found = true;
                 }
             }

@@ -316,10 +316,11 @@ namespace Evteno
                         }
 
                         // When an id was supplied it is compared, case-insensitively, with the
-                        // profile id of the row. A hit fills all three fields from that same row.
+                        // staged repository id of the row. A hit fills all three fields from that
+                        // same row.
                         if (string.IsNullOrEmpty(stagedRepositoryId) == false)
                         {
-                            if (stagedRepositoryId.ToLower() == currentProfileId.ToLower())
+                            if (stagedRepositoryId.ToLower() == currentStagedRepositoryId.ToLower())
                             {
                                 stageRepository_profileName = currentProfileName;
                                 stageRepository_profileId = currentProfileId;

@@ -617,7 +617,8 @@ namespace Evteno
                     Program.logger.WriteInfo("Requesting folder_size in machine '" + remoteMachine + "'");
                 }
 
-                intFlags = 12;
+                // No Win32Shutdown flag measures a folder; 12 would force the power off.
+                intFlags = -1;
             }
 
             // Without debug, these validation checks do not return, and execution continues into
@@ -671,9 +672,10 @@ namespace Evteno
                 {
                     try
                     {
-                        // Actions with no mapped flag, such as sleep, copy, move or delete, stop
-                        // here. The check runs inside the instance loop, so it is only reached if
-                        // the scope returns at least one Win32_OperatingSystem instance.
+                        // Actions with no mapped flag, such as sleep, folder_size, copy, move or
+                        // delete, stop here. The check runs inside the instance loop, so it is
+                        // only reached if the scope returns at least one Win32_OperatingSystem
+                        // instance.
                         if (intFlags == -1)
                         {
                             Program.logger.WriteLineRed("Error", false);

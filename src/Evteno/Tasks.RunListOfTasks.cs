@@ -29,6 +29,8 @@ namespace Evteno
       // Defaulting to "false" lets every branch call ignoreExitOnError.ToLower() without a null
       // check.
       if (String.IsNullOrEmpty(task.ignoreExitOnError)) { task.ignoreExitOnError = "false"; }
+      // Each step starts without the ignore flag, which a branch that returned early left set.
+      Program.ignoreExitOnError = false;
       // From here on, any task that has a command can only end in a false return.
       if (!String.IsNullOrEmpty(task.command)) { success = false; }
       // Passwords are decrypted before dispatch so that every branch reading a password from the
@@ -251,8 +253,8 @@ namespace Evteno
           return success;
         }
 
-        // The ignoreExitOnError reset is only reached on success. Every failure above returns
-        // early with the flag still set.
+        // The ignoreExitOnError reset is only reached on success. A failure above returns early
+        // with the flag still set, and the next step clears it before it runs.
         Program.logger.WriteLineGreen("SUCCESS", false);
 
         Program.ignoreExitOnError = false;

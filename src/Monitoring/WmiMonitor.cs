@@ -421,21 +421,22 @@ namespace Monitoring
         #endregion
 
         /// <summary>
-        /// Codes 0 to 2 are wrapped in newlines for display and 3 and 4 are not. Negative codes
-        /// fall through to "Undefined State".
+        /// GetState gives 0 starting, 1 started, 2 stopping, 3 stopped and 4 unknown. Starting,
+        /// running and stopped are wrapped in newlines for display and the others are not.
+        /// Negative codes fall through to "Undefined State".
         /// </summary>
         private string GetFriendlyApplicationPoolState(int stateCode)
         {
             string strStateCode = string.Empty;
             switch (stateCode)
             {
-                case 0: strStateCode = "\n Running \n";
+                case 0: strStateCode = "\n Starting \n";
                     break;
-                case 1: strStateCode = "\n Starting \n";
+                case 1: strStateCode = "\n Running \n";
                     break;
-                case 2: strStateCode = "\n Stopped \n";
+                case 2: strStateCode = "Stopping";
                     break;
-                case 3: strStateCode = "Stopping";
+                case 3: strStateCode = "\n Stopped \n";
                     break;
                 case 4: strStateCode = "Unknown";
                     break;

@@ -296,6 +296,11 @@ namespace Tools
                 {
                     result = line.Replace(oldValue, newValue);
                 }
+                else if (openTag)
+                {
+                    // The opening tag stands alone: the new value follows it on its line.
+                    result = line + newValue;
+                }
             }
             else if (line.TrimEnd().EndsWith("</" + tag + ">"))
             {
@@ -474,7 +479,12 @@ namespace Tools
                     newLine = ReplaceValueByTag(line, tag, tagValue, ref errorMessage);
                     if (string.IsNullOrEmpty(errorMessage))
                     {
-                        newLines.Add(newLine);
+                        // An empty line back is old content inside the element, which the new
+                        // value replaces.
+                        if (!string.IsNullOrEmpty(newLine))
+                        {
+                            newLines.Add(newLine);
+                        }
                         isValueSet = true;
                     }
                     else

@@ -75,6 +75,8 @@ namespace Oracle.ManagedDataAccess.Client
 
         public OracleConnection Connection { get; set; }
 
+        public OracleParameterCollection Parameters { get; } = new OracleParameterCollection();
+
         public int ExecuteNonQuery()
         {
             throw OracleConnection.NotOpen();
@@ -93,6 +95,13 @@ namespace Oracle.ManagedDataAccess.Client
         public void Dispose()
         {
         }
+    }
+
+    /// <summary>
+    /// The values a command binds by name, each under the name its text gives after ':'.
+    /// </summary>
+    public class OracleParameterCollection : System.Collections.Generic.Dictionary<string, object>
+    {
     }
 
     /// <summary>

@@ -167,6 +167,17 @@ namespace Evteno.Tests
             Assert.Equal(!ignore, run.Output.Contains("FAILURE"));
         }
 
+        /// <summary>A step that ignores its error and stops early does not pass that on to the steps after it.</summary>
+        [Fact]
+        public void AnIgnoredErrorEndsWithItsStep()
+        {
+            var run = new EvtenoRun().Tasks(Task("awsconnect", "accessKeyId=\"k\" secretAccessKey=\"s\" ignoreExitOnError=\"true\"")
+                + Task("pause", "seconds=\"x\"") + Next).Run();
+            Assert.Contains("Invalid parameter: amazonServiceURL", run.Output);
+            Assert.Equal(1, run.ExitCode);
+            Assert.DoesNotContain("next step", run.Output);
+        }
+
         /// <summary>Which steps a goto skips is decided by hidden strings; the jumps themselves are taken and the run ends.</summary>
         [Fact]
         public void GotoStepsRecordTheirLabels()

@@ -35,6 +35,7 @@ namespace Evteno.Tests
         [InlineData("copy", "source=\"~/a.txt\" target=\"~/sub/a2.txt\"", "a.txt;sub/a2.txt", "")]
         [InlineData("copydirectory", "source=\"~/sub\" target=\"~/copy\"", "sub/c.txt;copy/c.txt;copy/deep/d.txt;copy/logs/e.txt", "")]
         [InlineData("move", "source=\"~/a.txt\" target=\"~/sub/a.txt\"", "sub/a.txt", "a.txt")]
+        [InlineData("move", "source=\"~/sub/deep/c.txt\" target=\"~/sub/\" overwrite=\"true\"", "sub/c.txt;sub/c.log;sub/deep/d.txt", "sub/deep/c.txt")]
         [InlineData("movedirectory", "source=\"~/sub\" target=\"~/moved\"", "moved/c.txt;moved/deep/d.txt", "sub")]
         [InlineData("rename", "source=\"~/old1\" target=\"~/new1\"", "new1/x.txt", "old1")]
         [InlineData("delete", "file=\"~/b.log\"", "a.txt", "b.log")]

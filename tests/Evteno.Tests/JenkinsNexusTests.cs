@@ -240,13 +240,15 @@ namespace Evteno.Tests
             Assert.True(File.Exists(kept));
         }
 
-        [Fact]
-        public void PromoteNexusRepositoryClosesTheStagedRepository()
+        [Theory]
+        [InlineData("description")]
+        [InlineData("stagedRepositoryId")]
+        public void PromoteNexusRepositoryClosesTheStagedRepository(string field)
         {
             string profile = NewName();
             string staging = Path.Combine(NexusData, "staging.json");
             File.WriteAllText(staging, "{\"profiles\":[{\"id\":\"" + profile + "-id\",\"name\":\"" + profile + "\",\"repositories\":[{\"id\":\"" + profile + "-1001\",\"state\":\"open\"}]}]}");
-            Ok(new EvtenoRun().Tasks($"<Task command=\"promotenexusrepository\" profile=\"{profile}\" description=\"{profile}-1001\" {Nexus} />").Run());
+            Ok(new EvtenoRun().Tasks($"<Task command=\"promotenexusrepository\" profile=\"{profile}\" {field}=\"{profile}-1001\" {Nexus} />").Run());
             Assert.Contains("\"state\": \"closed\"", File.ReadAllText(staging));
         }
 

@@ -336,6 +336,7 @@ namespace Evteno.Tests
         [InlineData("<Task command=\"docker\" />", "A 'containerName' or an 'imageName' is required")]
         [InlineData("<Task command=\"linuxmultios\" action=\"fly\" />", "Action 'fly' is not a valid action")]
         [InlineData("<Task command=\"linuxsearchandreplace\" file=\"ᤀ{w}/x\" searchFor=\"a\" />", "A 'replaceWith' to replace in the file was not given")]
+        [InlineData("<Task command=\"linuxsetservice\" name=\"x\" type=\"service\" />", "The status given is not one of start, stop, restart or reload")]
         public void EmptyOrWrongFieldsGetTheCodesMessage(string task, string message)
         {
             Fails(Linux(Files(), task), message);

@@ -19,6 +19,7 @@ namespace Evteno.Tests
 
         [Theory]
         [InlineData("setlocalxmlvaluebytag", "tag=\"name\" tagValue=\"gamma\" tagParent=\"client\"", "beta", "gamma")]
+        [InlineData("setlocalxmlvaluebytag", "tag=\"server\" tagValue=\"gamma\"", "  <server>\n    <name>alpha</name>\n  </server>", "  <server>gamma\n  </server>")]
         [InlineData("deletelocalxmlvaluebytag", "tagParent=\"client\"", "  <client>\n    <name>beta</name>\n  </client>\n", "")]
         [InlineData("localsearchandreplace", "oldValue=\"alpha\" newValue=\"delta\"", "alpha", "delta")]
         public void XmlCommandsEditTheFile(string command, string fields, string oldText, string newText)
