@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Text.RegularExpressions;
 
 namespace Database
 {
@@ -171,8 +172,8 @@ namespace Database
             }
             if (prefix == "*")
             {
-                // An empty prefix makes IndexOf return 0 for every name, so every database in the
-                // table becomes a candidate.
+                // An empty prefix list matches every name, so every database in the table becomes
+                // a candidate.
                 prefix = "";
             }
 
@@ -199,7 +200,10 @@ namespace Database
                 // Pruefen ob ausgeschlossen
                 foreach (string itemPrefix in prefix.Trim().Split(dbSplit))
                 {
-                    if (dbName.ToLower().IndexOf(itemPrefix.Trim().ToLower()) == 0)
+                    // A star stands for any text, so "TEMP*", "*TEST*" and "*-UNI" are matched
+                    // against the whole name; an entry without one is the start of the name. An
+                    // empty entry, as after a trailing separator, matches only as the whole list.
+                    if ((itemPrefix.Trim().Length > 0 || prefix.Trim().Length == 0) && Regex.IsMatch(dbName, "^" + Regex.Escape(itemPrefix.Trim()).Replace("\\*", ".*") + (itemPrefix.Contains("*") ? "$" : ""), RegexOptions.IgnoreCase))
                     {
                         // Pruefen ob Ausschlussliste vorhanden
                         if (!string.IsNullOrEmpty(dbExclude))
@@ -451,9 +455,8 @@ namespace Database
                 // Pruefen ob ausgeschlossen
                 foreach (string itemPrefix in prefix.Trim().Split(','))
                 {
-                    // The prefix is matched as a leading substring ignoring case, as in
-                    // RemoveDatabases.
-                    if (tableName.ToLower().IndexOf(itemPrefix.Trim().ToLower()) == 0)
+                    // The prefix is matched ignoring case, with its stars, as in RemoveDatabases.
+                    if ((itemPrefix.Trim().Length > 0 || prefix.Trim().Length == 0) && Regex.IsMatch(tableName, "^" + Regex.Escape(itemPrefix.Trim()).Replace("\\*", ".*") + (itemPrefix.Contains("*") ? "$" : ""), RegexOptions.IgnoreCase))
                     {
                         // Pruefen ob Ausschlussliste vorhanden
                         if (!string.IsNullOrEmpty(tableExclude))

@@ -193,9 +193,10 @@ namespace Database
 
                     foreach (string pf in prefixes)
                     {
-                        // IndexOf(...) == 0 is a case-insensitive prefix test; an empty prefix
-                        // always yields 0, so it matches everything.
-                        if (dbName.ToLower().IndexOf(pf.Trim().ToLower()) == 0)
+                        // IndexOf(...) == 0 is a case-insensitive prefix test. An empty prefix
+                        // matches everything only as the whole list, not after a trailing
+                        // separator.
+                        if ((pf.Trim().Length > 0 || prefix.Trim().Length == 0) && dbName.ToLower().IndexOf(pf.Trim().ToLower()) == 0)
                         {
                             if (!string.IsNullOrEmpty(dbExclude))
                             {
@@ -431,7 +432,7 @@ namespace Database
                     foreach (string pf in prefixes)
                     {
 
-                        if (tableName.ToLower().IndexOf(pf.Trim().ToLower()) == 0)
+                        if ((pf.Trim().Length > 0 || prefix.Trim().Length == 0) && tableName.ToLower().IndexOf(pf.Trim().ToLower()) == 0)
                         {
                             if (!success)
                             {

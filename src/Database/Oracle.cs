@@ -107,8 +107,10 @@ namespace Database
                 string queryKillProccess = string.Empty;
                 OracleCommand commandKillProccess = null;
                 OracleCommand commandGetProcceses = sqlConn.CreateCommand();
-                // Single quotes are doubled so the name stays one string literal.
-                commandGetProcceses.CommandText = "select p.id, p.user from information_schema.processlist p where db = '" + (dbName ?? string.Empty).Replace("'", "''") + "'";
+                // The sessions of the schema's user, named as stored, each by its sid and serial
+                // number.
+                commandGetProcceses.CommandText = "SELECT s.sid, s.serial# FROM v$session s WHERE s.username = :username";
+                commandGetProcceses.Parameters.Add("username", dbName ?? string.Empty);
                 OracleDataReader dataReaderGetProcceses = commandGetProcceses.ExecuteReader();
                 Dictionary<int, int> dictProccesNum = new Dictionary<int, int>();
                 while (dataReaderGetProcceses.Read())
@@ -125,7 +127,7 @@ namespace Database
                 }
                 foreach (KeyValuePair<int, int> item in dictProccesNum)
                 {
-                    queryKillProccess = "KILL " + item.Key + "," + item.Value + ";";
+                    queryKillProccess = "ALTER SYSTEM KILL SESSION '" + item.Key + "," + item.Value + "' IMMEDIATE";
                     commandKillProccess = new OracleCommand(queryKillProccess, sqlConn);
                     commandKillProccess.ExecuteNonQuery();
                     commandKillProccess.Clone();
@@ -240,9 +242,10 @@ namespace Database
                     // Prefix items are split on both ';' and ','.
                     foreach (string item in prefix.Trim().Split(splitchars))
                     {
-                        // An empty prefix item matches every name, since IndexOf("") is 0. A name
-                        // that matches several prefix items is handled once for each of them.
-                        if (databaseName.ToLower().IndexOf(item.Trim().ToLower()) == 0)
+                        // An empty prefix item matches every name, since IndexOf("") is 0, but only
+                        // as the whole list, not after a trailing separator. A name that matches
+                        // several prefix items is handled once for each of them.
+                        if ((item.Trim().Length > 0 || prefix.Trim().Length == 0) && databaseName.ToLower().IndexOf(item.Trim().ToLower()) == 0)
                         {
                             #region -e exclusions
                             if (!string.IsNullOrEmpty(dbExclude))
@@ -486,7 +489,7 @@ namespace Database
                 // Unlike the database path, table prefixes are split on ',' only.
                 foreach (string item in prefix.Trim().Split(','))
                 {
-                    if (tableName.ToLower().IndexOf(item.Trim().ToLower()) == 0)
+                    if ((item.Trim().Length > 0 || prefix.Trim().Length == 0) && tableName.ToLower().IndexOf(item.Trim().ToLower()) == 0)
                     {
                         #region -e exclusions
                         if (!string.IsNullOrEmpty(tableExclude))

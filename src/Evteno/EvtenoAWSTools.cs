@@ -39,7 +39,7 @@ namespace Evteno {
         }
 
         /// <summary>
-        /// Blocks until the instance reports "stopped", polling once a second with no upper limit.
+        /// Blocks until every instance reports "stopped", polling once a second with no upper limit.
         /// The 2-second pause first gives the stop request time to register.
         /// </summary>
         public static void WaitUntilInstanceIsStopped(List<string> listOfInstances, ref string errorMessage) {
@@ -49,6 +49,7 @@ namespace Evteno {
                 Pause(2);
                 var instances = GetInstanceDescription(listOfInstances, ref errorMessage);
                 foreach (var instance in instances) {
+                    found = true;
                     while (found) {
                         listInstances = new List<string>();
                         listInstances.Add(instance.Key);
@@ -76,6 +77,7 @@ namespace Evteno {
                 Pause(2);
                 var instances = GetInstanceDescription(listOfInstances, ref errorMessage);
                 foreach (var instance in instances) {
+                    found = true;
                     while (found) {
                         listInstances = new List<string>();
                         listInstances.Add(instance.Key);
@@ -426,7 +428,7 @@ namespace Evteno {
                 var volumes = GetVolumesByInstanceIds(listOfInstances, ref errorMessage);
                 var volumeId = string.Empty;
                 foreach (var volumeItem in volumes.Volumes) {
-                    if (volumeItem.Attachments[0].InstanceId == instanceId) {
+                    if (volumeItem.Attachments.Count > 0 && volumeItem.Attachments[0].InstanceId == instanceId) {
                         volumeId = volumeItem.VolumeId;
                         break;
                     }
@@ -479,8 +481,9 @@ namespace Evteno {
             var volumeId = string.Empty;
             foreach (var instance in instances_) {
                 foreach (var volumeItem in volumes.Volumes) {
-                    // Only the first attachment of each volume is compared with the instance id.
-                    if (volumeItem.Attachments[0].InstanceId == instance) {
+                    // Only the first attachment of each volume is compared with the instance id; a
+                    // volume with none is skipped.
+                    if (volumeItem.Attachments.Count > 0 && volumeItem.Attachments[0].InstanceId == instance) {
                         volumeId = volumeItem.VolumeId;
                         break;
                     }
@@ -497,7 +500,7 @@ namespace Evteno {
                 var response = ec2Client.DescribeSnapshots(requestSnapshot);
                 var progress = "dummy text";
                 var previousProgress = "75%";
-                while (progress != "100%") {
+                while (response.Snapshots.Count > 0 && progress != "100%") {
                     requestSnapshot = new DescribeSnapshotsRequest();
                     requestSnapshot.Filters = filterList;
                     response = ec2Client.DescribeSnapshots(requestSnapshot);
@@ -506,6 +509,7 @@ namespace Evteno {
                 }
                 if (response.Snapshots.Count == 0) {
                     Console.WriteLine("Too few snapshots were listed. These volumes were probably just used to launch the instance earlier today.");
+                    continue;
                 }
                 stateResult = response.Snapshots[0].State;
                 if (stateResult.ToLower() == "completed") {
@@ -539,7 +543,6 @@ namespace Evteno {
             request.Name = imageName;
             request.NoReboot = NoReboot;
             request.Description = imageDescription;
-            request.NoReboot = false;
             try {
                 var response = ec2Client.CreateImage(request);
                 imageIdResult = response.ImageId;
@@ -1542,7 +1545,6 @@ namespace Evteno {
                     awsNewTag.Value = volumeNewName;
                     tagSpec.ResourceType = ResourceType.Volume;
                     tagSpec.Tags.Add(awsNewTag);
-                    requestNewVolume.TagSpecifications.Add(tagSpec);
                 }
                 ec2Client.CreateVolume(requestNewVolume);
                 result = string.Empty;

@@ -1628,7 +1628,8 @@ namespace Evteno
 
                 if (NodesList.Count > 0)
                 {
-                    doc11 = doc;
+                    // A copy, since Close empties doc before each run's page is loaded.
+                    doc11 = (XmlDocument)doc.CloneNode(true);
 
                     for (int i = 0; i < NodesList.Count; i++)
                     {

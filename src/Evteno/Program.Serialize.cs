@@ -381,20 +381,21 @@ namespace Evteno
                 try
                 {
 
-                    char[] chArr = new char[] { ';', '&' };
-                    // Each ';' or '&' separated part gets its own prefix, because sudo applies to
-                    // a single command only. For example, with sudoCommand "sudo ", "a;b" becomes
-                    // "sudo a;sudo b". Because empty entries are dropped, "a && b" also becomes
-                    // "sudo a;sudo b", so the second part runs whatever the first returns.
-                    string[] lines = cmd.Split(chArr, StringSplitOptions.RemoveEmptyEntries);
+                    // The command is split after each ';', '&&', '||' or lone '&', and each part
+                    // gets its own prefix, because sudo applies to a single command only, and
+                    // keeps its separator. For example, with
+                    // sudoCommand "sudo ", "a;b" becomes "sudo a;sudo b" and "a && b" becomes
+                    // "sudo a &&sudo  b", so b still runs only after a succeeds. The '&' of a
+                    // redirect such as "2>&1" does not split.
+                    string[] lines = System.Text.RegularExpressions.Regex.Split(cmd, @"(?<=;|&&|\|\||[^<>&]&(?![>&]))").Where(s => s.Trim(' ', ';').Length > 0).ToArray();
                     if (lines.Length > 1)
                     {
                         cmd = string.Empty;
                         foreach (string s in lines)
                         {
-                            cmd += Program.sudoCommand + s + ";";
+                            cmd += Program.sudoCommand + s;
                         }
-                        // Removes the ';' left after the last part.
+                        // Removes a ';' left after the last part.
                         if (cmd[cmd.Length - 1] == ';') cmd = cmd.Remove(cmd.Length - 1);
 
                     }

@@ -1048,6 +1048,7 @@ namespace Evteno
             try
             {
                 fileNfo = new FileInfo(sourceFileName);
+                if (!fileNfo.Exists) throw new FileNotFoundException("Could not find file '" + fileNfo.FullName + "'.");
             }
             catch(Exception ex)
             {
@@ -1138,8 +1139,8 @@ namespace Evteno
             // *******************************************
             sourceFile = fileNfo.OpenRead();
 
-            // The source file is opened just before this try, so a missing or locked file throws
-            // to the caller and is not logged here.
+            // The source file is opened just before this try, so a locked file throws to the
+            // caller and is not logged here; a missing one was reported above.
             try
             {
                 // ********************************************************

@@ -677,6 +677,8 @@ namespace Evteno
 
                         break;
                     }
+                    // The directory still opened, so its handle is closed before the next try.
+                    sftp.CloseHandle(handle);
                     // The check runs after the existence test, so with a timeout of 0 the
                     // directory is tested exactly once before the method fails.
                     if (i == iProcessTimeout)
@@ -767,7 +769,11 @@ namespace Evteno
                     responseStr = Misc.GetValueFromString(sftp.LastErrorText, "failureInfo", "LastMethodSuccess", true);
                     // A clean OpenDir, with empty failureInfo, means the directory exists; the
                     // loop retries every 3 seconds for iProcessTimeout + 1 attempts in total.
-                    if (string.IsNullOrEmpty(responseStr)) break;
+                    if (string.IsNullOrEmpty(responseStr))
+                    {
+                        sftp.CloseHandle(handle);
+                        break;
+                    }
                     if (i == iProcessTimeout) break;
                     Misc.Pause("3", false);
                     if (debug) logger.Write(".");

@@ -154,7 +154,7 @@ namespace Evteno
             else
             {
                 // Every failure message sits inside this debug check. With debug off, any code
-                // other than 0 or -1 goes straight to return false.
+                // other than 0, -1 and -2 goes straight to return false.
                 if (debug)
                 {
                     // -99 gets its own message and returns at once, before the other checks.
@@ -194,8 +194,8 @@ namespace Evteno
                     }
                     else
                     {
-                        // A code of -2 ends up here and is reported as success, but only while
-                        // debug is on.
+                        // A code of -2 ends up here and is reported as success, as it is with
+                        // debug off.
                         if (debug)
                         {
                             Program.logger.WriteLineGreen(Resources.Reports.ok, false);
@@ -203,7 +203,7 @@ namespace Evteno
                         return true;
                     }
                 }
-                return false;
+                return exitCode == -2;
             }
         }
 

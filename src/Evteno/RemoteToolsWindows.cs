@@ -92,9 +92,10 @@ namespace Evteno
                                 Program.logger.WriteInfo("Uninstalling the '" + applicationName + "'");
                             }
 
-                            // Uninstall is invoked without checking its return value. Any product
-                            // matched by this test counts as removed.
-                            instsoftware.InvokeMethod("Uninstall", null);
+                            // Any product matched by this test is uninstalled. A non-zero return
+                            // value is a failure.
+                            object returnValue = instsoftware.InvokeMethod("Uninstall", null);
+                            if (Convert.ToUInt32(returnValue) != 0) throw new Exception("Uninstall Return Code: " + returnValue + ".");
 
                             if (debug)
                             {
@@ -275,6 +276,7 @@ namespace Evteno
             // same object as Program.credential. Setting UserName or Password below changes the
             // global credential as well.
             NetworkCredential credencial = Program.credential;
+            NetworkCredential givenCredential = new NetworkCredential(Program.credential.UserName, Program.credential.Password);
             bool ok = false;
 
             if (debug)
@@ -349,6 +351,11 @@ namespace Evteno
                         {
                             continue;
                         }
+
+                        // Each line starts again from the credential the run was given, not the
+                        // one an earlier line copied into the globals.
+                        Program.credential.UserName = givenCredential.UserName;
+                        Program.credential.Password = givenCredential.Password;
 
                         // Each line is either "machine" or "machine,user,password", with ',' or
                         // ';' as separators. Any other field count makes the whole trimmed line
@@ -739,14 +746,13 @@ namespace Evteno
                                 catch (Exception e)
                                 {
                                     // The exception message is compared as lowercase trimmed text,
-                                    // so only an exact "permission denied" reaches this path. In
-                                    // debug mode it kills explorer.exe to force the logoff; in
-                                    // both modes it returns true.
+                                    // so only an exact "permission denied" reaches this path. It
+                                    // kills explorer.exe to force the logoff and returns true.
                                     if (e.Message.ToLower().Trim() == "permission denied")
                                     {
+                                        KillProcess("explorer.exe", manScope, remoteMachine, Program.credential, false);
                                         if (debug)
                                         {
-                                            KillProcess("explorer.exe", manScope, remoteMachine, Program.credential, false);
                                             Program.logger.WriteLineGreen("OK", false);
                                             Program.logger.WriteLineWarning("Logoff with the user in machine '" + remoteMachine + "' was done to complete the operation");
                                         }
@@ -794,16 +800,13 @@ namespace Evteno
                     }
                 }
 
-                // Without debug, the method returns false even after the loop ran without error.
-                // Callers therefore only see success when debug is on, or through the early
-                // returns above.
+                // The call ran without error, so the method succeeds with or without debug.
                 if (debug)
                 {
                     Program.logger.WriteLineGreen("OK", false);
-                    return true;
                 }
 
-                return false;
+                return true;
             }
             catch (UnauthorizedAccessException e)
             {

@@ -78,6 +78,11 @@ namespace Monitoring
                     options.Username = this.UserName;
                     options.Password = this.Password;
                     options.Authentication = AuthenticationLevel.PacketPrivacy;
+                    // A domain account is authenticated against its own domain.
+                    if (!string.IsNullOrEmpty(this.Domain))
+                    {
+                        options.Authority = "ntlmdomain:" + this.Domain;
+                    }
                 }
 
                 ConnectionOptions options2 = options;
@@ -348,9 +353,10 @@ namespace Monitoring
                         // code maps to "Stopped".
                         if (strStatus.ToUpper() == "SUSPENDED" || strStatus.ToUpper() == "STOPPED")
                         {
-                            // DrainStop runs before StartNLB, and StartNLB is called only if
-                            // DrainStop returned an integer.
-                            if (int.TryParse(item.InvokeMethod("DrainStop", null).ToString(), out statusCode))
+                            // A suspended node takes no other control call until ResumeNLB. DrainStop
+                            // then runs before StartNLB, and StartNLB is called only if both returned
+                            // an integer.
+                            if (int.TryParse(item.InvokeMethod("ResumeNLB", null).ToString(), out statusCode) && int.TryParse(item.InvokeMethod("DrainStop", null).ToString(), out statusCode))
                             {
                                 if (int.TryParse(item.InvokeMethod("StartNLB", null).ToString(), out statusCode))
                                 {

@@ -40,7 +40,7 @@ namespace Tools
 
             // Content fetched from the web is returned without the XML load check. If the fetch
             // yields nothing, the name falls through to the local-file checks below.
-            if(xmlFile.StartsWith("http:\\\\"))
+            if(xmlFile.StartsWith("http://"))
             {
                 fileContent = Misc.ReadTextFromWeb(xmlFile, "", "", ref errorMessage, "", null);
 

@@ -105,6 +105,17 @@ namespace Evteno.Tests
             Assert.Equal(p + "keep_old," + p + "tmp_new", Left());
         }
 
+        [Fact]
+        public void DropDatabasesTakesOnlyTheGivenPrefixes()
+        {
+            Databases("tmp_a", "keep");
+
+            var run = new EvtenoRun().Tasks("<Task command=\"dropdatabases\" " + Login + " dbPrefix=\"" + p + "tmp_;\" />").Run();
+
+            Assert.Equal(0, run.ExitCode);
+            Assert.Equal(p + "keep", Left());
+        }
+
         [Theory]
         [InlineData("{0}keep")]
         [InlineData("{0}KEEP; other")]

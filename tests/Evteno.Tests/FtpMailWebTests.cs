@@ -214,6 +214,13 @@ namespace Evteno.Tests
         }
 
         [Fact]
+        public void ReadLocalXmlValueByTagReadsAPageOnTheWeb()
+        {
+            string name = ServerFile(WebRoot, NewName() + ".xml", "<config>\n  <name>on the web</name>\n</config>\n");
+            Assert.Contains("on the web", Ok(new EvtenoRun().Tasks($"<Task command=\"readlocalxmlvaluebytag\" fileName=\"{Web}{name}\" tag=\"name\" />").Run()).Output);
+        }
+
+        [Fact]
         public void DownloadFileSavesThePage()
         {
             string name = ServerFile(WebRoot, NewName() + ".txt", "downloaded from the web");
@@ -277,6 +284,7 @@ namespace Evteno.Tests
 
         [Theory]
         [InlineData("<Task command=\"ftpupload\" source=\"a.txt\" target=\"ftp://127.0.0.1\" userPassword=\"x\" />", "No FTP user name was given; set it in the task file.")]
+        [InlineData("<Task command=\"ftpupload\" source=\"missing.txt\" target=\"ftp://127.0.0.1\" " + FtpLogin + " />", "The source file name is not valid: ")]
         [InlineData("<Task command=\"ftpdelete\" file=\"\" userName=\"u\" userPassword=\"x\" />", "ExFtpDeleteFile: ftpFileName was empty.")]
         [InlineData(MailServer + "<Task command=\"sendmail\" />", "No subject: give 'subject' in the step or in setMailCertificate.")]
         [InlineData("<Task command=\"tomcat\" url=\"\" action=\"list\" artifactName=\"x\" />", "Url is blank.")]

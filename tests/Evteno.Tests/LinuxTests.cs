@@ -85,6 +85,13 @@ namespace Evteno.Tests
         }
 
         [Fact]
+        public void ExecWithSudoKeepsChainsAndRedirects()
+        {
+            var run = Ok(Linux(Files(), "<Task command=\"exec\" shell=\"false &amp;&amp; echo not-$(id -un); id -un 2&gt;&amp;1\" />", Login, "<Setting name=\"sudoEnabled\" value=\"true\" />"));
+            Assert.True(run.Output.Contains("\nroot\n") && !run.Output.Contains("not-root"), run.Output);
+        }
+
+        [Fact]
         public void KeyLoginRunsCommandsAsTheUser()
         {
             var run = Ok(Linux(Files(), "<Task command=\"exec\" shell=\"id -un\" />", KeyLogin));
