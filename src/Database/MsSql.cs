@@ -132,6 +132,16 @@ namespace Database
         }
 
         /// <summary>
+        /// A star stands for any text, so "TEMP*", "*TEST*" and "*-UNI" are matched against the
+        /// whole name; an entry without one is the start of the name. Case is ignored. An empty
+        /// entry, as after a trailing separator, matches only as the whole list.
+        /// </summary>
+        private static bool MatchesPrefix(string name, string itemPrefix, string prefix)
+        {
+            return (itemPrefix.Trim().Length > 0 || prefix.Trim().Length == 0) && Regex.IsMatch(name, "^" + Regex.Escape(itemPrefix.Trim()).Replace("\\*", ".*") + (itemPrefix.Contains("*") ? "$" : ""), RegexOptions.IgnoreCase);
+        }
+
+        /// <summary>
         /// Entfernt mehre Datenbanken
         /// </summary>
         /// <param name="tblDatabases">DataTable mit Datenbanken</param>
@@ -200,10 +210,7 @@ namespace Database
                 // Pruefen ob ausgeschlossen
                 foreach (string itemPrefix in prefix.Trim().Split(dbSplit))
                 {
-                    // A star stands for any text, so "TEMP*", "*TEST*" and "*-UNI" are matched
-                    // against the whole name; an entry without one is the start of the name. An
-                    // empty entry, as after a trailing separator, matches only as the whole list.
-                    if ((itemPrefix.Trim().Length > 0 || prefix.Trim().Length == 0) && Regex.IsMatch(dbName, "^" + Regex.Escape(itemPrefix.Trim()).Replace("\\*", ".*") + (itemPrefix.Contains("*") ? "$" : ""), RegexOptions.IgnoreCase))
+                    if (MatchesPrefix(dbName, itemPrefix, prefix))
                     {
                         // Pruefen ob Ausschlussliste vorhanden
                         if (!string.IsNullOrEmpty(dbExclude))
@@ -455,8 +462,7 @@ namespace Database
                 // Pruefen ob ausgeschlossen
                 foreach (string itemPrefix in prefix.Trim().Split(','))
                 {
-                    // The prefix is matched ignoring case, with its stars, as in RemoveDatabases.
-                    if ((itemPrefix.Trim().Length > 0 || prefix.Trim().Length == 0) && Regex.IsMatch(tableName, "^" + Regex.Escape(itemPrefix.Trim()).Replace("\\*", ".*") + (itemPrefix.Contains("*") ? "$" : ""), RegexOptions.IgnoreCase))
+                    if (MatchesPrefix(tableName, itemPrefix, prefix))
                     {
                         // Pruefen ob Ausschlussliste vorhanden
                         if (!string.IsNullOrEmpty(tableExclude))
